@@ -1,0 +1,10 @@
+public enum ECameraMode
+{
+  /// <summary>
+  /// Camera positions.
+  /// </summary>
+  Normal,
+  NormalMiddle,
+  NormalFar,
+  Front,
+}

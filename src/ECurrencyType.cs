@@ -1,0 +1,10 @@
+public enum ECurrencyType
+{
+  /// <summary>
+  /// Auto picks the currency on its own. The others fix it.
+  /// </summary>
+  Auto,
+	Euros,
+	Dollars,
+	Pounds,
+}

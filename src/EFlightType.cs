@@ -1,0 +1,10 @@
+[LocaEnum()]
+public enum EFlightType
+{
+  /// <summary>
+  /// Kind of flight.
+  /// </summary>
+  Passengers,
+  Cargo,
+  Military,
+}

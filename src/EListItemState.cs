@@ -1,0 +1,8 @@
+public enum EListItemState
+{
+  /// <summary>
+  /// Selection state of a list row.
+  /// </summary>
+  Normal,
+  Selected,
+}

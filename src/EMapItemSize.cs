@@ -1,0 +1,11 @@
+public enum EMapItemSize
+{
+  /// <summary>
+  /// Size modes for map icons.
+  /// </summary>
+  Normal,
+  Small,
+  Big,
+  Custom,
+  ObjectSize
+}

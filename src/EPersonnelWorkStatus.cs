@@ -1,0 +1,12 @@
+[LocaEnum()]
+public enum EPersonnelWorkStatus
+{
+  /// <summary>
+  /// Work condition of a staff member.
+  /// </summary>
+  Idle,
+  Working,
+  Sick,
+  Injured,
+  Unpaid,
+};

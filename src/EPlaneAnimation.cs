@@ -1,0 +1,9 @@
+public enum EPlaneAnimation
+{
+  /// <summary>
+  /// Plane animation being played.
+  /// </summary>
+  None,
+  Takeoff,
+  Landing,
+}

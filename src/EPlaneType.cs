@@ -1,0 +1,8 @@
+public enum EPlaneType
+{
+  /// <summary>
+  /// Plane kind.
+  /// </summary>
+  Passengers,
+  Cargo
+}

@@ -1,0 +1,13 @@
+public enum ESoundEffect
+{
+  /// <summary>
+  /// UI sound effects.
+  /// </summary>
+  None,
+  MenuClick,
+  MenuSelectionChanged,
+  MenuClickDisabled,
+  MenuShowPage,
+  MenuBack,
+  AnimatedMessage
+}

@@ -1,0 +1,11 @@
+[LocaEnum()]
+public enum EStation
+{
+  /// <summary>
+  /// Place where staff are assigned.
+  /// </summary>
+  None,
+  Driving,
+  Service,
+  GasStation
+}

@@ -1,0 +1,8 @@
+public enum ETaskCargoType
+{
+  /// <summary>
+  /// Main cargo or part cargo.
+  /// </summary>
+  Main,
+  SubCargo,
+}

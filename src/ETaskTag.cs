@@ -1,0 +1,8 @@
+public enum ETaskTag
+{
+  /// <summary>
+  /// Extra marker for a task.
+  /// </summary>
+  None,
+  PlaneTaxi,
+}

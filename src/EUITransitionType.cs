@@ -1,0 +1,8 @@
+public enum EUITransitionType
+{
+  /// <summary>
+  /// Direction of a UI transition.
+  /// </summary>
+  SlideIn,
+  SlideOut
+}

@@ -1,0 +1,12 @@
+public enum EVehicleTask
+{
+  /// <summary>
+  /// What a vehicle is busy with.
+  /// </summary>
+  None,
+  Maintenance,
+  Refuel,
+  Upgrade,
+  FlightTask,
+  Wait,
+};

@@ -1,0 +1,12 @@
+public enum EVehicleUpgrade
+{
+  /// <summary>
+  /// Upgradeable properties, matching the factors in TVehicleUpgradeLevel.
+  /// </summary>
+  Speed,
+  FuelConsumption,
+  Brake,
+  Capacity,
+  Reliability,
+  Tire,
+}

@@ -1,0 +1,10 @@
+// Warning types
+public enum EWarningType
+{
+	/// <summary>
+	/// Severity of a warning.
+	/// </summary>
+	Info,
+	Warning,
+	Error
+}

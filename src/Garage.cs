@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Building where vehicles are kept; no behaviour beyond GameBuilding.
+/// </summary>
+public class Garage : GameBuilding
+{
+}
