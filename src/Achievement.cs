@@ -1,5 +1,4 @@
 using UnityEngine;
-using LocaUnityComponents;
 
 /// <summary>
 /// Achievement identifiers.

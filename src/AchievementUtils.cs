@@ -1,6 +1,6 @@
 using UnityEngine;
 
-using Ralleno.Framework20.Profiles;
+using static Ralleno.Framework20.Profiles;
 using K20Achievements = Ralleno.Framework20.Achievements;
 
 public static class AchievementUtils

@@ -15,7 +15,7 @@ public class ActionArea : MonoBehaviourLink
     public EAreaTaskVisualization   Visualization;
     public bool                 TurnVisualizationDirection;
     public EActionActivation    Activation  = EActionActivation.PlaneOnGate;
-    public EAreaWorkType        WorkType    = EAreaWorkType.Work;
+    public EAreaWorkType        WorkType    = EAreaWorkType.TimeBased;
     public string               WorkName    = string.Empty;
     public Vector2              WorkTime    = new Vector2(15,30);
     public bool                 SecondaryTask;
@@ -160,12 +160,12 @@ public class ActionArea : MonoBehaviourLink
     }
 
     /// <summary>
-    /// Returns null when the matching start task is not set; any direction other than Arriving uses
+    /// Returns null when the matching start task is not set; any direction other than Arrival uses
     /// the departure task.
     /// </summary>
     public ActionArea GetStartActionArea(EFlightDirection eDirection)
     {
-        if(eDirection == EFlightDirection.Arriving)
+        if(eDirection == EFlightDirection.Arrival)
         {
             if (ArrivalStartTask != null)
             {
@@ -188,7 +188,7 @@ public class ActionArea : MonoBehaviourLink
     /// </summary>
     public ActionArea GetEndActionArea(EFlightDirection eDirection)
     {
-        if (eDirection == EFlightDirection.Arriving)
+        if (eDirection == EFlightDirection.Arrival)
         {
             if (ArrivalEndTask != null)
             {

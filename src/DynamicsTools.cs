@@ -1,7 +1,6 @@
 using Ralleno.Framework20;
 using TMPro;
 using Rewired;
-using Rewired.ComponentControls;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -397,7 +397,7 @@ public class FlightManager : MonoBehaviour
             
             // Flights that have started but not departed are dropped once the game clock is more
             // than 120 minutes past their scheduled time.
-            if (xFlight.m_eFlightStatus > EFlightStatus.None && xFlight.m_eFlightStatus < EFlightStatus.Departed)
+            if (xFlight.m_eFlightStatus > EFlightStatus.InAir && xFlight.m_eFlightStatus < EFlightStatus.Departing)
             {
                 float fTimePassed = (float) (MainGame.me.Game.Time - xFlight.m_xTime).TotalMinutes;
                 if (fTimePassed > 120f)	// Two hours after expected departure or arrival

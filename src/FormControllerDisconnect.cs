@@ -1,7 +1,7 @@
 using System;
 using Ralleno.Framework20;
 using Ralleno.UI;
-using Ralleno.Framework20.Profiles;
+using static Ralleno.Framework20.Profiles;
 using Rewired;
 using TMPro;
 using UnityEngine;

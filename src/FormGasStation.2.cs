@@ -234,7 +234,7 @@ public class FormGate : TList
         {
             return;
         }
-        if( xVehicle.m_xTask.m_eTask != EFlightTaskType.None )
+        if( xVehicle.m_xTask.m_eTask != EVehicleTask.None )
         {
             MainMusic.Play( ESoundEffect.MenuClickDisabled );
             return;
@@ -510,7 +510,7 @@ public class FormGate : TList
             return;
         }
         m_xFlight = xFlight;
-        TGateSetup xGateSetup = m_xFlight.m_xGateSetup;
+        AirportGateSetup xGateSetup = m_xFlight.m_xGateSetup;
 
         TGate xGasStation = m_xFlight.m_xGateSetup.m_xGate.m_xGameGate;
         m_axUpgrade[0].Update( xGasStation.m_xGate.PersonnelUpdate, xGasStation.m_iUpgradeWorker );

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using TMPro;
-using LocaUnityComponents;
 
 // Events
 public delegate void EventListClose();

@@ -309,7 +309,7 @@ public class FormPersonnelProperties : MonoBehaviourInputFocus
 
 			// Vehicle, fire and assign actions appear only for idle staff; busy staff get only
 			// Cancel.
-			if( xPersonnel.m_eWorkStatus == EPersonnelWorkStatus.None )
+			if( xPersonnel.m_eWorkStatus == EPersonnelWorkStatus.Idle )
 			{
 				if( m_xPersonnel.m_xVehicleDriving != null )
 				{
@@ -345,7 +345,7 @@ public class FormPersonnelProperties : MonoBehaviourInputFocus
 			}
 		}
 		else
-		if( xPersonnel.m_eMode == EPersonnelMode.Candidate )
+		if( xPersonnel.m_eMode == EPersonnelMode.Available )
 		{
 			m_xTextLabel3.text = LocalizationManager.L( "Available" );
 			m_xTextValue3.text = eMath.Date( xPersonnel.m_xDate );

@@ -82,7 +82,7 @@ public class FormQuery : MonoBehaviourInputFocus {
 		return m_bShown;
 	}
 
-	public void Show(string sTitle, string sMessage, string sOK, string sCancel, EventQueryResult xResult, bool bError, bool bGame) {
+	public void Show(string sTitle, string sMessage, string sOK, string sCancel, EventQueryResult xResult, bool bError = false, bool bGame = false) {
 		if (!m_bInitialized) {
 			// Show can arrive before Start has run; the call is captured with its arguments and
 			// replayed from Start once the child references are found. Only the last such call is

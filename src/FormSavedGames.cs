@@ -1,5 +1,5 @@
 using Ralleno.Framework20;
-using Ralleno.Framework20.Profiles;
+using static Ralleno.Framework20.Profiles;
 using static Ralleno.Framework20.UserData;
 using System.Collections.Generic;
 using TMPro;

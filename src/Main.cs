@@ -1,4 +1,4 @@
-using Kittehface.Build;
+using Ralleno.Build;
 
 public class Main : UnityEngine.MonoBehaviour {
     public static Main me; // Main script access.
@@ -141,8 +141,8 @@ public class Main : UnityEngine.MonoBehaviour {
                     foreach (var flightTask in flight.m_axTask) {
                         foreach (var task in flightTask.m_axTask) {
                             if (task.m_eStatus != ETaskStatus.PerformingTask) continue;
-                            if (task.m_xArea.m_xSourceArea.WorkType != EWorkType.FillTanks) continue;
-                            // Setting time to duration finishes every running fill-tanks task on
+                            if (task.m_xArea.m_xSourceArea.WorkType != EAreaWorkType.TimeBased) continue;
+                            // Setting time to duration finishes every running time-based task on
                             // its next step.
                             task.m_fTaskTime = task.m_fTaskDuration;
                         }

@@ -16,7 +16,7 @@ public class MainGame : MonoBehaviour
     public RoadNavigation PlaneNavigation;
     public Transform HideOnStart;
 
-	public GameBuilding		Service;
+	public Service			Service;
 	public GameBuilding		GasStation;
 	public GameBuilding		Home;
 	public GameBuilding		Parking;
@@ -272,7 +272,7 @@ public class MainGame : MonoBehaviour
 		PersonnelManagerData personnelManagerData;
 		if ( TSaveLoadManager.LoadedGameState.TryGetPersonnelManagerData(out personnelManagerData) ) {
 			PersonnelManager.me.LoadData(personnelManagerData);
-			PersonnelManager.me.LinkData(gameState: TSaveLoadManager.LoadedGameState, data: personnelManagerData);
+			PersonnelManager.me.LinkData(gameState: TSaveLoadManager.LoadedGameState, personnelManagerData: personnelManagerData);
 		}
 		FormManager.me.formMainGameStatus.Show();
 
@@ -280,7 +280,7 @@ public class MainGame : MonoBehaviour
 		VehicleManagerData vehicleManagerData;
 		if ( TSaveLoadManager.LoadedGameState.TryGetVehicleManagerData(out vehicleManagerData) ) {
 			VehicleManager.me.LoadData(vehicleManagerData);
-			VehicleManager.me.LinkData(gameState: TSaveLoadManager.LoadedGameState, data: vehicleManagerData);
+			VehicleManager.me.LinkData(gameState: TSaveLoadManager.LoadedGameState, vehicleManagerData: vehicleManagerData);
 		}
 
 		for ( int i=0;i<this.AICompany.Length;i++ )
@@ -401,7 +401,7 @@ public class MainGame : MonoBehaviour
 				iTaskCount += iFlight.m_axTask.Count;
 			}
 
-			Statistics.SetDayFlightCount(axFlightCount: iFlightCount,axTaskCount: iTaskCount);
+			Statistics.SetDayFlightCount(dayFlightCount: iFlightCount,dayTaskCount: iTaskCount);
 
 			FormManager.me.formAdministration.IsActive = true;
 
@@ -824,7 +824,7 @@ public class MainGame : MonoBehaviour
 		}
 	}
 	//--------------------------------------------------------------------
-	public void ActivateCamera(CameraSpot xCamera,ECameraMode eMode)
+	public void ActivateCamera(CameraSpot xCamera,ECameraMode eMode = ECameraMode.Normal)
 	{
 		// Reselecting the active camera only changes its mode; Activate is not called again.
 		if ( m_xActiveCamera == xCamera )

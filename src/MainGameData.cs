@@ -1,5 +1,5 @@
 using System;
-using Ledger;
+using static Ledger;
 
 // Structure for saving instance data of class MainGame
 [Serializable]

@@ -433,7 +433,7 @@ public class PersonnelManager : MonoBehaviour
         {
             // Staff already holding a station are left out. A null requirements object skips the
             // skill checks.
-            if ((xPersonnel.m_eWorkStatus != EPersonnelWorkStatus.Idle) || (xPersonnel.m_eStation != EPersonnelStation.None) || xPersonnel.m_bPlayer)
+            if ((xPersonnel.m_eWorkStatus != EPersonnelWorkStatus.Idle) || (xPersonnel.m_eStation != EStation.None) || xPersonnel.m_bPlayer)
             {
                 continue;
             }

@@ -53,7 +53,7 @@ public class PersonnelTutorial : Tutorial
     /// Forces the tutorial to be disabled.
     /// </summary>
     /// <param name="personnel">Personnel.</param>
-    public void ForceCompletion(TPersonnel personnel)
+    public void ForceCompletion(TPersonnel personnel = null)
     {
         if (!IsActive())
         {
@@ -197,7 +197,7 @@ public class PersonnelTutorial : Tutorial
         if (IsActive())
         {
             // The hint stays up whenever the player is off the HQ group, guiding them back to it.
-            if (FormManager.me.formAdministration.SelectedGroup != EAdminGroup.HeadQuarters)
+            if (FormManager.me.formAdministration.SelectedGroup != EAdminGroup.HQ)
             {
                 return true;
             }
@@ -250,7 +250,7 @@ public class PersonnelTutorial : Tutorial
     /// <param name="formTutorialHint">Form tutorial hint.</param>
     override public void UpdateHint(FormTutorialTooltip formTutorialHint)
     {
-        if (FormManager.me.formAdministration.SelectedGroup == EAdminGroup.HeadQuarters)
+        if (FormManager.me.formAdministration.SelectedGroup == EAdminGroup.HQ)
         {
             if (!FormManager.me.formList.isShown() || FormManager.me.formList.m_xAdapter == null || !(FormManager.me.formList.m_xAdapter is TListAdapterPersonnelDetail))
             {
@@ -362,7 +362,7 @@ public class PersonnelTutorial : Tutorial
             bool show = false;
             
             // The panel is hidden while the flights setup form is open, in every step.
-            if (FormManager.me.formAdministration.SelectedGroup == EAdminGroup.HeadQuarters && !FormManager.me.formFlightsSetup.isShown())
+            if (FormManager.me.formAdministration.SelectedGroup == EAdminGroup.HQ && !FormManager.me.formFlightsSetup.isShown())
             {
                 switch (state)
                 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using T3D;
 
 /// <summary>
 /// Aircraft that follows fixed landing and takeoff curves sampled over game time, can carry a

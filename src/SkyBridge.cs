@@ -103,7 +103,7 @@ public class SkyBridge : MonoBehaviourInputFocus, ILink
 			{
 				xFlightTask.GetActiveArea().m_xActionTarget.Show();
 			}
-			xFlightTask.AssignVehicle(m_xVehicle, bUpdateCaptain: false);
+			xFlightTask.AssignVehicle(m_xVehicle, bInheritedVehicle: false);
 			xFlightTask.m_xSkyBridge = this;
 		}
 		m_xGameSkyBridge.m_bDone = false;

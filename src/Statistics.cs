@@ -1,7 +1,7 @@
 using UnityEngine;
 using Ralleno.Framework20;
-using Ralleno.Framework20.UserData;
-using Ralleno.Framework20.Profiles;
+using static Ralleno.Framework20.UserData;
+using static Ralleno.Framework20.Profiles;
 using System;
 using System.Globalization;
 

@@ -62,7 +62,7 @@ public class TFlight : TLink
 			if (m_eDirection == EFlightDirection.Departure && !xArea.Departure)
 				continue;
 			// A follow-me task is only possible when the airstrip has a taxi point; once one is
-			// kept, every task added after it is tagged FollowMe.
+			// kept, every task added after it is tagged PlaneTaxi.
 			if (xArea.Task == ETaskType.FollowMe)
 			{
 				if (m_xAirstrip.m_xTaxiTransform == null)
@@ -85,7 +85,7 @@ public class TFlight : TLink
 			xTask.m_xTimeStart = m_xTime.AddMinutes (xArea.WorkTimeStart);
 			xTask.m_xTimeEnd = m_xTime.AddMinutes (xArea.WorkTimeEnd);
 			xTask.AddTask (xArea.GetStartActionArea (m_eDirection), false, ETaskTag.None);
-			xTask.AddTask (xArea, true, m_bTaxiTask ? ETaskTag.FollowMe : ETaskTag.None);
+			xTask.AddTask (xArea, true, m_bTaxiTask ? ETaskTag.PlaneTaxi : ETaskTag.None);
             xTask.AddTask (xArea.GetEndActionArea (m_eDirection), false, ETaskTag.None);
             // Only the work area's end step is marked last; the remove-from-gate step after it is
             // not, so UpdateDoneCount counts a task as finished once the end step is done.
@@ -460,14 +460,14 @@ public class TFlight : TLink
 			m_xPlane.currentFlight = m_xOtherFlight;
 			m_xOtherFlight.SetFlightStatus (EFlightStatus.Boarding);
 		}
-		if (m_ePlaneState == EPlaneState.TakingOff && m_bAnimation && m_xPlane.PlaneAnimation == EPlaneAnimation.Idle)
+		if (m_ePlaneState == EPlaneState.TakingOff && m_bAnimation && m_xPlane.PlaneAnimation == EPlaneAnimation.None)
 		{
 			m_bAnimation = false;
 			SetPlaneState (EPlaneState.Delete);
 		}
 		if (m_eFlightStatus == EFlightStatus.Landing || m_eFlightStatus == EFlightStatus.Departing) 
 		{
-			if (m_xPlane.PlaneAnimation == EPlaneAnimation.Idle && m_bAnimation) 
+			if (m_xPlane.PlaneAnimation == EPlaneAnimation.None && m_bAnimation) 
 			{
 				if (m_ePlaneState == EPlaneState.Landing) 
 				{
@@ -503,7 +503,7 @@ public class TFlight : TLink
 						// While the taxi's main step is available or later, the plane follows the
 						// assigned vehicle to the gate; if that task is already complete, the
 						// plane drives there alone.
-						if (xTask.m_iActiveTask == xTask.m_iMainTask && xTask.GetActiveTask ().m_eStatus >= ETaskStatus.Available) 
+						if (xTask.m_iActiveTask == xTask.m_iMainTask && xTask.GetActiveTask ().m_eStatus >= ETaskStatus.Active) 
 						{
 							xCarrier = xTask.m_xVehicle;
 							break;
@@ -615,7 +615,7 @@ public class TFlight : TLink
 				bool bLastTask = false;
 				for (int iSubTask = 0; iSubTask < m_axTask [iTask].m_axTask.Count; ++iSubTask) 
 				{
-					if (m_axTask [iTask].m_axTask [iSubTask].m_eStatus >= ETaskStatus.DoneWaitForNextTask)
+					if (m_axTask [iTask].m_axTask [iSubTask].m_eStatus >= ETaskStatus.Done)
 					{
 						++iDone;
 						if (m_axTask [iTask].m_axTask [iSubTask].m_bLastTask)

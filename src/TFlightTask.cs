@@ -309,11 +309,11 @@ public class TFlightTask : TLink
         {
             return 0f;
         }
-        if( m_xFlight.m_eFlightStatus < TFlight.EStatus.Scheduled)
+        if( m_xFlight.m_eFlightStatus < EFlightStatus.InAir)
         {
             return 0f;
         }
-        if( m_xFlight.m_eFlightStatus >= TFlight.EStatus.Departed )
+        if( m_xFlight.m_eFlightStatus >= EFlightStatus.Departing )
         {
             return 0f;
         }
@@ -331,11 +331,11 @@ public class TFlightTask : TLink
         {
             return 0f;
         }
-        if (m_xFlight.m_eFlightStatus < TFlight.EStatus.Scheduled)
+        if (m_xFlight.m_eFlightStatus < EFlightStatus.InAir)
         {
             return 0f;
         }
-        if (m_xFlight.m_eFlightStatus >= TFlight.EStatus.Departed)
+        if (m_xFlight.m_eFlightStatus >= EFlightStatus.Departing)
         {
             return 0f;
         }
@@ -382,16 +382,16 @@ public class TFlightTask : TLink
         {
             return EFlightTaskTimeStatus.Completed;
         }
-        if ( m_xFlight.m_eFlightStatus < TFlight.EStatus.Scheduled)
+        if ( m_xFlight.m_eFlightStatus < EFlightStatus.InAir)
         {
             return EFlightTaskTimeStatus.TBD;
         }
-        if (m_xFlight.m_eFlightStatus < TFlight.EStatus.Prepare)
+        if (m_xFlight.m_eFlightStatus < EFlightStatus.Arrived)
         {
             return EFlightTaskTimeStatus.Prepare;
         }
 
-        if (m_xFlight.m_eFlightStatus >= TFlight.EStatus.Departed)
+        if (m_xFlight.m_eFlightStatus >= EFlightStatus.Departing)
         {
             return EFlightTaskTimeStatus.Canceled;
         }
@@ -416,7 +416,7 @@ public class TFlightTask : TLink
     }
 
     /// <summary>
-    /// A null area adds no step; only static work gets a random duration within WorkTime here.
+    /// A null area adds no step; only time-based work gets a random duration within WorkTime here.
     /// </summary>
     public void AddTask(ActionArea xActionArea, bool bMain = false, ETaskTag eTag = ETaskTag.None )
     {
@@ -436,7 +436,7 @@ public class TFlightTask : TLink
 
         switch (eType)
         {
-            case EAreaWorkType.Static:
+            case EAreaWorkType.TimeBased:
                 {
                     xTask.m_fTaskDuration = UnityEngine.Random.Range(xActionArea.WorkTime.x, xActionArea.WorkTime.y);
                     break;
@@ -460,7 +460,7 @@ public class TFlightTask : TLink
 
 	public bool isMainTaskDone()
 	{
-		return m_axTask[ m_iMainTask ].m_eStatus >= ETaskStatus.ReadyToReleaseVehicle;
+		return m_axTask[ m_iMainTask ].m_eStatus >= ETaskStatus.Done;
 	}
 
 	public bool isMainTaskParked()
@@ -622,7 +622,7 @@ public class TFlightTask : TLink
                     {
                         if(( m_axTask[ i ].m_eStatus != ETaskStatus.Completed ) && ( m_axTask[ i ].m_eStatus != ETaskStatus.Done))
                         {
-                            if (m_xFlight.m_eDirection == TFlight.EDirection.Arrival)
+                            if (m_xFlight.m_eDirection == EFlightDirection.Arrival)
                             {
                                 m_axTask[i].ExecuteCargoTask(m_axTask[i].m_xArea.m_xSourceArea.ArrivalCargoTask);
                             }

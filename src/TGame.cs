@@ -114,7 +114,7 @@ public class TGame
 		// Level is capped at 10, while thresholds stop rising after level 8.
 		if (this.Level >= 10) return;
 		this.Level++;
-        Statistics.SetLevel((float)this.Level, true);
+        Statistics.SetLevel(this.Level, true);
         // The service feature unlocks on reaching level 3.
         if(this.Level == 3)
         {
@@ -183,7 +183,7 @@ public class TGame
 		// ended.
 		this.Time = new DateTime(Time.Year, Time.Month, Time.Day, GAME_START_HOUR, 0, 0);
 		day++;
-        Statistics.SetDay((float)day, true);
+        Statistics.SetDay(day, true);
 
         this.UpdateDay();
 	}
@@ -273,7 +273,7 @@ public class TGame
 		switch(this.m_eGameSpeed)
 		{
 			case EGameSpeed.Pause 	: return 0.0f;
-			case EGameSpeed.TimeX1 	: return 1.0f;
+			case EGameSpeed.Normal 	: return 1.0f;
 			case EGameSpeed.TimeX2 	: return 2.0f;
 			case EGameSpeed.TimeX5 	: return 5.0f;
 			case EGameSpeed.TimeX10 : return 10.0f;
@@ -296,7 +296,7 @@ public class TGame
         switch (this.m_eGameSpeed)
         {
             case EGameSpeed.Pause: return 0.0f;
-            case EGameSpeed.TimeX1: return 1.0f;
+            case EGameSpeed.Normal: return 1.0f;
             case EGameSpeed.TimeX2: return 20.0f;
             case EGameSpeed.TimeX5: return 50.0f;
             case EGameSpeed.TimeX10: return 100.0f;

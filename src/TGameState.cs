@@ -107,7 +107,7 @@ public class TGameState
 	private TutorialManager tutorialManager;
 
 	private bool hasLoadedGameState = false;
-	private GameStateData loadedGameState = null;
+	private GameStateData loadedGameState = default;
 	#endregion
 
 	#region - ADD AND REMOVE -

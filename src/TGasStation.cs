@@ -12,7 +12,7 @@ public class TGasStation
 
 	public bool isWorkerAvailable(TPersonnel xWorker)
 	{
-		return !(xWorker == null) && xWorker.m_eWorkStatus == EPersonnelWorkStatus.Available;
+		return !(xWorker == null) && xWorker.m_eWorkStatus == EPersonnelWorkStatus.Idle;
 	}
 
 	/// <summary>

@@ -27,7 +27,7 @@ public class TGate
 
 	public bool isWorkerAvailable(TPersonnel xWorker)
 	{
-		return !(xWorker == null) && xWorker.m_eWorkStatus == EPersonnelWorkStatus.Available;
+		return !(xWorker == null) && xWorker.m_eWorkStatus == EPersonnelWorkStatus.Idle;
 	}
 
 	/// <summary>

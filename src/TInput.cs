@@ -136,7 +136,7 @@ public class TInput
 		return m_xInput.GetAxis(sAxisName);
 	}
 	
-	public static float GetAxisMouseCondition(string sAxisName, int iButton)
+	public static float GetAxisMouseCondition(string sAxisName, int iButton = 1)
 	{
 		if(null == m_xInput)
 		{

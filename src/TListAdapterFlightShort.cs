@@ -58,7 +58,7 @@ public class TListAdapterFlightShort : TListAdapter
 		  // configure the node
 		  ListAdapterFlightShortReferences refs = xNewObj.GetComponent<ListAdapterFlightShortReferences>();
 			refs.ImageTitle.sprite = xFlight.m_xAgency.Logo;
-      if (xFlight.m_eDirection == EFlightDirection.Arrive)
+      if (xFlight.m_eDirection == EFlightDirection.Arrival)
       {
      		refs.ImageFlight.sprite = FormManager.me.formFlightList.ImageFlightArrival;
 			}

@@ -258,14 +258,14 @@ public class TListAdapterFlightTask : TListAdapter
 
     // Active tasks that are still preparing, or finished or beyond, show only the flight ETA. The
     // next branch is therefore reached only for inactive tasks.
-    if (bActive && ((ePriority == EFlightTaskTimeStatus.Prepare) || (ePriority >= EFlightTaskTimeStatus.Finished)))
+    if (bActive && ((ePriority == EFlightTaskTimeStatus.Prepare) || (ePriority >= EFlightTaskTimeStatus.Completed)))
     { 
       xStatusText.gameObject.SetActive (false);
 
       xTimeText.text = LocalizationManager.L("EtaReadout", xTask.m_xFlight.m_xTime.ToString("HH:mm"));
  	 	  xTimeDeltaText.text = string.Empty;
  	 	}
-    else if ((ePriority >= EFlightTaskTimeStatus.Finished) || !bActive)
+    else if ((ePriority >= EFlightTaskTimeStatus.Completed) || !bActive)
     {
       // Inactive tasks still in Prepare show no status text. Any other status is shown localized.
       if (ePriority == EFlightTaskTimeStatus.Prepare)

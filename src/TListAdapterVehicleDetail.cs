@@ -93,7 +93,7 @@ public class TListAdapterVehicleDetail : TListAdapter
         eGfx.SetImage(icon, v.m_xVehicle.Icon);
         // A RentDue status overrides the grey tint for busy vehicles and shows a red icon instead.
         if (v.m_eStatus != EVehicleStatus.RentDue)
-            icon.color = v.m_xTask.m_eTask != ETaskType.None ? eGfx.Color((uint)0x80808080) : Color.white;
+            icon.color = v.m_xTask.m_eTask != EVehicleTask.None ? eGfx.Color((uint)0x80808080) : Color.white;
         else
             icon.color = eGfx.Color((uint)0xF15252FF);
 

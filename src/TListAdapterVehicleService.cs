@@ -25,7 +25,7 @@ public class TListAdapterVehicleService : TListAdapter
         foreach (TVehicle v in VehicleManager.me.m_axVehicle)
         {
             // Vehicles with no status or no parking space can belong to neither kind of place.
-            if (v.m_eStatus == EVehicleStatus.None || v.m_xParkingSpace == null)
+            if (v.m_eStatus == EVehicleStatus.Shop || v.m_xParkingSpace == null)
                 continue;
 
             if (m_bService)
@@ -73,7 +73,7 @@ public class TListAdapterVehicleService : TListAdapter
 
         // This repeats the list's own filter. Only a Service is focused on the vehicle, so a
         // fuel-station entry just opens the form.
-        if (xVehicle.m_eStatus != EVehicleStatus.None && xVehicle.m_xParkingSpace != null)
+        if (xVehicle.m_eStatus != EVehicleStatus.Shop && xVehicle.m_xParkingSpace != null)
         {
             Service s = xVehicle.m_xParkingSpace.gameObject.GetComponentInParent<Service>();
             if (s != null)

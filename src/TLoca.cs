@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
-using Kittehface.Build;
-using Kittehface.Framework20;
+using Ralleno.Build;
+using Ralleno.Framework20;
 
 // The framework library contains a localizationmanager but no implementation.
 // Connect localization component elements with localization manager.
@@ -34,7 +34,7 @@ public class TLocaLanguage {
     public string m_sName = string.Empty;
     public string m_sId = string.Empty;
 
-    public Kittehface.Framework20.Language systemLanguage = Kittehface.Framework20.Language.English;
+    public Ralleno.Framework20.Language systemLanguage = Ralleno.Framework20.Language.English;
     public System.Globalization.CultureInfo currentCulture = System.Globalization.CultureInfo.CurrentCulture;
 
 
@@ -100,7 +100,7 @@ public class TLocaLanguage {
     }
 
     // not really nice, but ok.
-    public static Kittehface.Framework20.Language GetSystemLanguage(string language)
+    public static Ralleno.Framework20.Language GetSystemLanguage(string language)
     {
         switch (language)
         {
@@ -117,7 +117,7 @@ public class TLocaLanguage {
     /// <summary>
     /// Regional variants share one file, e.g. FrenchCanada uses Francais.
     /// </summary>
-    public static string GetLanguage(Kittehface.Framework20.Language systemLanguage) 
+    public static string GetLanguage(Ralleno.Framework20.Language systemLanguage) 
     {
         switch (systemLanguage)
         {
@@ -137,13 +137,13 @@ public class TLocaLanguage {
 }
 
 // Implements the framework's localization interface.
-public class LocalizationImpl : Kittehface.ILocalization {
+public class LocalizationImpl : Ralleno.ILocalization {
 
     public LocalizationImpl() {
     }
 
     public System.Globalization.CultureInfo CurrentCulture => LocalizationManager.m_xActiveLanguage != null ? LocalizationManager.m_xActiveLanguage.currentCulture : System.Globalization.CultureInfo.CurrentCulture;
-    public Kittehface.Framework20.Language CurrentSystemLanguage => LocalizationManager.m_xActiveLanguage != null ? LocalizationManager.m_xActiveLanguage.systemLanguage : Language.English;
+    public Ralleno.Framework20.Language CurrentSystemLanguage => LocalizationManager.m_xActiveLanguage != null ? LocalizationManager.m_xActiveLanguage.systemLanguage : Language.English;
     public string FormatNumber(double number, string format) {
         return number.ToString(format, this.CurrentCulture);
     }
@@ -163,7 +163,7 @@ public class LocalizationImpl : Kittehface.ILocalization {
         return text;
     }
 
-    public string FormatTime(string text, Kittehface.LocalizationManager.TimeFromNumber timeFromNumber) {
+    public string FormatTime(string text, Ralleno.LocalizationManager.TimeFromNumber timeFromNumber) {
         if (double.TryParse(text, out var number)) {
             System.TimeSpan timeSpan = timeFromNumber(number);
             return FormatTime(timeSpan);
@@ -266,7 +266,7 @@ public class LocalizationManager : UnityEngine.MonoBehaviour {
     static public void Update(string sLanguage = "English") {
         if (!setImplementation) {
             setImplementation = true;
-            Kittehface.LocalizationManager.SetImpl(new LocalizationImpl());
+            Ralleno.LocalizationManager.SetImpl(new LocalizationImpl());
         }
 
         if (m_xActiveLanguage == null) SelectLanguage(sLanguage);

@@ -72,7 +72,7 @@ public class TPersonnel : TLink
     /// <summary>
     /// Releases the old building first, so a person is never listed at two buildings at once.
     /// </summary>
-    public void AssignStation(EStation eStation, GameBuilding xBuilding)
+    public void AssignStation(EStation eStation, GameBuilding xBuilding = null)
     {
         ReleaseStation();
 

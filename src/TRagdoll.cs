@@ -1,5 +1,4 @@
 using UnityEngine;
-using RootMotion.Dynamics;
 
 public enum ESkeletonConstraintType
 {

@@ -1,11 +1,11 @@
 using System;
-using Kittehface.Framework20;
+using Ralleno.Framework20;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using Profile = Kittehface.Framework20.Profiles.Profile;
-using File = Kittehface.Framework20.UserData.File;
-using FileDefinition = Kittehface.Framework20.UserData.FileDefinition;
-using Result = Kittehface.Framework20.UserData.Result;
+using Profile = Ralleno.Framework20.Profiles.Profile;
+using File = Ralleno.Framework20.UserData.File;
+using FileDefinition = Ralleno.Framework20.UserData.FileDefinition;
+using Result = Ralleno.Framework20.UserData.Result;
 
 /// <summary>
 /// The SaveLoadManager is responsible for managing a saving and loading the game.

@@ -12,7 +12,7 @@ public class TService
 
     public bool isWorkerAvailable(TPersonnel xWorker)
     {
-        return !(xWorker == null) && xWorker.m_eWorkStatus == EPersonnelWorkStatus.Available;
+        return !(xWorker == null) && xWorker.m_eWorkStatus == EPersonnelWorkStatus.Idle;
     }
 
     /// <summary>

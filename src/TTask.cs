@@ -147,7 +147,7 @@ public class TTask
             case ETaskStatus.Done:
                 m_xFlightTask.m_bWorking = false;
                 m_xFlightTask.DeleteVisualization();
-                ExecuteCargoTask(m_xFlightTask.m_xFlight.m_eDirection == ETaskDirection.Arrival ? m_xArea.m_xSourceArea.ArrivalCargoTask : m_xArea.m_xSourceArea.DepartureCargoTask);
+                ExecuteCargoTask(m_xFlightTask.m_xFlight.m_eDirection == EFlightDirection.Arrival ? m_xArea.m_xSourceArea.ArrivalCargoTask : m_xArea.m_xSourceArea.DepartureCargoTask);
                 break;
 
             case ETaskStatus.Completed:
@@ -222,7 +222,7 @@ public class TTask
                         break;
 
                     case EActionActivation.PlaneBoarded:
-                        if (xFlight.m_eFlightStatus >= EFlightStatus.Boarded)
+                        if (xFlight.m_eFlightStatus >= EFlightStatus.Boarding)
                         {
                             SetStatus(ETaskStatus.Idle);
                         }
@@ -323,7 +323,7 @@ public class TTask
                 break;
 
             case EActionActivation.PlaneBoarded:
-                if (xFlight.m_eFlightStatus >= EFlightStatus.Boarded)
+                if (xFlight.m_eFlightStatus >= EFlightStatus.Boarding)
                 {
                     SetStatus(ETaskStatus.Active);
                 }
@@ -507,7 +507,7 @@ public class TTask
                 break;
 
             case EAreaWorkType.UntilPlaneParked:
-                if (m_xFlightTask.m_xFlight.m_eFlightStatus >= EFlightStatus.Parked)
+                if (m_xFlightTask.m_xFlight.m_eFlightStatus >= EFlightStatus.Arrived)
                 {
                     SetStatus(ETaskStatus.Done);
                 }
@@ -567,7 +567,7 @@ public class TTask
     bool InheritTask()
     {
         if (!m_xFlightTask.m_xArea.AlwaysRemoveFromGate
-            && m_xFlightTask.m_xFlight.m_eDirection == ETaskDirection.Arrival
+            && m_xFlightTask.m_xFlight.m_eDirection == EFlightDirection.Arrival
             && m_xFlightTask.m_xFlight.m_xOtherFlight != null
             && (m_xFlightTask.m_xFlight.m_bUserHandled == m_xFlightTask.m_xFlight.m_xOtherFlight.m_bUserHandled || m_xFlightTask.m_xArea.Task == ETaskType.SkyBridge))
         {

@@ -19,7 +19,7 @@ public class TVehicleUpgrade
 		{
 			return string.Empty;
 		}
-		VehicleUpgradeLevel vehicleUpgradeLevel = m_xUpgrade.Levels[iLevel];
+		TVehicleUpgradeLevel vehicleUpgradeLevel = m_xUpgrade.Levels[iLevel];
 		return vehicleUpgradeLevel.GetToolTip(bEstTime, bRequirements);
 	}
 

@@ -61,14 +61,14 @@ public class TaskWorkBaggageLoader : TaskWorkCallback
 			m_axVehicleSwitch.Clear();
 			foreach (VehicleSwitch xSwitch in axSwitch)
 			{
-				if (xSwitch.ActionInput != ActionInput.None)
+				if (xSwitch.ActionInput != ESwitchActionInput.None)
 				{
 					m_axVehicleSwitch.Add(xSwitch);
 				}
 			}
 			// Departures carry bags plane to tractor, arrivals tractor to plane; each script runs
 			// two round trips between a lock and an unlock step.
-			if (xTask.m_xFlightTask.m_xFlight.m_eDirection == EFlightAreaType.Departure)
+			if (xTask.m_xFlightTask.m_xFlight.m_eDirection == EFlightDirection.Departure)
 			{
 				m_axTask.Clear();
 				m_axTask.Add(new TLoaderTask(ELoaderTask.LockControl,0,0));
@@ -272,7 +272,7 @@ public class TaskWorkBaggageLoader : TaskWorkCallback
 			m_axVehicleSwitch.Clear();
 			foreach (VehicleSwitch xSwitch in axSwitch)
 			{
-				if (xSwitch.ActionInput != ActionInput.None)
+				if (xSwitch.ActionInput != ESwitchActionInput.None)
 				{
 					m_axVehicleSwitch.Add(xSwitch);
 				}

@@ -2,13 +2,6 @@ using UnityEngine.EventSystems;
 using UnityEngine;
 using UnityEngine.UI;
 
-public enum EToolTipColor
-{
-    Default = 0,
-    Warning,
-    Error
-};
-
 public class ToolTip : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler
 {
     [LocaVar("ToolTip.")]

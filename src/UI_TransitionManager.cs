@@ -228,7 +228,7 @@ public class UITransitionManager : MonoBehaviour
         }
     }
 
-    public static void AddTransition( GameObject xObject, EUITransitionType eType, float fDx,float fDy,float fDuration = 0.25f)
+    public static void AddTransition( GameObject xObject, EUITransitionType eType, float fDx = 0f,float fDy = 0f,float fDuration = 0.25f)
     {
         if (me==null) return;
 

@@ -925,12 +925,12 @@ public class Vehicle : MonoBehaviourInputFocus, ILink
 		float fWant = TopSpeed * m_fSpeedFactor;
         // With an incident under service, or with under 1 fuel and no incident, the top speed
         // drops to 30% with a floor of 20. For example, 100 gives 30 and 50 gives 20.
-        if(MainGame.me.Service.m_bEnable && m_xGameVehicle.m_eIncident != ETaskVehicleIncident.None)
+        if(MainGame.me.Service.m_bEnable && m_xGameVehicle.m_eIncident != EVehicleIncident.None)
         {
             fWant *= 0.3f;
             if(fWant < 20.0f) { fWant = 20.0f; }
         }
-        if(m_xGameVehicle.m_eIncident == ETaskVehicleIncident.None && m_xGameVehicle.TaskType != ETaskType.SkyBridge && m_xGameVehicle.m_fFuel < 1.0f)
+        if(m_xGameVehicle.m_eIncident == EVehicleIncident.None && m_xGameVehicle.TaskType != ETaskType.SkyBridge && m_xGameVehicle.m_fFuel < 1.0f)
         {
             fWant *= 0.3f;
             if(fWant < 20.0f) { fWant = 20.0f; }

@@ -44,10 +44,10 @@ public class VehicleCamera : MonoBehaviour
 
 		//////////////////////////////////////////////////////////////////////////
 		if(LastVehicle != null && !LastVehicle.m_bActive && TInput.GetInputDown("VehicleCameraChange")){
-			// Cycles through camera modes, skipping NormalNearWindow and wrapping to the first
+			// Cycles through camera modes, skipping Front and wrapping to the first
 			// mode after the last enum value.
 			int nextMode = (int)cameraMode + 1;
-			if (nextMode == (int)ECameraMode.NormalNearWindow){
+			if (nextMode == (int)ECameraMode.Front){
 				nextMode++;
 			}
 			if(nextMode >= System.Enum.GetValues(typeof(ECameraMode)).Length){

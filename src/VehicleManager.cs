@@ -282,11 +282,11 @@ public class VehicleManager : MonoBehaviour
 	{
 		// Create list of valid vehicles
 		List<Vehicle> axCandidates = new List<Vehicle>();
-		foreach(Vehicle moVehicle in Vehicles)
+		foreach(Vehicle moCandidate in Vehicles)
 		{
-			if(moVehicle.m_xGameVehicle.TaskType == eType)
+			if(moCandidate.m_xGameVehicle.TaskType == eType)
 			{
-				axCandidates.Add(moVehicle);
+				axCandidates.Add(moCandidate);
 			}
 		}
 

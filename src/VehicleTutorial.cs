@@ -65,7 +65,7 @@ public class VehicleTutorial : Tutorial {
     /// </summary>
     public override bool ShowHint() {
         if(IsActive()) {
-            if(FormManager.me.formAdministration.SelectedGroup != EGroup.HQ) {
+            if(FormManager.me.formAdministration.SelectedGroup != EAdminGroup.HQ) {
                 return true;
             }
             if(state != State.Start && !FormManager.me.formList.isShown()) {
@@ -84,7 +84,7 @@ public class VehicleTutorial : Tutorial {
     /// Chooses the text with the same HQ and vehicle-list tests as ShowHint.
     /// </summary>
     public override void UpdateHint(FormTutorialTooltip formTutorialHint) {
-        if(FormManager.me.formAdministration.SelectedGroup == EGroup.HQ) {
+        if(FormManager.me.formAdministration.SelectedGroup == EAdminGroup.HQ) {
             if(FormManager.me.formList.isShown() && FormManager.me.formList.m_xAdapter != null && FormManager.me.formList.m_xAdapter is TListAdapterVehicleDetail) {
                 formTutorialHint.UpdateText(LocalizationManager.L("tutorial_vehicle_title"), LocalizationManager.L("tutorial_vehicle_hint_hq_list"));
             } else {
@@ -144,7 +144,7 @@ public class VehicleTutorial : Tutorial {
 
             // The form can appear only at HQ with flights setup closed. Within that, the state
             // decides which view must be open.
-            if(FormManager.me.formAdministration.SelectedGroup == EGroup.HQ && !FormManager.me.formFlightsSetup.isShown()) {
+            if(FormManager.me.formAdministration.SelectedGroup == EAdminGroup.HQ && !FormManager.me.formFlightsSetup.isShown()) {
                 switch(state) {
                     case State.ViewList:
                         show = FormManager.me.formList.isShown() && FormManager.me.formList.m_xAdapter != null && FormManager.me.formList.m_xAdapter is TListAdapterVehicleDetail && !FormManager.me.formVehicleProperties.isShown();

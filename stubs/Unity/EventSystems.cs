@@ -1,0 +1,67 @@
+// Stand-in for Unity's UnityEngine.EventSystems (EventSystem selection, ExecuteEvents, handler interfaces) (engine not available here).
+using System;
+
+namespace UnityEngine.EventSystems
+{
+	public class UIBehaviour : MonoBehaviour { }
+
+	public interface IEventSystemHandler { }
+	public interface ISelectHandler : IEventSystemHandler { void OnSelect(BaseEventData eventData); }
+	public interface IDeselectHandler : IEventSystemHandler { void OnDeselect(BaseEventData eventData); }
+	public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
+	public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
+
+	public abstract class AbstractEventData { }
+	public class BaseEventData : AbstractEventData
+	{
+		public BaseEventData(EventSystem eventSystem) { currentEventSystem = eventSystem; }
+		public EventSystem currentEventSystem { get; }
+		public GameObject selectedObject => currentEventSystem ? currentEventSystem.currentSelectedGameObject : null;
+	}
+	public class PointerEventData : BaseEventData { public PointerEventData(EventSystem eventSystem) : base(eventSystem) { } }
+
+	public class EventSystem : UIBehaviour
+	{
+		public static EventSystem current { get; set; }
+		public GameObject currentSelectedGameObject { get; private set; }
+		bool m_selecting;
+
+		void OnEnable() { if (current == null) current = this; }
+		void OnDestroy() { if (current == this) current = null; }
+
+		public void SetSelectedGameObject(GameObject selected)
+		{
+			if (m_selecting || selected == currentSelectedGameObject) return;
+			m_selecting = true;
+			var data = new BaseEventData(this);
+			ExecuteEvents.Execute(currentSelectedGameObject, data, ExecuteEvents.deselectHandler);
+			currentSelectedGameObject = selected;
+			ExecuteEvents.Execute(selected, data, ExecuteEvents.selectHandler);
+			m_selecting = false;
+		}
+		public bool IsPointerOverGameObject() => false;
+	}
+
+	public static class ExecuteEvents
+	{
+		public delegate void EventFunction<T1>(T1 handler, BaseEventData eventData);
+		public static EventFunction<ISelectHandler> selectHandler { get; } = (h, d) => h.OnSelect(d);
+		public static EventFunction<IDeselectHandler> deselectHandler { get; } = (h, d) => h.OnDeselect(d);
+		public static EventFunction<IPointerEnterHandler> pointerEnterHandler { get; } = (h, d) => h.OnPointerEnter((PointerEventData)d);
+		public static EventFunction<IPointerExitHandler> pointerExitHandler { get; } = (h, d) => h.OnPointerExit((PointerEventData)d);
+
+		// Calls the handler on every active, enabled component of the target that implements T.
+		public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
+		{
+			if (!target) return false;
+			bool handled = false;
+			foreach (T h in target.GetComponents<T>())
+			{
+				if (h is Behaviour b && !b.isActiveAndEnabled) continue;
+				try { functor(h, eventData); } catch (Exception e) { Debug.LogException(e); }
+				handled = true;
+			}
+			return handled;
+		}
+	}
+}
