@@ -59,7 +59,7 @@ namespace Ralleno.Framework20
 			public FileDefinition(FileDefinition other)
 			{
 				fileName = other.fileName;
-				ps4Definition = other.ps4Definition.Copy();
+				ps4Definition = other.ps4Definition?.Copy();
 			}
 		}
 

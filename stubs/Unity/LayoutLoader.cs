@@ -58,7 +58,7 @@ namespace UnityEngine
 				Entry parent = entries.LastOrDefault(e => e.depth < depth);
 				if (parent == null && entries.Count > 0) throw new FormatException($"{where}:{no}: a layout has one root");
 				var go = new GameObject(name, parent?.go.transform, types.Contains(typeof(RectTransform)), parent == null, active);
-				foreach (Type t in types) go.AddComponent(t);
+				foreach (Type t in types) Cloner.FillDefaults(go.AddComponent(t));
 				entries.Add(new Entry { depth = depth, go = go });
 			}
 			GameObject root = entries[0].go;

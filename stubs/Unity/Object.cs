@@ -112,6 +112,27 @@ namespace UnityEngine
 		}
 		static bool IsList(Type t) => t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>);
 
+		// As Unity's deserialization does: serialized strings, arrays, Lists and [Serializable]
+		// classes are never null in a loaded scene or asset.
+		internal static void FillDefaults(object o, int depth = 0)
+		{
+			if (depth > 7) return;
+			foreach (FieldInfo fi in Fields(o.GetType()))
+			{
+				Type t = fi.FieldType;
+				if (t.IsPrimitive || t.IsEnum || typeof(Object).IsAssignableFrom(t)) continue;
+				object v = fi.GetValue(o);
+				if (v == null)
+				{
+					if (t == typeof(string)) v = "";
+					else if (t.IsArray) v = Array.CreateInstance(t.GetElementType(), 0);
+					else v = Activator.CreateInstance(t, true);
+				}
+				if (!(v is string) && !(v is IList) && (t.Assembly != typeof(Object).Assembly)) FillDefaults(v, depth + 1);
+				fi.SetValue(o, v);
+			}
+		}
+
 		internal static void CopyFields(object from, object to, Dictionary<object, object> map)
 		{
 			foreach (FieldInfo fi in Fields(from.GetType())) fi.SetValue(to, Copy(fi.GetValue(from), fi.FieldType, map));

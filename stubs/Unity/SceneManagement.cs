@@ -84,6 +84,7 @@ namespace UnityEngine.SceneManagement
 			catch (Exception e) { Debug.LogException(e); }
 			finally { s_loading = prev; }
 			sd.loaded = true;
+			foreach (GameObject go in Host.s_objects.ToArray()) if (go && go.m_scene == sd) foreach (Component c in go.m_components) if (!(c is Transform)) Cloner.FillDefaults(c);
 			// Like a loaded scene, every object exists with its fields set before Awake/OnEnable run.
 			if (s_loading == null) foreach (GameObject go in Host.s_objects.ToArray()) if (go && go.transform.m_parent == null) Host.Refresh(go);
 		}
