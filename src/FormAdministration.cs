@@ -39,6 +39,7 @@ public class FormAdministration : MonoBehaviourInputFocus
 	//--------------------------------------------------------------------
 	public void SelectGroup(EAdminGroup eGroup)
 	{
+		if (eGroup != m_eSelectedGroup) { TutorialManager.GetTutorial<ControlsTutorial>().SetGroupSwitchUsed(); }
 		m_eSelectedGroup = eGroup;
 		FormManager xForms = FormManager.me;
 

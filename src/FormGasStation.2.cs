@@ -666,7 +666,7 @@ public class FormGate : TList
                         // it open with no message.
                         if( MainGame.me.Game.Pay( xTask.m_iCost ) )
                         {
-                            xTask.Completed( true );
+                            xTask.Completed( true, false, true );
                             Refresh(null, true);
                         }
                     }

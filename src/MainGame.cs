@@ -92,9 +92,9 @@ public class MainGame : MonoBehaviour
 		Statistics.SetMoney(Game.Money);
 		Statistics.SetDayFlightCount(0, 0);
 
-		VehicleManager.me.m_axVehicle.Add(VehicleManager.me.CreateVehicle(ETaskType.BaggageTransport).m_xGameVehicle);
-		VehicleManager.me.m_axVehicle.Add(VehicleManager.me.CreateVehicle(ETaskType.Bus).m_xGameVehicle);
-		VehicleManager.me.m_axVehicle.Add(VehicleManager.me.CreateVehicle(ETaskType.FuelTransport).m_xGameVehicle);
+		VehicleManager.me.m_axVehicle.Add(VehicleManager.me.CreateVehicle(ETaskType.BaggageTransport)?.m_xGameVehicle);
+		VehicleManager.me.m_axVehicle.Add(VehicleManager.me.CreateVehicle(ETaskType.Bus)?.m_xGameVehicle);
+		VehicleManager.me.m_axVehicle.Add(VehicleManager.me.CreateVehicle(ETaskType.FuelTransport)?.m_xGameVehicle);
 		// Vehicles that CreateVehicle could not supply are dropped here; the index is stepped back
 		// after RemoveAt so the next entry is not skipped.
 		for ( int i=0;i<VehicleManager.me.m_axVehicle.Count;i++ )

@@ -223,7 +223,7 @@ public class MenuPage : MonoBehaviour
         }
     }
 
-    public void SetSlider(string sButtonName, float fValue, EventMenuOnValueChanged xCallback = null, int iTag = -1)
+    public void SetSlider(string sButtonName, float fValue, EventMenuOnValueChanged xCallback = null, int iTag = 0)
     {
         ButtonImageSwap xButton = FindButton(sButtonName);
         if (xButton == null)
@@ -246,7 +246,7 @@ public class MenuPage : MonoBehaviour
         }
     }
 
-    public void SetOptions(string sButtonName, int iValue, string[] axOptions, EventMenuOnValueChanged xCallback = null, int iTag = -1)
+    public void SetOptions(string sButtonName, int iValue, string[] axOptions, EventMenuOnValueChanged xCallback = null, int iTag = 0)
     {
         ButtonImageSwap xButton = FindButton(sButtonName);
         if (xButton == null)

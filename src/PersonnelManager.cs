@@ -238,7 +238,7 @@ public class PersonnelManager : MonoBehaviour
                 if (MainGame.me.Game.Time >= xPersonnel.m_xDate)
                 {
                     m_axPersonnel.Add(xPersonnel);
-                    m_axAvailable.Remove(xPersonnel);
+                    m_axAvailable.RemoveAt(i--);
 
                     xPersonnel.m_eMode = EPersonnelMode.Working;
                     MainGame.me.ledger.StartPersonnel(xPersonnel);

@@ -195,8 +195,7 @@ public class VehicleManager : MonoBehaviour
 			}
 
 			// Each model gets at least 2 entries in the weighted pool, plus up to
-			// ShopProbability*10 more, so a higher ShopProbability means more draws. If every
-			// model is SkyBridge the pool is empty, and the draw below would index an empty list.
+			// ShopProbability*10 more, so a higher ShopProbability means more draws.
 			int iNumEntries = 2 + (int)UnityEngine.Random.Range(0, moVehicle.ShopProbability * 10);
 			for(int i=0; i < iNumEntries; ++i)
 			{
@@ -204,7 +203,8 @@ public class VehicleManager : MonoBehaviour
 			}
 		}
 
-		for(int i = 0; i < iNumToCreate; ++i)
+		// With no model for the shop (none, or only Sky Bridges) the stock stays empty.
+		for(int i = 0; i < iNumToCreate && axCandidates.Count > 0; ++i)
 		{
 			int iVehicle		= UnityEngine.Random.Range(0, axCandidates.Count);
 			Vehicle moVehicle	= DuplicateVehicle(axCandidates[iVehicle]);

@@ -62,6 +62,7 @@ public class ConsoleHost
 				xPlayer.SetButton(sArg, true);
 				Frames(1);
 				xPlayer.SetButton(sArg, false);
+				Frames(1);
 				break;
 			case "key":
 				List<KeyCode> axKeys = new List<KeyCode>();
@@ -76,6 +77,7 @@ public class ConsoleHost
 				foreach (KeyCode eKey in axKeys) Input.SetKey(eKey, true);
 				Frames(1);
 				foreach (KeyCode eKey in axKeys) Input.SetKey(eKey, false);
+				Frames(1);
 				break;
 			case "show":
 				Show();

@@ -30,6 +30,19 @@ public static class MenuSceneBuilder
 		xMenu.controllerDisconnectDialog = Spawn<FormControllerDisconnect>("Menu/FormControllerDisconnect");
 
 		new GameObject("MainMenuMonitor").AddComponent<MainMenuMonitor>();
+
+		// The dialogs' click handlers, set in the inspector.
+		OnClick(xMenu.mainMenuDialog, "btnOK", xMenu.mainMenuDialog.OnOKClick);
+		OnClick(xMenu.mainMenuDialog, "btnOK2", xMenu.mainMenuDialog.OnOKClick);
+		OnClick(xMenu.mainMenuDialog, "btnCancel", xMenu.mainMenuDialog.OnCancelClick);
+		OnClick(xMenu.videoSettingsDialog, "btnOK", xMenu.videoSettingsDialog.OnOKClick);
+		OnClick(xMenu.videoSettingsDialog, "btnCancel", xMenu.videoSettingsDialog.OnCancelClick);
+		OnClick(xMenu.controllerDisconnectDialog, "btnCancel", xMenu.controllerDisconnectDialog.OnCancel);
+	}
+
+	static void OnClick(Component xForm, string sButton, UnityEngine.Events.UnityAction xAction)
+	{
+		xForm.transform.FindDeepChild<Button>(sButton).onClick.AddListener(xAction);
 	}
 
 	public static void BuildGlobals()

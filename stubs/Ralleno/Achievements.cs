@@ -17,6 +17,7 @@ namespace Ralleno.Framework20
 		const string KEY = "Achievements";
 
 		public static event Action<Profile, bool> OnAchievementsLoaded;
+		internal static void Prune() => OnAchievementsLoaded = Platform.Prune(OnAchievementsLoaded);
 
 		static Build.SKUInfo s_xSku;
 		static Dictionary<Profile, UserData.File> s_dFiles = new Dictionary<Profile, UserData.File>();

@@ -29,6 +29,10 @@ namespace Ralleno.Framework20
 			s_axPending = null;
 			s_axQueue.Clear();
 			Profiles.Clear();
+			// Handlers of objects destroyed by the host's reset are dropped, as their scenes are gone.
+			OnInitialized = Prune(OnInitialized); OnRequestUserDataRead = Prune(OnRequestUserDataRead);
+			OnUserDataReadCompleted = Prune(OnUserDataReadCompleted); OnSystemPause = Prune(OnSystemPause);
+			Profiles.Prune(); UserInput.Prune(); UserData.Prune(); Achievements.Prune();
 			GameObject xDriver = new GameObject("Ralleno.Platform");
 			xDriver.AddComponent<PlatformDriver>();
 			UnityEngine.Object.DontDestroyOnLoad(xDriver);
@@ -41,6 +45,13 @@ namespace Ralleno.Framework20
 		}
 
 		// Runs the action in a later frame (the framework's callbacks are asynchronous).
+		internal static T Prune<T>(T d) where T : Delegate
+		{
+			Delegate r = null;
+			if (d != null) foreach (Delegate x in d.GetInvocationList()) if (!(x.Target is UnityEngine.Object o) || o) r = Delegate.Combine(r, x);
+			return (T)r;
+		}
+
 		internal static void Queue(Action xAction)
 		{
 			s_axQueue.Add(new KeyValuePair<int, Action>(Time.frameCount, xAction));
@@ -108,6 +119,7 @@ namespace Ralleno.Framework20
 		static List<Profile> s_axActive = new List<Profile>();
 
 		internal static void Clear() => s_axActive.Clear();
+		internal static void Prune() { OnActivated = Platform.Prune(OnActivated); OnDeactivated = Platform.Prune(OnDeactivated); }
 
 		// Host-facing: a local user signs in; the platform then requests their user data read.
 		public static Profile SignIn(string name)
@@ -137,6 +149,7 @@ namespace Ralleno.Framework20
 	{
 		public static event Action<Profiles.Profile> OnControllerDisconnected;
 
+		internal static void Prune() => OnControllerDisconnected = Platform.Prune(OnControllerDisconnected);
 		static Dictionary<Profiles.Profile, Rewired.Joystick> s_dJoysticks = new Dictionary<Profiles.Profile, Rewired.Joystick>();
 
 		public static void ReconnectJoystick(Profiles.Profile p, Rewired.Joystick j)

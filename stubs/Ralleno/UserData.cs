@@ -173,6 +173,7 @@ namespace Ralleno.Framework20
 		public static event Action<File, Result> OnFileMounted;
 		public static event Action<Profile, FileDefinition, Result> OnFileExists;
 		public static event Action<Profile, string, List<SearchResult>, Result> OnSearchCompleted;
+		internal static void Prune() { OnFileMounted = Platform.Prune(OnFileMounted); OnFileExists = Platform.Prune(OnFileExists); OnSearchCompleted = Platform.Prune(OnSearchCompleted); }
 
 		// Host/test-facing: root folder of all profiles' data.
 		public static string DataFolder { get; set; } = Environment.GetEnvironmentVariable("RALLENO_DATA_DIR") ??

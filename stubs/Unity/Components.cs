@@ -18,7 +18,17 @@ namespace UnityEngine
 		readonly Dictionary<string, object> m_params = new();
 		public void SetBool(string name, bool value) => m_params[name] = value;
 		public void SetFloat(string name, float value) => m_params[name] = value;
-		public void SetTrigger(string name) => m_params[name] = true;
+		public void SetTrigger(string name)
+		{
+			m_params[name] = true;
+			foreach (var e in m_events)
+				if (e.Item1 == name)
+					Host.s_timers.Add((Time.time + e.Item2, () => { foreach (MonoBehaviour mb in gameObject.GetComponents<MonoBehaviour>()) Host.Call(mb, e.Item3); }));
+		}
+		// Host-facing: stands for the controller's clip that a trigger starts and the animation event
+		// (a method called by name on this object's scripts) raised at its end.
+		readonly List<(string, float, string)> m_events = new();
+		public void AddClipEvent(string sTrigger, float fLength, string sFunction) => m_events.Add((sTrigger, fLength, sFunction));
 	}
 
 	public class AudioClip : Object { }
@@ -130,8 +140,9 @@ namespace UnityEngine
 	}
 	public class Material : Object
 	{
-		readonly Dictionary<string, object> m_values = new();
+		Dictionary<string, object> m_values = new();
 		public Shader shader { get; set; }
+		internal Material Copy() { Material m = (Material)MemberwiseClone(); m.m_values = new Dictionary<string, object>(m_values); return m; }
 		public void SetColor(string n, Color c) => m_values[n] = c;
 		public void SetFloat(string n, float v) => m_values[n] = v;
 		public void SetTexture(string n, Texture t) => m_values[n] = t;

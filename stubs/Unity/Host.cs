@@ -21,6 +21,7 @@ namespace UnityEngine
 		internal static readonly List<Coroutine> s_coroutines = new();
 		internal static readonly List<Object> s_destroyQueue = new();
 		static bool s_initialized;
+		internal static readonly List<(float, Action)> s_timers = new();
 
 		public static void Frame()
 		{
@@ -39,6 +40,7 @@ namespace UnityEngine
 			foreach (MonoBehaviour mb in s_live.ToArray()) if (mb.m_onEnabled && mb.m_started) Call(mb, "Update");
 			foreach (Coroutine c in s_coroutines.ToArray()) if (!c.m_done) { if (!c.m_owner) c.m_done = true; else if (c.Ready()) c.Step(); }
 			s_coroutines.RemoveAll(c => c.m_done);
+			foreach (var t in s_timers.ToArray()) if (t.Item1 <= Time.time) { s_timers.Remove(t); t.Item2(); }
 			foreach (MonoBehaviour mb in s_live.ToArray()) if (mb.m_onEnabled && mb.m_started) Call(mb, "LateUpdate");
 			ProcessDestroys();
 			s_live.RemoveAll(mb => { bool gone = !mb.m_onEnabled; if (gone) mb.m_inLive = false; return gone; });
@@ -48,7 +50,7 @@ namespace UnityEngine
 		{
 			foreach (GameObject go in s_objects.ToArray()) if (go && go.transform.m_parent == null) DestroyNow(go);
 			foreach (ScriptableObject so in s_scriptables) so.m_destroyed = true;
-			s_objects.Clear(); s_scriptables.Clear(); s_live.Clear(); s_coroutines.Clear(); s_destroyQueue.Clear();
+			s_objects.Clear(); s_scriptables.Clear(); s_live.Clear(); s_coroutines.Clear(); s_destroyQueue.Clear(); s_timers.Clear();
 			s_initialized = false; QuitRequested = false;
 			SceneManager.ResetScenes(); Time.Reset(); Input.Reset(); Random.Reset(); Resources.ResetCache(); Screen.Reset();
 			EventSystems.EventSystem.current = null;

@@ -49,6 +49,7 @@ namespace UnityEngine
 				copy.name = so.name + "(Clone)";
 				return copy as T;
 			}
+			if (original is Material mat) { Material m = mat.Copy(); m.name = mat.name + "(Clone)"; return m as T; }
 			GameObject src = original as GameObject ?? (original as Component)?.gameObject;
 			if (src == null) throw new ArgumentException("Instantiate of " + original.GetType() + " is not supported.");
 			var map = new Dictionary<object, object>();
