@@ -82,4 +82,19 @@ public class StartJobsTests
 			xHost.Execute("press GameSpeedUp");
 		Assert.Equal(EGameSpeed.TimeX20, xGame.m_eGameSpeed);
 	}
+
+	[Fact]
+	public void J21_FastForwardToTheNextTask()
+	{
+		ConsoleHost xHost = World.NewGame(() => World.Airport());
+		Click(xHost, "btnAccept");
+		Click(xHost, "btnOK");
+		xHost.Frames(30);
+		Assert.NotEmpty(FlightManager.me.m_axUserFlight);
+		DateTime xStart = MainGame.me.Game.Time;
+		xHost.Execute("press GameNextEvent");
+		Boot.Until(xHost, () => FlightManager.me.m_iUserActiveTask > 0 && !MainGame.me.m_bWaitUntilNextTask, 600);
+		Assert.True(MainGame.me.Game.Time > xStart.AddMinutes(10));
+		Assert.Equal(EGameSpeed.Pause, MainGame.me.Game.m_eGameSpeed);
+	}
 }
