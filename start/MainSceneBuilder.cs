@@ -42,25 +42,23 @@ public static class MainSceneBuilder
 		xAdmin.m_xBtnDrive.onClick.AddListener(xAdmin.OnDrivingClick);
 		xAdmin.m_xBtnService.onClick.AddListener(xAdmin.OnServiceClick);
 		xAdmin.m_xBtnGasStation.onClick.AddListener(xAdmin.OnGasStationClick);
-		OnClick(xForms.formFlightsSetup, "btnAccept", xForms.formFlightsSetup.OnAcceptClick);
+		MenuSceneBuilder.OnClick(xForms.formFlightsSetup, "btnAccept", xForms.formFlightsSetup.OnAcceptClick);
 		FormMainGameStatus xStatus = xForms.formMainGameStatus;
-		OnClick(xStatus, "btnPause", xStatus.OnGamePause);
-		OnClick(xStatus, "btnSlowDown", xStatus.OnSlowDown);
-		OnClick(xStatus, "btnSpeedUp", xStatus.OnSpeedUp);
-		OnClick(xStatus, "btnNextTask", xStatus.OnNextTask);
-		OnClick(xStatus, "btnNextDay", xStatus.OnNextDay);
-		OnClick(xForms.formHQ, "btnVehicles", xForms.formHQ.OnVehiclesClick);
-		OnClick(xForms.formHQ, "btnPersonnel", xForms.formHQ.OnPersonnelClick);
-		OnClick(xForms.formHQ, "btnAvailableVehicles", xForms.formHQ.OnAvailableVehiclesClick);
-		OnClick(xForms.formHQ, "btnAvailablePersonnel", xForms.formHQ.OnAvailablePersonnelClick);
-		OnClick(xForms.formList, "btnSort", xForms.formList.OnClickSort);
-		OnClick(xForms.formTaskFlightList, "btnSort", xForms.formTaskFlightList.OnClickSort);
-		OnClick(xForms.formQuery, "btnOK", xForms.formQuery.OnOKClick);
-		OnClick(xForms.formQuery, "btnOK2", xForms.formQuery.OnOKClick);
-		OnClick(xForms.formQuery, "btnCancel", xForms.formQuery.OnCancelClick);
-		OnClick(xForms.formTutorial, "btnOk", xForms.formTutorial.OnOk);
-		OnClick(xForms.formTutorial, "btnYes", xForms.formTutorial.OnYes);
-		OnClick(xForms.formTutorial, "btnNo", xForms.formTutorial.OnNo);
+		MenuSceneBuilder.OnClick(xStatus, "btnPause", xStatus.OnGamePause);
+		MenuSceneBuilder.OnClick(xStatus, "btnSlowDown", xStatus.OnSlowDown);
+		MenuSceneBuilder.OnClick(xStatus, "btnSpeedUp", xStatus.OnSpeedUp);
+		MenuSceneBuilder.OnClick(xStatus, "btnNextTask", xStatus.OnNextTask);
+		MenuSceneBuilder.OnClick(xStatus, "btnNextDay", xStatus.OnNextDay);
+		MenuSceneBuilder.OnClick(xForms.formHQ, "btnVehicles", xForms.formHQ.OnVehiclesClick);
+		MenuSceneBuilder.OnClick(xForms.formHQ, "btnPersonnel", xForms.formHQ.OnPersonnelClick);
+		MenuSceneBuilder.OnClick(xForms.formHQ, "btnAvailableVehicles", xForms.formHQ.OnAvailableVehiclesClick);
+		MenuSceneBuilder.OnClick(xForms.formHQ, "btnAvailablePersonnel", xForms.formHQ.OnAvailablePersonnelClick);
+		MenuSceneBuilder.OnClick(xForms.formList, "btnSort", xForms.formList.OnClickSort);
+		MenuSceneBuilder.OnClick(xForms.formTaskFlightList, "btnSort", xForms.formTaskFlightList.OnClickSort);
+		MenuSceneBuilder.QueryClicks(xForms.formQuery);
+		MenuSceneBuilder.OnClick(xForms.formTutorial, "btnOk", xForms.formTutorial.OnOk);
+		MenuSceneBuilder.OnClick(xForms.formTutorial, "btnYes", xForms.formTutorial.OnYes);
+		MenuSceneBuilder.OnClick(xForms.formTutorial, "btnNo", xForms.formTutorial.OnNo);
 
 		// HUD: driving gauges with the switch panel, the minimap, the fade.
 		Transform xHUD = Add<RectTransform>("HUD", null, true);
@@ -188,11 +186,6 @@ public static class MainSceneBuilder
 		BuildingUpgrade xUpgrade = Add<BuildingUpgrade>(sName, xParent);
 		xUpgrade.Level = new[] { new TBuildingUpgradeLevel { Value = fValue1, Price = 10000 }, new TBuildingUpgradeLevel { Value = fValue2, Price = 20000 } };
 		return xUpgrade;
-	}
-
-	static void OnClick(Component xForm, string sButton, UnityEngine.Events.UnityAction xAction)
-	{
-		xForm.transform.FindDeepChild<Button>(sButton).onClick.AddListener(xAction);
 	}
 
 	// Private inspector fields ([SerializeField]).

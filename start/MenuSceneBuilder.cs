@@ -32,15 +32,20 @@ public static class MenuSceneBuilder
 		new GameObject("MainMenuMonitor").AddComponent<MainMenuMonitor>();
 
 		// The dialogs' click handlers, set in the inspector.
-		OnClick(xMenu.mainMenuDialog, "btnOK", xMenu.mainMenuDialog.OnOKClick);
-		OnClick(xMenu.mainMenuDialog, "btnOK2", xMenu.mainMenuDialog.OnOKClick);
-		OnClick(xMenu.mainMenuDialog, "btnCancel", xMenu.mainMenuDialog.OnCancelClick);
+		QueryClicks(xMenu.mainMenuDialog);
 		OnClick(xMenu.videoSettingsDialog, "btnOK", xMenu.videoSettingsDialog.OnOKClick);
 		OnClick(xMenu.videoSettingsDialog, "btnCancel", xMenu.videoSettingsDialog.OnCancelClick);
 		OnClick(xMenu.controllerDisconnectDialog, "btnCancel", xMenu.controllerDisconnectDialog.OnCancel);
 	}
 
-	static void OnClick(Component xForm, string sButton, UnityEngine.Events.UnityAction xAction)
+	internal static void QueryClicks(FormQuery xQuery)
+	{
+		OnClick(xQuery, "btnOK", xQuery.OnOKClick);
+		OnClick(xQuery, "btnOK2", xQuery.OnOKClick);
+		OnClick(xQuery, "btnCancel", xQuery.OnCancelClick);
+	}
+
+	internal static void OnClick(Component xForm, string sButton, UnityEngine.Events.UnityAction xAction)
 	{
 		xForm.transform.FindDeepChild<Button>(sButton).onClick.AddListener(xAction);
 	}
