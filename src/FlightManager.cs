@@ -224,9 +224,7 @@ public class FlightManager : MonoBehaviour
         Plane xPlane = FindPlane(ePlaneSize, eType);
         Agency xAgency = m_axAgency[(int) UnityEngine.Random.Range(0, m_axAgency.Length)];
         Plane xPlaneInstance = CreatePlane(xPlane);
-        // FindGate compares against gate setup planes by reference, so a freshly instantiated copy
-        // is matched only if a gate setup points at that exact instance.
-        AirportGateSetup xGateSetup = FindGate(xPlaneInstance);
+        AirportGateSetup xGateSetup = FindGate(xPlane);
         return CreateFlight(xGateSetup, xAgency, xPlaneInstance, EFlightDirection.Arrival);
     }
 

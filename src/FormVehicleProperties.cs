@@ -455,8 +455,8 @@ public class FormVehicleProperties : MonoBehaviourInputFocus
     private void SetStatusIndicators(EVehicleIncident incident)
     {
         m_xImageStatusEngine.gameObject.SetActive(incident == EVehicleIncident.Engine);
-        m_xImageStatusTemp.gameObject.SetActive(incident == EVehicleIncident.Battery);
-        m_xImageStatusBattery.gameObject.SetActive(incident == EVehicleIncident.CoolantTemp);
+        m_xImageStatusTemp.gameObject.SetActive(incident == EVehicleIncident.CoolantTemp);
+        m_xImageStatusBattery.gameObject.SetActive(incident == EVehicleIncident.Battery);
         m_xImageStatusOil.gameObject.SetActive(incident == EVehicleIncident.OilPressure);
         m_xImageStatusBrakes.gameObject.SetActive(incident == EVehicleIncident.Brakes);
         m_xImageStatusDPF.gameObject.SetActive(incident == EVehicleIncident.DPF);

@@ -279,17 +279,17 @@ public class PersonnelManager : MonoBehaviour
             {
                 if (MainGame.me.Game.CanPay(xPersonnel.m_fMonthlyCost))
                 {
-                    // This restores the status saved when a payment failed. It runs on every paid
-                    // day, so the saved status has to be kept current.
-                    xPersonnel.m_eWorkStatus = xPersonnel.m_ePreviousWorkStatus;
+                    // This restores the status saved when a payment failed.
+                    if (xPersonnel.m_eWorkStatus == EPersonnelWorkStatus.Unpaid) xPersonnel.m_eWorkStatus = xPersonnel.m_ePreviousWorkStatus;
                     MainGame.me.Game.Pay(xPersonnel.m_fMonthlyCost);
                     MainGame.me.ledger.PayPersonnel(xPersonnel, xPersonnel.m_fMonthlyCost);
                 }
                 else
                 {
-                    // The current status is saved before being replaced by Unpaid, so a later
-                    // successful payment can restore it at the top of this branch.
-                    xPersonnel.m_ePreviousWorkStatus = xPersonnel.m_eWorkStatus;
+                    // The current status is saved before being replaced by Unpaid (once, on the
+                    // first unpaid day), so a later successful payment can restore it at the top
+                    // of this branch.
+                    if (xPersonnel.m_eWorkStatus != EPersonnelWorkStatus.Unpaid) xPersonnel.m_ePreviousWorkStatus = xPersonnel.m_eWorkStatus;
                     xPersonnel.m_eWorkStatus = EPersonnelWorkStatus.Unpaid;
 
                     // Unpaid staff lose their vehicle and station assignments. After they are paid

@@ -82,7 +82,7 @@ public class Plane : MonoBehaviourLink
     public void SetupTexture(TFlight xFlight)
     {
         // Find agency texture
-        PlaneTexture[] aTextures = GetComponentsInChildren<PlaneTexture>();
+        PlaneTexture[] aTextures = GetComponentsInChildren<PlaneTexture>(true);
 
         List<PlaneTexture> planeTextures = new List<PlaneTexture>();
         foreach (PlaneTexture xTexture in aTextures)

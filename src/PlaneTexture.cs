@@ -20,7 +20,7 @@ public class PlaneTexture : MonoBehaviour
         // Find mesh renderer to apply decal
         bodyDecalMesh = xPlane.transform.FindDeepChild<MeshRenderer>("body_decal");
 
-        MeshRenderer[] aRenderers = xPlane.GetComponentsInChildren<MeshRenderer>();
+        MeshRenderer[] aRenderers = xPlane.GetComponentsInChildren<MeshRenderer>(true);
         foreach (MeshRenderer xRenderer in aRenderers)
         {
             Material[] aMaterials = xRenderer.materials;

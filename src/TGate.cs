@@ -69,7 +69,7 @@ public class TGate
 			xUpgrade.m_iLevel = ++this.m_iUpgradePump;
 			break;
 		}
-		FormManager.me.formService.Refresh();
+		FormManager.me.formGate.Refresh();
 	}
 
 	/// <summary>

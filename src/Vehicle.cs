@@ -693,6 +693,8 @@ public class Vehicle : MonoBehaviourInputFocus, ILink
 					xWheel.m_xWheelCollider.brakeTorque = handBrakeTorque * xWheel.HandBrakefactor;
 				}
 			}
+			// Held by the hand brake it stands still, as the parking spaces read on its first driven frame.
+			m_bStill = true;
 			return;
 		}
 

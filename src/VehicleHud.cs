@@ -60,7 +60,8 @@ public class VehicleHud : MonoBehaviour
 
 	public void StartVehicle(Vehicle xVehicle)
 	{
-		Initialize();
+		// Shown for every started vehicle: operating only, its switch panel is all that is used.
+		Show();
 		m_xVehicle = xVehicle;
 		SwitchBoard.m_xVehicle = xVehicle;
 		UpdateVehicle(xVehicle);

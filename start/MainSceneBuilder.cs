@@ -140,7 +140,7 @@ public static class MainSceneBuilder
 		TutorialManager xTutorials = Add<TutorialManager>("TutorialManager", null);
 		var axTutorial = new List<Tutorial>();
 		foreach (Type xType in new[] { typeof(WelcomeTutorial), typeof(GameGoalsTutorial), typeof(ControlsTutorial), typeof(HQTutorial),
-			typeof(PersonnelTutorial), typeof(VehicleTutorial), typeof(TasksTutorial), typeof(FlightCompleteTutorial), typeof(ServiceTutorial) })
+			typeof(PersonnelTutorial), typeof(VehicleTutorial), typeof(TasksTutorial), typeof(FlightCompleteTutorial) })
 		{
 			axTutorial.Add((Tutorial)Add<Transform>(xType.Name, xTutorials.transform).gameObject.AddComponent(xType));
 		}

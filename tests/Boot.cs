@@ -16,6 +16,9 @@ public static class Boot
 	{
 		Host.Reset();
 		Host.QuitRequested = false;
+		// A new process: the game's static state starts empty too.
+		TSaveLoadManager.CurrentGameState.Clear();
+		LocalizationManager.m_xActiveLanguage = null;
 		Ralleno.Framework20.UserData.DataFolder = sDataFolder ?? Path.Combine(Path.GetTempPath(), "airport-tests-" + Guid.NewGuid().ToString("N"));
 		Output = new StringWriter();
 		ConsoleHost xHost = new ConsoleHost(Output);

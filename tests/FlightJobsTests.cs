@@ -1,104 +1,520 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-using Xunit.Abstractions;
 
-/// <summary>
-/// Flights and tasks (J-22..J-32, J-57..J-61) on the small airport of World.Airport, run through the
-/// game's own code: the flight setup, the gate form, the flight and task updates of each frame.
-/// </summary>
+/// <summary>Flights and tasks (J-22..J-32, J-57..J-61) at World.Airport, run through the game's own code.</summary>
 public class FlightJobsTests
 {
-	readonly ITestOutputHelper m_xOut;
-	public FlightJobsTests(ITestOutputHelper xOut) { m_xOut = xOut; }
-
 	static TGame Game => MainGame.me.Game;
 	static FlightManager Flights => FlightManager.me;
 	static FormManager Forms => FormManager.me;
+	static AirportGate s_xGate;
+	ConsoleHost m_xHost;
 
-	static ConsoleHost Start(Action xMore = null) => World.NewGame(() => { World.Airport(); xMore?.Invoke(); });
-
-	/// <summary>The flight setup's Accept, then Yes in the confirm dialog.</summary>
-	static void AcceptSetup(ConsoleHost xHost)
+	void Start(Action<AirportGate> xMore = null)
 	{
-		xHost.Frames(2);
-		Forms.formFlightsSetup.transform.FindDeepChild<Button>("btnAccept").onClick.Invoke();
-		xHost.Frames(2);
-		Assert.True(xHost.Click("btnOK"));
-		xHost.Frames(2);
+		m_xHost = World.NewGame(() => { s_xGate = World.Airport(); xMore?.Invoke(s_xGate); });
+		m_xHost.Frames(2);
 	}
 
-	/// <summary>Runs frames at the highest game speed (a first task pauses the game) until the condition holds.</summary>
-	static void RunUntil(ConsoleHost xHost, Func<bool> fCondition, int iMaxFrames = 3000)
+	/// <summary>New game, today's flights accepted, the user's arrival landed and docked at the gate.</summary>
+	TFlight StartDocked(Action<AirportGate> xMore = null)
 	{
-		for (int i = 0; i < iMaxFrames && !fCondition(); i++)
+		Start(xMore);
+		AcceptSetup();
+		TFlight xFlight = Flights.m_axUserFlight.First(x => x.m_eDirection == EFlightDirection.Arrival);
+		Dock(xFlight);
+		return xFlight;
+	}
+
+	void AcceptSetup()
+	{
+		Forms.formFlightsSetup.transform.FindDeepChild<Button>("btnAccept").onClick.Invoke();
+		m_xHost.Frames(2);
+		Confirm();
+	}
+
+	/// <summary>The dialog's OK (btnOK2 when it is the only button).</summary>
+	void Confirm()
+	{
+		Assert.True(m_xHost.Click("btnOK") || m_xHost.Click("btnOK2"));
+		m_xHost.Frames(2);
+	}
+
+	/// <summary>Frames at the highest game speed (an activated user task pauses the game) until the condition holds.</summary>
+	void RunUntil(Func<bool> fCondition)
+	{
+		for (int i = 0; i < 3000 && !fCondition(); i++)
 		{
 			if (Game.m_eGameSpeed != EGameSpeed.TimeX20) Game.SetGameSpeed(EGameSpeed.TimeX20);
-			xHost.Frames(1);
+			m_xHost.Frames(1);
 		}
-		Assert.True(fCondition(), "not reached: time " + Game.Time);
+		Assert.True(fCondition(), "not reached by " + Game.Time);
 	}
 
-	/// <summary>The clock is put just before the flight is due to land, then it lands and docks at the gate.</summary>
-	static void Dock(ConsoleHost xHost, TFlight xFlight)
+	/// <summary>The clock is put just before the flight may land; it lands and docks.</summary>
+	void Dock(TFlight xFlight)
 	{
 		Game.Time = xFlight.m_xTime.AddMinutes(-16);
-		RunUntil(xHost, () => xFlight.m_eFlightStatus >= EFlightStatus.Arrived);
+		RunUntil(() => xFlight.m_eFlightStatus >= EFlightStatus.Arrived);
 	}
 
-	static TFlight UserArrival => Flights.m_axUserFlight.First(x => x.m_eDirection == EFlightDirection.Arrival);
-
-	[Fact]
-	public void ProbeAI()
+	/// <summary>In the flight setup the preselected pair is given back and the day's second pair taken.</summary>
+	TFlight ChooseSecondPair()
 	{
-		ConsoleHost xHost = Start();
-		AcceptSetup(xHost);
-		TFlight xFlight = Flights.m_axFlight.First(x => !x.m_bUserHandled && x.m_eDirection == EFlightDirection.Arrival);
-		Dock(xHost, xFlight);
-		TFlight xDep = xFlight.m_xOtherFlight;
-		for (int i = 0; i < 600 && Flights.m_axFlight.Contains(xDep); i++)
-		{
-			Game.SetGameSpeed(EGameSpeed.TimeX20);
-			xHost.Frames(1);
-			if (i % 10 == 0) m_xOut.WriteLine(Game.Time.ToString("HH:mm:ss") + " " + xFlight + " | " + string.Join(" | ", xFlight.m_axTask.Concat(xDep.m_axTask).Select(t => t + (t.m_xVehicle != null ? " " + t.m_xVehicle.transform.position + " " + t.m_xVehicle.m_xGameVehicle.m_eStatus : ""))) + " || " + xDep);
-		}
-		m_xOut.WriteLine(Boot.Output.ToString());
+		ListAdapterUserFlightReferences[] axRow = Forms.formFlightsSetup.GetComponentsInChildren<ListAdapterUserFlightReferences>();
+		List<TFlight> axAvailable = Flights.m_axAvailableFlight;
+		TFlight xUser = axAvailable.Where(x => x.m_eDirection == EFlightDirection.Arrival).ElementAt(1);
+		for (int i = 0; i < axRow.Length; i++)
+			if (axAvailable[i].m_bUserHandled != (axAvailable[i] == xUser || axAvailable[i] == xUser.m_xOtherFlight))
+				axRow[i].buttonAccept.onClick.Invoke();
+		AcceptSetup();
+		return xUser;
+	}
+
+	/// <summary>A secondary Cattering area after the Baggage one, and the Cattering vehicle.</summary>
+	static void AddSecondary(AirportGate xGate)
+	{
+		World.Area(xGate, ETaskType.Cattering, new Vector3(-20, 0, -20), true, false).SecondaryTask = true;
+		World.VehicleTemplate(ETaskType.Cattering);
+	}
+
+	static TFlightTask Task(TFlight xFlight, ETaskType eTask) => xFlight.m_axTask.First(x => x.m_xArea.Task == eTask);
+	static TVehicle Owned(ETaskType eTask) => VehicleManager.me.m_axVehicle.First(x => x.TaskType == eTask);
+	static List<Ledger.FinancialTransaction> LedgerEntries => MainGame.me.ledger.GetSaveData().transactions;
+	static object Private(object x, string sField) => x.GetType().GetField(sField, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(x);
+
+	/// <summary>The gate form is opened on the task's flight (as the flight list does) and the task row's button clicked.</summary>
+	void ClickTask(TFlightTask xTask, string sButton)
+	{
+		MainGame.me.ActivateGateCamera(xTask.m_xFlight);
+		m_xHost.Frames(2);
+		Button xButton = xTask.m_xUIObject.transform.FindDeepChild<Button>(sButton);
+		Assert.True(xButton.gameObject.activeInHierarchy, sButton + " not offered for " + xTask);
+		xButton.onClick.Invoke();
+		m_xHost.Frames(2);
+	}
+
+	void BuyTask(TFlightTask xTask)
+	{
+		ClickTask(xTask, "btnBuy");
+		Confirm();
+	}
+
+	/// <summary>The vehicle is chosen in the gate form's vehicle list (btnVehicle, then its row).</summary>
+	void AssignVehicle(TFlightTask xTask, TVehicle xVehicle)
+	{
+		ClickTask(xTask, "btnVehicle");
+		Forms.formListSelect.GetComponentsInChildren<Button>().First(x => x.transform.FindDeepChild<TMPro.TextMeshProUGUI>("textLicensePlate")?.text == xVehicle.m_sLicensePlate.Trim()).onClick.Invoke();
+		m_xHost.Frames(2);
+	}
+
+	/// <summary>
+	/// The player drives the task's vehicle from the gate form to its area and later out of the gate.
+	/// No physics here: the driving is stood in for by putting the vehicle where it would stop.
+	/// </summary>
+	void DriveTask(TFlightTask xTask, TVehicle xVehicle)
+	{
+		AssignVehicle(xTask, xVehicle);
+		ClickTask(xTask, "btnDrive");
+		xVehicle.m_xVehicle.transform.position = xTask.GetActiveArea().transform.position;
+		xVehicle.m_xVehicle.transform.rotation = xTask.GetActiveArea().transform.rotation;
+		m_xHost.Frames(2);
+		Assert.Equal(ETaskStatus.PerformingTask, xTask.GetActiveTask().m_eStatus);
+		RunUntil(() => xTask.m_iActiveTask == 1 && xTask.GetActiveTask().m_eStatus == ETaskStatus.Active);
+		xVehicle.m_xVehicle.transform.position = new Vector3(0, 0, 40);
+		RunUntil(() => xTask.m_bCompleted);
+	}
+
+	//----------------------------------------------------------
+	[Fact]
+	public void J22_FlightXPRaisesTheLevelWhichUnlocksServiceAndMoreFlights()
+	{
+		TFlight xFlight = StartDocked();
+		Game.Level = 2;
+		Game.XP = 3500;
+		Assert.False(MainGame.me.Service.m_bEnable);
+		foreach (TFlightTask xTask in xFlight.m_axTask.ToArray())
+			BuyTask(xTask);
+		Assert.Equal((4000, 3), (Game.XP, Game.Level));
+		Assert.True(MainGame.me.Service.m_bEnable && Forms.formAdministration.m_xBtnService.interactable);
+		Game.Time = Game.Time.Date.AddHours(21.9);
+		RunUntil(() => Forms.formFlightsSetup.isShown() && Game.day == 1);
+		Assert.Equal(4, Flights.m_axUserFlight.Count);
 	}
 
 	[Fact]
-	public void Probe()
+	public void J23_TheDayScheduleGivesTheGatePairedFlightsFrom6To20()
 	{
-		ConsoleHost xHost = Start();
-		AcceptSetup(xHost);
-		TFlight xFlight = UserArrival;
-		Dock(xHost, xFlight);
-		MainGame.me.ActivateGateCamera(xFlight);
-		xHost.Frames(3);
-		foreach (TFlightTask xTask in xFlight.m_axTask) { m_xOut.WriteLine("task " + xTask + " ui " + (xTask.m_xUIObject != null)); }
-		foreach (TFlight xF in new[] { xFlight, xFlight.m_xOtherFlight })
+		Start();
+		TFlight xPrevious = null;
+		foreach (TFlight xArrival in Flights.m_axFlight.Where(x => x.m_eDirection == EFlightDirection.Arrival))
 		{
-			RunUntil(xHost, () => xF.m_axTask.All(x => x.m_bActive || x.m_bCompleted));
-			foreach (TFlightTask xTask in xF.m_axTask)
-			{
-				MainGame.me.ActivateGateCamera(xF);
-				xHost.Frames(2);
-				m_xOut.WriteLine("buy " + xTask + " ui " + (xTask.m_xUIObject != null) + " money " + Game.Money + " cost " + xTask.m_iCost);
-				xTask.m_xUIObject.transform.FindDeepChild<Button>("btnBuy").onClick.Invoke();
-				xHost.Frames(2);
-				Assert.True(xHost.Click("btnOK"));
-				xHost.Frames(2);
-				m_xOut.WriteLine("-> " + xTask + " money " + Game.Money + " xp " + Game.XP);
-			}
+			TFlight xDeparture = xArrival.m_xOtherFlight;
+			Assert.Same(xArrival, xDeparture.m_xOtherFlight);
+			Assert.Equal((EFlightDirection.Departure, xArrival.m_sName), (xDeparture.m_eDirection, xDeparture.m_sName));
+			Assert.Same(xArrival.m_xPlane, xDeparture.m_xPlane);
+			Assert.Same(s_xGate, xArrival.m_xGateSetup.m_xGate);
+			Assert.Equal(0, xArrival.m_xTime.Minute % 15);
+			Assert.InRange(xArrival.m_xTime.TimeOfDay.TotalHours, 6, 19.99);
+			Assert.InRange((xDeparture.m_xTime - xArrival.m_xTime).TotalMinutes, 60, 75);
+			Assert.InRange((xArrival.m_xTime - (xPrevious ?? xArrival).m_xTime).TotalMinutes, xPrevious == null ? 0 : 30, 60);
+			xPrevious = xDeparture;
+			Assert.Equal(new[] { ETaskType.Bus, ETaskType.BaggageTransport }, xArrival.m_axTask.Select(x => x.m_xArea.Task));
+			Assert.Equal(new[] { ETaskType.Bus }, xDeparture.m_axTask.Select(x => x.m_xArea.Task));
 		}
-		TFlight xDep = xFlight.m_xOtherFlight;
-		for (int i = 0; i < 300 && Flights.m_axFlight.Contains(xDep); i++)
+		Assert.True(Flights.m_axFlight.Count >= 14);
+		Assert.Equal(2, Flights.m_axUserFlight.Count);
+		Assert.Same(Flights.m_axUserFlight[0].m_xOtherFlight, Flights.m_axUserFlight[1]);
+	}
+
+	[Fact]
+	public void J24_ChoosingTodaysFlightsKeepsToTheQuota()
+	{
+		Start();
+		ListAdapterUserFlightReferences[] axRow = Forms.formFlightsSetup.GetComponentsInChildren<ListAdapterUserFlightReferences>();
+		Assert.Equal(Flights.m_axAvailableFlight.Count, axRow.Length);
+		Assert.Contains("textNumFlights: 2/2", Boot.Screen(m_xHost));
+		int iExtra = Flights.m_axAvailableFlight.FindIndex(x => !x.m_bUserHandled);
+		axRow[iExtra].buttonAccept.onClick.Invoke();
+		Assert.True(Flights.m_axAvailableFlight[iExtra].m_bUserHandled);
+		Assert.Contains("textNumFlights: 3/2", Boot.Screen(m_xHost));
+		Forms.formFlightsSetup.transform.FindDeepChild<Button>("btnAccept").onClick.Invoke();
+		m_xHost.Frames(2);
+		Assert.Contains("textMessage: flight_setup_error", Boot.Screen(m_xHost));
+		Confirm();
+		Assert.True(Forms.formFlightsSetup.isShown());
+		axRow[iExtra].buttonAccept.onClick.Invoke();
+		AcceptSetup();
+		Assert.Equal(2, Flights.m_axUserFlight.Count);
+		Assert.False(Forms.formFlightsSetup.isShown());
+		Assert.Equal(EAdminGroup.HQ, Forms.formAdministration.SelectedGroup);
+		Assert.Equal((2, 3), ((int)Private(Statistics.Instance, "dayFlightCount"), (int)Private(Statistics.Instance, "dayTaskCount")));
+	}
+
+	[Fact]
+	public void J25_TheFlightListOpensTheGateFormAndItsCamera()
+	{
+		Start();
+		AcceptSetup();
+		Forms.formAdministration.OnTaskClicks();
+		m_xHost.Frames(2);
+		Assert.Equal(2, Forms.formTaskFlightList.GetComponentsInChildren<ListAdapterFlightReferences>().Length);
+		ListAdapterFlightShortReferences[] axRow = Forms.formFlightList.GetComponentsInChildren<ListAdapterFlightShortReferences>();
+		Assert.Equal(Flights.m_axFlight.Count, axRow.Length);
+		axRow[3].GetComponent<Button>().onClick.Invoke();
+		m_xHost.Frames(2);
+		Assert.True(Forms.formGate.isShown());
+		Assert.Same(Flights.m_axFlight[3], Forms.formGate.m_xFlight);
+		Assert.Same(s_xGate, GameBuilding.m_xActiveBuilding);
+		Assert.True(s_xGate.OrbitCamera.gameObject.activeSelf);
+		Assert.Contains("textName: Gate.Label A1", Boot.Screen(m_xHost));
+	}
+
+	[Fact]
+	public void J26_APlaneLandsDocksBoardsAndLeavesAlongTheTaxiways()
+	{
+		TFlight xArrival = StartDocked(), xDeparture = xArrival.m_xOtherFlight;
+		Plane xPlane = xArrival.m_xPlane;
+		Assert.Equal(new Vector3(0, 0, -5), xPlane.transform.position);
+		Assert.Same(xPlane, s_xGate.m_xGameGate.m_xPlane);
+		foreach (TFlightTask xTask in xArrival.m_axTask.ToArray())
+			BuyTask(xTask);
+		Assert.Equal((EFlightStatus.Completed, EFlightStatus.Boarding), (xArrival.m_eFlightStatus, xDeparture.m_eFlightStatus));
+		Assert.Same(xDeparture, xPlane.currentFlight);
+		RunUntil(() => Task(xDeparture, ETaskType.Bus).m_bActive);
+		BuyTask(Task(xDeparture, ETaskType.Bus));
+		float fMinX = 0;
+		RunUntil(() => { fMinX = Math.Min(fMinX, xPlane.transform.position.x); return xDeparture.m_ePlaneState == EPlaneState.TakingOff; });
+		Assert.True(fMinX < -50, "pushed back onto the taxiway behind the gate");
+		Assert.InRange(xPlane.transform.position.x, 190, 230);
+		RunUntil(() => !Flights.m_axFlight.Contains(xArrival) && !Flights.m_axFlight.Contains(xDeparture));
+		Assert.False(xPlane);
+		Assert.True(s_xGate.m_xGameGate.CanAssignPlane());
+	}
+
+	[Fact]
+	public void J27_AVehicleIsAssignedToATaskFromTheGateForm()
+	{
+		TFlight xFlight = StartDocked();
+		TVehicle xBus = Owned(ETaskType.Bus), xBaggage = Owned(ETaskType.BaggageTransport);
+		AssignVehicle(Task(xFlight, ETaskType.Bus), xBus);
+		Assert.Same(xBus.m_xVehicle, Task(xFlight, ETaskType.Bus).m_xVehicle);
+		Assert.Same(Task(xFlight, ETaskType.Bus), xBus.m_xTask.m_xFlightTask);
+		Assert.False(Task(xFlight, ETaskType.Bus).m_bAI);
+		xBaggage.AssignVehicleDriving(PersonnelManager.me.m_axAvailable[0]);
+		TFlightTask xTask = Task(xFlight, ETaskType.BaggageTransport);
+		AssignVehicle(xTask, xBaggage);
+		Assert.True(xTask.m_bAI);
+		RunUntil(() => xTask.GetActiveTask().m_eStatus >= ETaskStatus.PerformingTask);
+		Assert.True((xBaggage.m_xVehicle.transform.position - xTask.m_xArea.transform.position).magnitude < 2);
+	}
+
+	[Fact]
+	public void J28_DrivingFromTheGateFormPutsThePlayerInTheVehicle()
+	{
+		TFlight xFlight = StartDocked();
+		TVehicle xBus = Owned(ETaskType.Bus);
+		AssignVehicle(Task(xFlight, ETaskType.Bus), xBus);
+		ClickTask(Task(xFlight, ETaskType.Bus), "btnDrive");
+		Assert.Same(xBus.m_xVehicle, Vehicle.m_xActiveVehicle);
+		Assert.True(xBus.m_xVehicle.m_bActive && !xBus.m_xVehicle.m_xBody.isKinematic);
+		Assert.Equal(EAdminGroup.Driving, Forms.formAdministration.SelectedGroup);
+		Assert.Same(xBus, MainGame.me.m_xLastVehicle);
+	}
+
+	[Fact]
+	public void J29_BuyingATaskPaysForItWithoutXP()
+	{
+		TFlight xFlight = StartDocked();
+		TFlightTask xTask = Task(xFlight, ETaskType.Bus);
+		double fMoney = Game.Money;
+		BuyTask(xTask);
+		Assert.True(xTask.m_bCompleted && !xFlight.m_bTasksCompleted);
+		Assert.Equal(fMoney - xTask.m_iCost, Game.Money, 3);
+		Assert.Equal(0, Game.XP);
+		Assert.Equal(("TaskBought", -xTask.m_iCost), (LedgerEntries.Last().action, LedgerEntries.Last().money));
+	}
+
+	[Fact]
+	public void J30_ASecondaryTaskIsCanceledFromTheGateForm()
+	{
+		TFlight xFlight = StartDocked(AddSecondary);
+		TFlightTask xTask = Task(xFlight, ETaskType.Cattering);
+		Assert.Same(Task(xFlight, ETaskType.BaggageTransport), xTask.m_xPrimaryTask);
+		AssignVehicle(xTask.m_xPrimaryTask, Owned(ETaskType.BaggageTransport));
+		RunUntil(() => xTask.m_bActive);
+		Assert.False(xTask.m_xUIObject.transform.FindDeepChild<Button>("btnBuy").gameObject.activeSelf);
+		ClickTask(xTask, "btnCancel");
+		Assert.True(xTask.m_bCanceled && xTask.m_bCompleted);
+		Assert.DoesNotContain(xTask, Forms.formGate.m_axTask);
+		Assert.Equal(1, xFlight.m_iLastTaskDone);
+	}
+
+	[Fact]
+	public void J31_TheSkyBridgeIsDockedByTheAIAndByThePlayer()
+	{
+		SkyBridge xBridge = null;
+		Start(xGate => xBridge = World.SkyBridge(xGate, new Vector3(-30, 0, -2), new Vector3(-8, 0, -2)));
+		TFlight xUser = ChooseSecondPair(), xAI = Flights.m_axFlight[0];
+		Dock(xAI);
+		TFlightTask xAITask = Task(xAI, ETaskType.SkyBridge);
+		RunUntil(() => xAITask.m_xSkyBridge == xBridge && xBridge.m_xGameSkyBridge.m_bAI);
+		float fRest = xBridge.m_xGameSkyBridge.m_fExtendedLength, fMax = fRest;
+		RunUntil(() => { fMax = Math.Max(fMax, xBridge.m_xGameSkyBridge.m_fExtendedLength); return xAITask.m_bCompleted; });
+		Assert.True(fMax > fRest + 1 && xBridge.m_xGameSkyBridge.m_bDone, "extended to the plane and back");
+
+		Dock(xUser);
+		TFlightTask xTask = Task(xUser, ETaskType.SkyBridge);
+		Transform xBody = xBridge.m_xBodyDrive.transform;
+		Vector3 vRest = xBody.position;
+		RunUntil(() => xTask.m_bActive);
+		ClickTask(xTask, "btnDrive");
+		Assert.Same(xBridge, SkyBridge.m_xActiveJetBridge);
+		Assert.Equal(EAdminGroup.Driving, Forms.formAdministration.SelectedGroup);
+		// No physics: driving is stood in for by moving the drive body until the bridge's action
+		// point is on the plane's door target, and later back to its rest place.
+		xBody.position += xTask.GetActiveArea().m_xActionTarget.transform.position - xBridge.m_xActionPoint.transform.position;
+		m_xHost.Frames(2);
+		Assert.True(xTask.GetActiveTask().m_eStatus >= ETaskStatus.ReadyToPerformTask);
+		Assert.Null(SkyBridge.m_xActiveJetBridge);
+		RunUntil(() => xTask.m_iActiveTask == 1 && xTask.GetActiveTask().m_eStatus == ETaskStatus.Active);
+		ClickTask(xTask, "btnDrive");
+		xBody.position = vRest;
+		RunUntil(() => xTask.m_bCompleted);
+		Assert.Equal(100, Game.XP);
+	}
+
+	[Fact]
+	public void J32_APlayerDrivenTaskRunsItsStepsAndRewards()
+	{
+		TFlight xFlight = StartDocked();
+		TVehicle xBus = Owned(ETaskType.Bus);
+		DriveTask(Task(xFlight, ETaskType.Bus), xBus);
+		Assert.Equal((100, 50), (Game.XP, PersonnelManager.me.m_xPlayer.m_iXP));
+		Assert.Equal(("TaskComplete", xBus.m_sLicensePlate), (LedgerEntries.Last().action, LedgerEntries.Last().vehicleName));
+		Assert.Contains("textMessage: Task completed", Boot.Screen(m_xHost));
+	}
+
+	[Fact]
+	public void J57_AIFlightsAreServedByAICompanyVehicles()
+	{
+		Start();
+		AcceptSetup();
+		TFlight xArrival = Flights.m_axFlight.First(x => !x.m_bUserHandled), xDeparture = xArrival.m_xOtherFlight;
+		AICompany xCompany = MainGame.me.AICompany.First(x => !x.IsAIReturn());
+		double fMoney = Game.Money;
+		Dock(xArrival);
+		RunUntil(() => xCompany.m_axVehicle.Count == 2);
+		TFlightTask xTask = Task(xArrival, ETaskType.Bus);
+		Vehicle xBus = xTask.m_xVehicle;
+		Assert.True(xTask.m_bAI && xBus.m_xGameVehicle.TaskType == ETaskType.Bus);
+		RunUntil(() => xTask.GetActiveTask().m_eStatus == ETaskStatus.PerformingTask);
+		Assert.True((xBus.transform.position - xTask.m_xArea.transform.position).magnitude < 2);
+		RunUntil(() => !Flights.m_axFlight.Contains(xDeparture));
+		Assert.True(xArrival.m_axTask.Concat(xDeparture.m_axTask).All(x => x.m_bCompleted && x.m_bAI));
+		Assert.Empty(xCompany.m_axVehicle);
+		Assert.False(xBus);
+		Assert.Equal((fMoney, 0), (Game.Money, Game.XP));
+	}
+
+	[Fact]
+	public void J58_SkippingAllFlightsWithNothingLeftToDoIsGameOver()
+	{
+		Start();
+		Game.Money = 0;
+		foreach (TVehicle xVehicle in VehicleManager.me.m_axVehicle)
+			xVehicle.m_eStatus = EVehicleStatus.RentDue;
+		m_xHost.Execute("press Cancel");
+		Confirm();
+		Assert.Contains("textTitle: Game Over", Boot.Screen(m_xHost));
+		Confirm();
+		Boot.Until(m_xHost, () => MainGameMenu.me.MainMenu.m_bVisible && FlightManager.me == null, 200);
+	}
+
+	[Fact]
+	public void J59_TheLedgerRecordsBoughtTasksAndTheCompletedFlight()
+	{
+		TFlight xFlight = StartDocked();
+		foreach (TFlightTask xTask in xFlight.m_axTask.ToArray())
+			BuyTask(xTask);
+		Ledger.FinancialTransaction xEntry = LedgerEntries.Last();
+		Assert.Equal(new[] { "TaskBought", "TaskBought", "FlightComplete" }, LedgerEntries.Select(x => x.action));
+		Assert.Equal((xFlight.m_fPay, 500, xFlight.m_sName, Game.Money), (xEntry.money, xEntry.xp, xEntry.flightName, xEntry.totalMoney));
+		Assert.Equal(3, MainGame.me.GetSaveData().financialHistory.transactions.Count);
+	}
+
+	[Fact]
+	public void J60_TasksOfHiredDriversCountInTheStatisticsAndUnlockAchievements()
+	{
+		TFlight xFlight = StartDocked();
+		double fMoney = Game.Money;
+		TPersonnel[] axDriver = PersonnelManager.me.m_axAvailable.Take(2).ToArray();
+		int[] aiDriverXP = axDriver.Select(x => x.m_iXP).ToArray();
+		for (int i = 0; i < 2; i++)
 		{
-			Game.SetGameSpeed(EGameSpeed.TimeX20);
-			xHost.Frames(1);
-			if (i % 3 == 0) m_xOut.WriteLine(Game.Time.ToString("HH:mm:ss") + " " + xDep + " " + xDep.m_xPlane.transform.position + " anim " + xDep.m_xPlane.PlaneAnimation + " " + xFlight);
+			TVehicle xVehicle = Owned(xFlight.m_axTask[i].m_xArea.Task);
+			xVehicle.AssignVehicleDriving(axDriver[i]);
+			AssignVehicle(xFlight.m_axTask[i], xVehicle);
 		}
-		m_xOut.WriteLine(Boot.Output.ToString());
+		RunUntil(() => xFlight.m_bTasksCompleted);
+		Assert.Equal((2, 1), ((int)Private(Statistics.Instance, "dayAITasksCompleted"), (int)Private(Statistics.Instance, "dayFlightCompleteCount")));
+		Assert.Equal(aiDriverXP.Select(x => x + 100), axDriver.Select(x => x.m_iXP));
+		Assert.Equal((2 * 100 + 500, 2 * 50 + 250), (Game.XP, PersonnelManager.me.m_xPlayer.m_iXP));
+		Assert.Equal(fMoney + xFlight.m_fPay, Game.Money, 3);
+		var axUnlocked = new List<Ralleno.Framework20.AchievementData>();
+		Ralleno.Framework20.Achievements.LoadAchievements((Ralleno.Framework20.Profiles.Profile)Private(Statistics.Instance, "profile"), axUnlocked);
+		Assert.Equal(new[] { "HiredWorker", "RentedVehicle" }, axUnlocked.Select(x => x.id).OrderBy(x => x));
+	}
+
+	[Fact]
+	public void J61_TheDayEndIsRemindedAndTheNewDayAnnounced()
+	{
+		Start();
+		AcceptSetup();
+		Game.Time = Game.Time.Date.AddHours(20.99);
+		RunUntil(() => Game.Time.Hour == 21);
+		m_xHost.Frames(2);
+		Assert.Contains("textMessage: ReminderEndDay", Boot.Screen(m_xHost));
+		Assert.Equal(EGameSpeed.Pause, Game.m_eGameSpeed);
+		Confirm();
+		RunUntil(() => Forms.formFlightsSetup.isShown() && Game.day == 1);
+		m_xHost.Frames(30);
+		AcceptSetup();
+		Assert.Contains("FormAnimatedMessage: Start new day", Boot.Screen(m_xHost));
+		m_xHost.Frames(100);
+		Assert.DoesNotContain("FormAnimatedMessage", Boot.Screen(m_xHost));
+	}
+
+	//----------------------------------------------------------
+	[Fact]
+	public void UserFlightQuotaFollowsTheLevelAndGateLevel()
+	{
+		Start(xGate =>
+		{
+			AirportGate xGate6 = World.Gate("B1", new Vector3(0, 0, -300), new Vector3(0, 0, -1), Flights.Planes[0], xGate.Agency);
+			xGate6.RequiredPlayerLevel = 6;
+			World.Area(xGate6, ETaskType.Bus, new Vector3(10, 0, -290), true, true);
+		});
+		foreach (var (iLevel, iUser, iGates) in new[] { (2, 2, 1), (3, 4, 1), (5, 6, 1), (7, 8, 2), (9, 12, 2) })
+		{
+			Game.Level = iLevel;
+			Flights.CreateFlights();
+			Assert.Equal(iUser, Flights.m_axUserFlight.Count);
+			Assert.Equal(iUser, Flights.m_axFlight.Count(x => x.m_bUserHandled));
+			Assert.Equal(iGates, Flights.m_axAvailableFlight.Select(x => x.m_xGateSetup.m_xGate).Distinct().Count());
+		}
+	}
+
+	[Fact]
+	public void TaskPricesShareThePayAndDoubleForATaskWithASecondary()
+	{
+		Start(AddSecondary);
+		foreach (TFlight xFlight in Flights.m_axFlight.Where(x => x.m_eDirection == EFlightDirection.Arrival))
+		{
+			int iBase = (int)Math.Ceiling(xFlight.m_fPay / 3 / 100) * 100;
+			Assert.Equal(new[] { iBase, 2 * iBase, iBase }, xFlight.m_axTask.Select(x => x.m_iCost));
+		}
+	}
+
+	[Fact]
+	public void LateFlightsAreCanceledOrRemoved()
+	{
+		Start();
+		TFlight xUser = ChooseSecondPair(), xLast = Flights.m_axFlight[Flights.m_axFlight.Count - 2];
+		Dock(xUser);
+		Game.Time = xUser.m_xTime.AddMinutes(121);
+		m_xHost.Frames(2);
+		Assert.DoesNotContain(xUser, Flights.m_axFlight);
+		Assert.DoesNotContain(xUser.m_xOtherFlight, Flights.m_axFlight);
+		Assert.Empty(Flights.m_axUserFlight);
+		Assert.False(xUser.m_xPlane);
+		Game.Time = xLast.m_xTime.AddMinutes(61);
+		m_xHost.Frames(1);
+		Assert.Equal((EFlightStatus.Canceled, EFlightStatus.Canceled), (xLast.m_eFlightStatus, xLast.m_xOtherFlight.m_eFlightStatus));
+	}
+
+	[Fact]
+	public void GameOverOnlyWhenNothingAffordableOrDrivableIsLeft()
+	{
+		Start();
+		AcceptSetup();
+		TFlightTask xTask = Task(Flights.m_axUserFlight[0], ETaskType.Bus);
+		Game.Money = xTask.m_iCost;
+		foreach (TVehicle xVehicle in VehicleManager.me.m_axVehicle.Where(x => x.TaskType != ETaskType.Bus))
+			xVehicle.m_eStatus = EVehicleStatus.RentDue;
+		MainGame.me.CheckGameOver();
+		Assert.False((bool)Private(MainGame.me, "gameOver"));	// the open task can be bought
+		Game.Money = 0;
+		MainGame.me.CheckGameOver();
+		Assert.False((bool)Private(MainGame.me, "gameOver"));	// the rented bus can do the open Bus task
+		Owned(ETaskType.Bus).m_eStatus = EVehicleStatus.RentDue;
+		Flights.m_axUserFlight.ForEach(x => x.m_bTasksCompleted = true);
+		MainGame.me.CheckGameOver();
+		Assert.False((bool)Private(MainGame.me, "gameOver"));	// no open flights: checked again tomorrow
+		Flights.m_axUserFlight.ForEach(x => x.m_bTasksCompleted = false);
+		MainGame.me.CheckGameOver();
+		Assert.True((bool)Private(MainGame.me, "gameOver"));
+		m_xHost.Frames(2);
+		Assert.Contains("textTitle: Game Over", Boot.Screen(m_xHost));
+	}
+
+	[Fact]
+	public void TheLedgerKeepsTheLast100Entries()
+	{
+		Ledger xLedger = new Ledger();
+		xLedger.SetGame(new TGame());
+		TFlight xFlight = new TFlight();
+		for (int i = 0; i < 105; i++)
+		{
+			xFlight.m_sName = "F" + i;
+			xLedger.CompleteFlight(xFlight, i, 500);
+		}
+		List<Ledger.FinancialTransaction> axEntry = xLedger.GetSaveData().transactions;
+		Assert.Equal((100, "F5", "F104"), (axEntry.Count, axEntry[0].flightName, axEntry[99].flightName));
 	}
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -26,31 +27,41 @@ public static class World
 	}
 
 	/// <summary>
-	/// A small airport: taxiways (gate spur, way to the airstrips, push-back way behind), an arrival
-	/// and a departure airstrip, one agency, one plane, gate "A1" with a Bus area (arrival and
-	/// departure) and a BaggageTransport area (arrival), a road past the gate with user parking and
-	/// an AI company and its return company, vehicle templates for the three starting vehicles.
+	/// A small airport: taxiways (gate spur, way to the airstrips, push-back way behind the gate), an
+	/// arrival and a departure airstrip, one agency, one plane, gate "A1" with a Bus area (arrival and
+	/// departure) and a BaggageTransport area (arrival) south of a one-way road loop, north of which
+	/// are the user parking, an AI company and its return company; vehicle templates for the three
+	/// starting vehicles.
 	/// </summary>
 	public static AirportGate Airport()
 	{
-		Roads(MainGame.me.PlaneNavigation,
+		Roads(MainGame.me.PlaneNavigation, false,
 			new[] { new Vector3(0, 0, 0), new Vector3(0, 0, -60) },
 			new[] { new Vector3(0, 0, -60), new Vector3(100, 0, -60), new Vector3(200, 0, -60) },
 			new[] { new Vector3(0, 0, -60), new Vector3(-100, 0, -60) });
-		Roads(MainGame.me.RoadNavigation,
-			new[] { new Vector3(-100, 0, 30), new Vector3(0, 0, 30) },
-			new[] { new Vector3(0, 0, 30), new Vector3(100, 0, 30) });
+		Roads(MainGame.me.RoadNavigation, true,
+			Line(new Vector3(100, 0, 60), new Vector3(-100, 0, 60)),
+			Line(new Vector3(-100, 0, 60), new Vector3(-100, 0, 20)),
+			Line(new Vector3(-100, 0, 20), new Vector3(100, 0, 20)),
+			Line(new Vector3(100, 0, 20), new Vector3(100, 0, 60)));
 		Airstrip(new Vector3(210, 0, -60), new Vector3(-1, 0, 0), EFlightDirection.Arrival);
 		Airstrip(new Vector3(220, 0, -60), Vector3.right, EFlightDirection.Departure);
 		RemoveFromGate(new Vector3(0, 0, 40));
 		AirportGate xGate = Gate("A1", Vector3.zero, new Vector3(0, 0, -1), PlaneTemplate("Jet"), Agency("AB", "Berlin\nParis"));
 		Area(xGate, ETaskType.Bus, new Vector3(10, 0, 10), true, true);
-		Area(xGate, ETaskType.BaggageTransport, new Vector3(-10, 0, 10), true, false);
+		Area(xGate, ETaskType.BaggageTransport, new Vector3(-20, 0, 10), true, false);
 		foreach (ETaskType eTask in new[] { ETaskType.Bus, ETaskType.BaggageTransport, ETaskType.FuelTransport })
 			VehicleTemplate(eTask);
-		ParkingSpaces(MainGame.me.Parking.Parking, new Vector3(-60, 0, 40), 6);
-		AICompany(new Vector3(-90, 0, 40), AICompany(new Vector3(90, 0, 40), null));
+		ParkingSpaces(MainGame.me.Parking.Parking, new Vector3(-10, 0, 70), 6);
+		AICompany(new Vector3(-70, 0, 70), AICompany(new Vector3(50, 0, 70), null));
 		return xGate;
+	}
+
+	/// <summary>Road points from a to b, at most 25 units apart.</summary>
+	public static Vector3[] Line(Vector3 a, Vector3 b)
+	{
+		int n = Mathf.CeilToInt((b - a).magnitude / 25f);
+		return Enumerable.Range(0, n + 1).Select(i => a + (b - a) * ((float)i / n)).ToArray();
 	}
 
 	//----------------------------------------------------------
@@ -71,7 +82,7 @@ public static class World
 	}
 
 	/// <summary>Road sections under the navigation; sections sharing an end point meet at an intersection there.</summary>
-	public static RoadSection[] Roads(RoadNavigation xNavigation, params Vector3[][] aavSection)
+	public static RoadSection[] Roads(RoadNavigation xNavigation, bool bOneWay, params Vector3[][] aavSection)
 	{
 		var dIntersection = new Dictionary<Vector3, RoadIntersection>();
 		RoadIntersection At(Vector3 v)
@@ -88,6 +99,7 @@ public static class World
 		{
 			RoadSection xSection = Add<RoadSection>("RoadSection", xNavigation.transform, avPoint[0]);
 			xSection.SpeedLimit = 30;
+			xSection.OneWay = bOneWay;
 			foreach (Vector3 v in avPoint)
 				Add<RoadPoint>("RoadPoint", xSection.transform, v);
 			xSection.Intersection0 = At(avPoint[0]);
@@ -167,15 +179,16 @@ public static class World
 	}
 
 	/// <summary>
-	/// An action area of the gate's setup, parked in facing away from the road (-z), with an
+	/// An action area of the gate's setup, parked in along the road (+x), with its marker and an
 	/// EnterPoint 10 units before it; time-based work of 20..30 s once the plane is at the gate.
 	/// </summary>
 	public static ActionArea Area(AirportGate xGate, ETaskType eTask, Vector3 vPos, bool bArrival, bool bDeparture)
 	{
 		AirportGateSetup xSetup = xGate.GetComponentInChildren<AirportGateSetup>();
 		ActionArea xArea = Add<ActionArea>("Action" + eTask, xSetup.transform, vPos);
-		xArea.transform.forward = new Vector3(0, 0, -1);
+		xArea.transform.forward = Vector3.right;
 		Child("EnterPoint", xArea.transform, new Vector3(0, 0, -10));
+		Child("Marker", xArea.transform, Vector3.zero).gameObject.AddComponent<VisualSizeMarker>();
 		xArea.Task = eTask;
 		xArea.Arrival = bArrival;
 		xArea.Departure = bDeparture;
@@ -184,11 +197,65 @@ public static class World
 		return xArea;
 	}
 
+	/// <summary>
+	/// A sky bridge of the gate, based at vBase: the tunnel with its two extensions, the drive body
+	/// (bogie and cabin) 6 units along +x with the cabin's action point 2 further; a SkyBridge area (arrival and departure) with its action target at vTarget, and the
+	/// bridge's own RemoveFromGate area where the drive body rests.
+	/// </summary>
+	public static SkyBridge SkyBridge(AirportGate xGate, Vector3 vBase, Vector3 vTarget)
+	{
+		GameObject xObject = new GameObject("SkyBridge");
+		xObject.transform.SetParent(xGate.transform, false);
+		xObject.transform.position = vBase;
+		SkeletonModifier Joint(string sName, Transform xParent, ESkeletonModifierType eType, Vector3 vLocal)
+		{
+			SkeletonModifier x = Child(sName, xParent, vLocal).gameObject.AddComponent<SkeletonModifier>();
+			x.Modifier = eType;
+			x.m_xLinkId.m_sId = xGate.name + " bridge " + sName;
+			return x;
+		}
+		SkeletonModifier xRotate = Joint("Rotate", xObject.transform, ESkeletonModifierType.RotateY, Vector3.zero);
+		SkeletonModifier xNivelate = Joint("Nivelate", xRotate.transform, ESkeletonModifierType.RotateX, Vector3.zero);
+		Transform xBridge = Child("Bridge", xNivelate.transform, Vector3.zero);
+		xBridge.gameObject.AddComponent<ConfigurableJoint>();
+		SkeletonModifier xExtension1 = Joint("Extension1", xBridge, ESkeletonModifierType.MoveX, new Vector3(2, 0, 0));
+		SkeletonModifier xExtension2 = Joint("Extension2", xExtension1.transform, ESkeletonModifierType.MoveX, new Vector3(2, 0, 0));
+		Transform xBody = Child("BodyDrive", xObject.transform, new Vector3(6, 0, 0));
+		xBody.gameObject.AddComponent<Rigidbody>();
+		SkeletonModifier xDrive = Joint("Drive", xBody, ESkeletonModifierType.RotateY, Vector3.zero);
+		SkeletonModifier xSteering = Joint("Steering", xDrive.transform, ESkeletonModifierType.RotateY, Vector3.zero);
+		SkeletonModifier xWheels = Joint("Wheels", xSteering.transform, ESkeletonModifierType.RotateX, Vector3.zero);
+		xWheels.gameObject.AddComponent<WheelCollider>();
+		SkeletonModifier xCabin = Joint("Plane", xBody, ESkeletonModifierType.RotateY, Vector3.zero);
+		Child("ActionPoint", xCabin.transform, new Vector3(2, 0, 0)).gameObject.AddComponent<ActionPoint>();
+		OrbitCamera xCamera = Add<OrbitCamera>("OrbitCamera", xObject.transform, vBase);
+		Add<CameraSpot>("CameraSpot", xCamera.transform, vBase);
+		Vehicle xVehicle = xObject.AddComponent<Vehicle>();
+		xVehicle.m_xGameVehicle.TaskType = ETaskType.SkyBridge;
+		xVehicle.m_xLinkId.m_sId = xGate.name + " bridge";
+		SkyBridge xSkyBridge = xObject.AddComponent<SkyBridge>();
+		xSkyBridge.Rotate = xRotate; xSkyBridge.Nivelate = xNivelate; xSkyBridge.Extension1 = xExtension1; xSkyBridge.Extension2 = xExtension2;
+		xSkyBridge.Drive = xDrive; xSkyBridge.Steering = xSteering; xSkyBridge.Wheels = xWheels; xSkyBridge.Plane = xCabin;
+		xSkyBridge.m_xLinkId.m_sId = xGate.name + " bridge";
+
+		TaskArea xRest = Add<TaskArea>("SkyBridgeRemoveFromGate", xGate.transform, xBody.position);
+		ActionArea xRestArea = Add<ActionArea>("ActionSkyBridgeRemoveFromGate", xRest.transform, xBody.position);
+		Child("Marker", xRestArea.transform, Vector3.zero).gameObject.AddComponent<VisualSizeMarker>();
+		xRestArea.Task = ETaskType.SkyBridge;
+		xRestArea.WorkType = EAreaWorkType.RemoveFromGate;
+		xRestArea.m_xLinkId.m_sId = xGate.name + " bridge rest";
+		ActionArea xArea = Area(xGate, ETaskType.SkyBridge, vTarget, true, true);
+		Child("Target", xArea.transform, Vector3.zero).gameObject.AddComponent<ActionTarget>();
+		xArea.RemoveFromGate = xRest;
+		return xSkyBridge;
+	}
+
 	/// <summary>FlightManager.AreaRemoveFromGate: where a vehicle leaves a gate after its task.</summary>
 	public static TaskArea RemoveFromGate(Vector3 vPos)
 	{
 		TaskArea xTaskArea = Add<TaskArea>("RemoveFromGate", MainGame.me.gatesActionAreas, vPos);
 		ActionArea xArea = Add<ActionArea>("ActionRemoveFromGate", xTaskArea.transform, vPos);
+		Child("Marker", xArea.transform, Vector3.zero).gameObject.AddComponent<VisualSizeMarker>();
 		xArea.Task = ETaskType.RemoveFromGate;
 		xArea.WorkType = EAreaWorkType.RemoveFromGate;
 		xArea.m_xLinkId.m_sId = xArea.name;
@@ -223,14 +290,14 @@ public static class World
 		return xVehicle;
 	}
 
-	/// <summary>iCount spaces side by side (along +x, 5 apart) in the parking, facing +x.</summary>
+	/// <summary>iCount spaces in a row (along +x, 5 apart) in the parking, parked in along -x.</summary>
 	public static ParkingSpace[] ParkingSpaces(Parking xParking, Vector3 vPos, int iCount, EVehicleSize eSize = EVehicleSize.Medium)
 	{
 		var axSpace = new ParkingSpace[iCount];
 		for (int i = 0; i < iCount; i++)
 		{
 			axSpace[i] = Add<ParkingSpace>("Space" + i, xParking.transform, vPos + new Vector3(5 * i, 0, 0));
-			axSpace[i].transform.forward = Vector3.right;
+			axSpace[i].transform.forward = new Vector3(-1, 0, 0);
 			axSpace[i].Size = eSize;
 			axSpace[i].Function = EParkingSpaceFunction.Parking;
 			axSpace[i].m_xLinkId.m_sId = xParking.m_xLinkId.m_sId + " " + i;
