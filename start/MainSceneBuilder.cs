@@ -70,7 +70,12 @@ public static class MainSceneBuilder
 		Add<Slider>("sliderTemp", xVehicleHud.transform, true);
 		xVehicleHud.SwitchBoard = Add<VehicleSwitchBoard>("SwitchBoard", xVehicleHud.transform, true);
 		xVehicleHud.SwitchBoard.gameObject.SetActive(false);
-		for (int i = 1; i <= 4; i++) { Add<Button>("btnSwitch" + i, xVehicleHud.SwitchBoard.transform, true); }
+		for (int i = 1; i <= 4; i++)
+		{
+			Button xSwitch = Add<Button>("btnSwitch" + i, xVehicleHud.SwitchBoard.transform, true);
+			Add<Ralleno.UI.HelpIcon>("helpIcon", xSwitch.transform, true);
+			Add<Image>("imageIcon", xSwitch.transform, true);
+		}
 		Map xMap = Add<Map>("Map", xHUD, true);
 		xMap.gameObject.SetActive(false);
 		xMap.MapHolder = Add<Image>("MapHolder", xMap.transform, true).rectTransform;

@@ -31,13 +31,6 @@ public class FleetJobsTests
 		World.Roads(MainGame.me.RoadNavigation, false, new[] { new Vector3(-100, 0, 30), new Vector3(100, 0, 30) });
 		foreach (ETaskType eTask in new[] { ETaskType.BaggageTransport, ETaskType.Bus, ETaskType.FuelTransport })
 			World.VehicleTemplate(eTask);
-		// The start's switch buttons lack the parts TSwitch finds (helpIcon, imageIcon): added here.
-		foreach (Button xButton in Object.FindObjectOfType<Main>().HUD.GetComponentsInChildren<Button>(true))
-			if (xButton.transform.FindDeepChild("helpIcon") == null)
-			{
-				new GameObject("helpIcon").AddComponent<Ralleno.UI.HelpIcon>().transform.SetParent(xButton.transform);
-				new GameObject("imageIcon").AddComponent<Image>().transform.SetParent(xButton.transform);
-			}
 		SkeletonModifier xLift = new GameObject("Lift").AddComponent<SkeletonModifier>();
 		xLift.transform.SetParent(Fleets.Vehicles[0].transform);
 		xLift.ActionInput = ESwitchActionInput.Operation0Vertical;

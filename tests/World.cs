@@ -7,11 +7,9 @@ using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>
-/// The airport's world objects as the main scene would hold them (the start's scene has none):
-/// gates with their stand setup and action areas, airstrip parts, agencies, plane and vehicle
-/// templates, road sections with intersections, parkings and AI companies. The functions are called
-/// while "MainScene" is built (see NewGame), so everything exists before Awake/Start and the game's
-/// own start (FlightManager.Start, MainGame.StartNewGame...) picks it up.
+/// The airport's world objects as the main scene holds them (the start's scene has none). Called
+/// while "MainScene" is built (NewGame), so all exists before Awake/Start and the game's own start
+/// (FlightManager.Start, MainGame.StartNewGame...) picks it up.
 /// </summary>
 public static class World
 {
@@ -27,11 +25,9 @@ public static class World
 	}
 
 	/// <summary>
-	/// A small airport: taxiways (gate spur, way to the airstrips, push-back way behind the gate), an
-	/// arrival and a departure airstrip, one agency, one plane, gate "A1" with a Bus area (arrival and
-	/// departure) and a BaggageTransport area (arrival) south of a one-way road loop, north of which
-	/// are the user parking, an AI company and its return company; vehicle templates for the three
-	/// starting vehicles.
+	/// Taxiways (gate spur, way to the airstrips, push-back way), two airstrips, gate "A1" with a Bus
+	/// (arrival, departure) and a BaggageTransport (arrival) area south of a one-way road loop with the
+	/// user parking and the AI companies north of it; templates of the plane and starting vehicles.
 	/// </summary>
 	public static AirportGate Airport()
 	{
@@ -58,7 +54,7 @@ public static class World
 	}
 
 	/// <summary>Road points from a to b, at most 25 units apart.</summary>
-	public static Vector3[] Line(Vector3 a, Vector3 b)
+	static Vector3[] Line(Vector3 a, Vector3 b)
 	{
 		int n = Mathf.CeilToInt((b - a).magnitude / 25f);
 		return Enumerable.Range(0, n + 1).Select(i => a + (b - a) * ((float)i / n)).ToArray();
@@ -80,6 +76,8 @@ public static class World
 		x.localPosition = vLocal;
 		return x;
 	}
+
+	static void Marker(Component xArea) => Child("Marker", xArea.transform, Vector3.zero).gameObject.AddComponent<VisualSizeMarker>();
 
 	/// <summary>Road sections under the navigation; sections sharing an end point meet at an intersection there.</summary>
 	public static RoadSection[] Roads(RoadNavigation xNavigation, bool bOneWay, params Vector3[][] aavSection)
@@ -148,8 +146,7 @@ public static class World
 		xPlane.Name = sName;
 		xPlane.PlaneSize = eSize;
 		xPlane.m_xLinkId.m_sId = sName;
-		var axPlanes = new List<Plane>(FlightManager.me.Planes) { xPlane };
-		FlightManager.me.Planes = axPlanes.ToArray();
+		FlightManager.me.Planes = FlightManager.me.Planes.Append(xPlane).ToArray();
 		return xPlane;
 	}
 
@@ -188,7 +185,7 @@ public static class World
 		ActionArea xArea = Add<ActionArea>("Action" + eTask, xSetup.transform, vPos);
 		xArea.transform.forward = Vector3.right;
 		Child("EnterPoint", xArea.transform, new Vector3(0, 0, -10));
-		Child("Marker", xArea.transform, Vector3.zero).gameObject.AddComponent<VisualSizeMarker>();
+		Marker(xArea);
 		xArea.Task = eTask;
 		xArea.Arrival = bArrival;
 		xArea.Departure = bDeparture;
@@ -198,9 +195,9 @@ public static class World
 	}
 
 	/// <summary>
-	/// A sky bridge of the gate, based at vBase: the tunnel with its two extensions, the drive body
-	/// (bogie and cabin) 6 units along +x with the cabin's action point 2 further; a SkyBridge area (arrival and departure) with its action target at vTarget, and the
-	/// bridge's own RemoveFromGate area where the drive body rests.
+	/// A sky bridge of the gate at vBase: tunnel with two extensions, drive body (bogie, cabin) 6 units
+	/// along +x, the cabin's action point 2 further; its SkyBridge area (arrival, departure) with the
+	/// door target at vTarget, and its RemoveFromGate area where the drive body rests.
 	/// </summary>
 	public static SkyBridge SkyBridge(AirportGate xGate, Vector3 vBase, Vector3 vTarget)
 	{
@@ -240,7 +237,7 @@ public static class World
 
 		TaskArea xRest = Add<TaskArea>("SkyBridgeRemoveFromGate", xGate.transform, xBody.position);
 		ActionArea xRestArea = Add<ActionArea>("ActionSkyBridgeRemoveFromGate", xRest.transform, xBody.position);
-		Child("Marker", xRestArea.transform, Vector3.zero).gameObject.AddComponent<VisualSizeMarker>();
+		Marker(xRestArea);
 		xRestArea.Task = ETaskType.SkyBridge;
 		xRestArea.WorkType = EAreaWorkType.RemoveFromGate;
 		xRestArea.m_xLinkId.m_sId = xGate.name + " bridge rest";
@@ -255,7 +252,7 @@ public static class World
 	{
 		TaskArea xTaskArea = Add<TaskArea>("RemoveFromGate", MainGame.me.gatesActionAreas, vPos);
 		ActionArea xArea = Add<ActionArea>("ActionRemoveFromGate", xTaskArea.transform, vPos);
-		Child("Marker", xArea.transform, Vector3.zero).gameObject.AddComponent<VisualSizeMarker>();
+		Marker(xArea);
 		xArea.Task = ETaskType.RemoveFromGate;
 		xArea.WorkType = EAreaWorkType.RemoveFromGate;
 		xArea.m_xLinkId.m_sId = xArea.name;
@@ -318,8 +315,8 @@ public static class World
 		xCompany.Parking.m_xLinkId.m_sId = xCompany.name + " parking";
 		ParkingSpaces(xCompany.Parking, vPos, 3);
 		typeof(AICompany).GetField("returnCompany", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(xCompany, xReturn);
-		MainGame.me.AICompany = new List<AICompany>(MainGame.me.AICompany) { xCompany }.ToArray();
-		MainGame.me.InitializeOrder = new List<Initialize>(MainGame.me.InitializeOrder) { xCompany }.ToArray();
+		MainGame.me.AICompany = MainGame.me.AICompany.Append(xCompany).ToArray();
+		MainGame.me.InitializeOrder = MainGame.me.InitializeOrder.Append(xCompany).ToArray();
 		return xCompany;
 	}
 }
