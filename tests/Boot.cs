@@ -27,15 +27,6 @@ public static class Boot
 		return xHost;
 	}
 
-	/// <summary>From the main menu, New Game: MainScene loaded and the new game started.</summary>
-	public static ConsoleHost NewGame(string sDataFolder = null)
-	{
-		ConsoleHost xHost = Menu(sDataFolder);
-		Assert.True(xHost.Click("NewGame"));
-		Until(xHost, () => FormManager.me != null && FormManager.me.formFlightsSetup.isShown(), 300);
-		return xHost;
-	}
-
 	/// <summary>Runs frames until the condition holds; fails after iMaxFrames.</summary>
 	public static void Until(ConsoleHost xHost, Func<bool> fCondition, int iMaxFrames)
 	{

@@ -45,7 +45,7 @@ public class FlightJobsTests
 		m_xHost.Frames(2);
 	}
 
-	/// <summary>Frames at the highest game speed (an activated user task pauses the game) until the condition holds.</summary>
+	/// <summary>Frames at the top game speed (a user task's activation pauses the game) until the condition holds.</summary>
 	void RunUntil(Func<bool> fCondition)
 	{
 		for (int i = 0; i < 3000 && !fCondition(); i++)
@@ -88,7 +88,7 @@ public class FlightJobsTests
 	static List<Ledger.FinancialTransaction> LedgerEntries => MainGame.me.ledger.GetSaveData().transactions;
 	static object Private(object x, string sField) => x.GetType().GetField(sField, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(x);
 
-	/// <summary>The gate form is opened on the task's flight (as the flight list does) and the task row's button clicked.</summary>
+	/// <summary>The gate form opened on the task's flight (as the flight list does), the task row's button clicked.</summary>
 	void ClickTask(TFlightTask xTask, string sButton)
 	{
 		MainGame.me.ActivateGateCamera(xTask.m_xFlight);
@@ -113,21 +113,11 @@ public class FlightJobsTests
 		m_xHost.Frames(2);
 	}
 
-	/// <summary>
-	/// The player drives the task's vehicle from the gate form to its area and later out of the gate.
-	/// No physics here: the driving is stood in for by putting the vehicle where it would stop.
-	/// </summary>
-	void DriveTask(TFlightTask xTask, TVehicle xVehicle)
+	/// <summary>No physics: the player's driving is stood in for by putting the vehicle where it stops.</summary>
+	static void ParkIn(TVehicle xVehicle, Transform xAt)
 	{
-		AssignVehicle(xTask, xVehicle);
-		ClickTask(xTask, "btnDrive");
-		xVehicle.m_xVehicle.transform.position = xTask.GetActiveArea().transform.position;
-		xVehicle.m_xVehicle.transform.rotation = xTask.GetActiveArea().transform.rotation;
-		m_xHost.Frames(2);
-		Assert.Equal(ETaskStatus.PerformingTask, xTask.GetActiveTask().m_eStatus);
-		RunUntil(() => xTask.m_iActiveTask == 1 && xTask.GetActiveTask().m_eStatus == ETaskStatus.Active);
-		xVehicle.m_xVehicle.transform.position = new Vector3(0, 0, 40);
-		RunUntil(() => xTask.m_bCompleted);
+		xVehicle.m_xVehicle.transform.position = xAt.position;
+		xVehicle.m_xVehicle.transform.rotation = xAt.rotation;
 	}
 
 	//----------------------------------------------------------
@@ -155,10 +145,8 @@ public class FlightJobsTests
 		foreach (TFlight xArrival in Flights.m_axFlight.Where(x => x.m_eDirection == EFlightDirection.Arrival))
 		{
 			TFlight xDeparture = xArrival.m_xOtherFlight;
-			Assert.Same(xArrival, xDeparture.m_xOtherFlight);
-			Assert.Equal((EFlightDirection.Departure, xArrival.m_sName), (xDeparture.m_eDirection, xDeparture.m_sName));
-			Assert.Same(xArrival.m_xPlane, xDeparture.m_xPlane);
-			Assert.Same(s_xGate, xArrival.m_xGateSetup.m_xGate);
+			Assert.Equal((xArrival, EFlightDirection.Departure, xArrival.m_sName, xArrival.m_xPlane, s_xGate),
+				(xDeparture.m_xOtherFlight, xDeparture.m_eDirection, xDeparture.m_sName, xDeparture.m_xPlane, xArrival.m_xGateSetup.m_xGate));
 			Assert.Equal(0, xArrival.m_xTime.Minute % 15);
 			Assert.InRange(xArrival.m_xTime.TimeOfDay.TotalHours, 6, 19.99);
 			Assert.InRange((xDeparture.m_xTime - xArrival.m_xTime).TotalMinutes, 60, 75);
@@ -254,17 +242,50 @@ public class FlightJobsTests
 		Assert.True((xBaggage.m_xVehicle.transform.position - xTask.m_xArea.transform.position).magnitude < 2);
 	}
 
-	[Fact]
-	public void J28_DrivingFromTheGateFormPutsThePlayerInTheVehicle()
+	/// <summary>A baggage-loader area whose work is run by TaskWorkBaggageLoader, and the loader with its lift switches.</summary>
+	static void AddLoader(AirportGate xGate)
 	{
-		TFlight xFlight = StartDocked();
-		TVehicle xBus = Owned(ETaskType.Bus);
-		AssignVehicle(Task(xFlight, ETaskType.Bus), xBus);
-		ClickTask(Task(xFlight, ETaskType.Bus), "btnDrive");
-		Assert.Same(xBus.m_xVehicle, Vehicle.m_xActiveVehicle);
-		Assert.True(xBus.m_xVehicle.m_bActive && !xBus.m_xVehicle.m_xBody.isKinematic);
+		ActionArea xArea = World.Area(xGate, ETaskType.BaggageLoader, new Vector3(-20, 0, -20), true, false);
+		xArea.WorkType = EAreaWorkType.SpecialCallback;
+		new GameObject("Loader").AddComponent<TaskWorkBaggageLoader>().transform.SetParent(xArea.transform, false);
+		Vehicle xLoader = World.VehicleTemplate(ETaskType.BaggageLoader);
+		foreach (var (sName, eInput) in new[] { ("LiftLimit", ESwitchActionInput.Operation0Vertical), ("Lift", ESwitchActionInput.Operation1Vertical) })
+		{
+			SkeletonModifier xSwitch = new GameObject(sName).AddComponent<SkeletonModifier>();
+			xSwitch.transform.SetParent(xLoader.transform, false);
+			(xSwitch.ActionInput, xSwitch.Modifier, xSwitch.ValueMax, xSwitch.m_xLinkId.m_sId) = (eInput, ESkeletonModifierType.MoveY, 1.2f, sName);
+		}
+	}
+
+	[Fact]
+	public void J28_TheVehicleOfATaskIsDrivenAndOperatedFromTheGateForm()
+	{
+		TFlight xFlight = StartDocked(AddLoader);
+		TVehicle xLoader = VehicleManager.me.m_axAvailable.First(x => x.TaskType == ETaskType.BaggageLoader);
+		VehicleManager.me.VehicleRent(xLoader, MainGame.me.FindParkingSpace(xLoader.VehicleSize, EParkingUsage.User));
+		TFlightTask xTask = Task(xFlight, ETaskType.BaggageLoader);
+		AssignVehicle(xTask, xLoader);
+		ClickTask(xTask, "btnDrive");
+		Assert.Same(xLoader.m_xVehicle, Vehicle.m_xActiveVehicle);
+		Assert.True(xLoader.m_xVehicle.m_bActive && !xLoader.m_xVehicle.m_xBody.isKinematic);
 		Assert.Equal(EAdminGroup.Driving, Forms.formAdministration.SelectedGroup);
-		Assert.Same(xBus, MainGame.me.m_xLastVehicle);
+		ParkIn(xLoader, xTask.GetActiveArea().transform);
+		var xWork = (TaskWorkBaggageLoader)xTask.m_xArea.m_xTaskWork;
+		RunUntil(() => xWork.isActiveOperate());
+		ClickTask(xTask, "btnOperate");
+		Assert.True(xLoader.m_bActiveForOperateOnly && xLoader.m_xVehicle.m_bActive);
+		// The player works the lift (VehicleOperation1) up or down as the loader's step asks; a timed
+		// step brings the gate form back, from which Operate is clicked again.
+		Rewired.Player xInput = Rewired.ReInput.players.GetPlayer(0);
+		RunUntil(() =>
+		{
+			if (xWork.isActiveOperate() && Vehicle.m_xActiveVehicle != xLoader.m_xVehicle)
+				ClickTask(xTask, "btnOperate");
+			xInput.SetAxis("VehicleOperation1", xWork.m_axTask.Count > 0 && xWork.m_axTask[0].m_eTask == ELoaderTask.MoveLiftDown ? -1 : 1);
+			return xTask.m_iActiveTask > 0;
+		});
+		xInput.SetAxis("VehicleOperation1", 0);
+		Assert.Empty(xWork.m_axTask);
 	}
 
 	[Fact]
@@ -334,7 +355,15 @@ public class FlightJobsTests
 	{
 		TFlight xFlight = StartDocked();
 		TVehicle xBus = Owned(ETaskType.Bus);
-		DriveTask(Task(xFlight, ETaskType.Bus), xBus);
+		TFlightTask xTask = Task(xFlight, ETaskType.Bus);
+		AssignVehicle(xTask, xBus);
+		ClickTask(xTask, "btnDrive");
+		ParkIn(xBus, xTask.GetActiveArea().transform);
+		m_xHost.Frames(2);
+		Assert.Equal(ETaskStatus.PerformingTask, xTask.GetActiveTask().m_eStatus);
+		RunUntil(() => xTask.m_iActiveTask == 1 && xTask.GetActiveTask().m_eStatus == ETaskStatus.Active);
+		ParkIn(xBus, FlightManager.me.AreaRemoveFromGate.transform);
+		RunUntil(() => xTask.m_bCompleted);
 		Assert.Equal((100, 50), (Game.XP, PersonnelManager.me.m_xPlayer.m_iXP));
 		Assert.Equal(("TaskComplete", xBus.m_sLicensePlate), (LedgerEntries.Last().action, LedgerEntries.Last().vehicleName));
 		Assert.Contains("textMessage: Task completed", Boot.Screen(m_xHost));
