@@ -145,7 +145,11 @@ public class FocusManager
 
 	public void MoveFocus(EInputAction eAction)
 	{
-
+		MonoBehaviourInputFocus xFocus = FindFocus(eAction);
+		if (xFocus != null)
+		{
+			SetFocus(xFocus);
+		}
 	}
 
 	public void Update()

@@ -682,18 +682,43 @@ public class FormGate : TList
 
     public void OnPersonnelAction( int iWorker, string sAction )
     {
+        TGate xGate = m_xFlight.m_xGateSetup.m_xGate.m_xGameGate;
+        TPersonnel xWorker = iWorker == 0 ? xGate.m_xWorker0 : xGate.m_xWorker1;
+        if( sAction == "AssignPlayer" )
+        {
+            AssignWorker( iWorker, PersonnelManager.me.m_xPlayer );
+        }
+        else if( sAction == "Assign" )
+        {
+            PersonnelManager.me.ShowAvailableWorkers( "Select gate worker", null, iWorker == 0 ? (EventPersonnelSelectionChanged)OnListSelectWorker0 : OnListSelectWorker1 );
+            return;
+        }
+        else if( sAction == "Cancel" )
+        {
+            VehicleManager.me.VehicleCancelTask( xWorker.m_xVehicleService.m_xGameVehicle );
+        }
+        else if( sAction == "StartRefuel" )
+        {
+            TVehicle xVehicle = xGate.VehicleJobAvailable();
+            if( xVehicle != null ) { VehicleManager.me.VehicleRefuel( xVehicle ); }
+        }
+        else if( sAction == "Release" )
+        {
+            ReleaseWorker( iWorker );
+        }
+        Refresh( null, false );
     }
 
     public void OnPersonnelClick0()
     {
     }
-    void OnListSelectWorker0( TListAdapterPersonnel xList, TPersonnel xPersonnel, int iIndex )
+    void OnListSelectWorker0( TListAdapter xList, TPersonnel xPersonnel, int iIndex )
     {
         AssignWorker( 0, xPersonnel );
         Refresh(null, false);
         FormManager.me.formList.Hide();
     }
-    void OnListSelectWorker1( TListAdapterPersonnel xList, TPersonnel xPersonnel, int iIndex )
+    void OnListSelectWorker1( TListAdapter xList, TPersonnel xPersonnel, int iIndex )
     {
         AssignWorker( 1, xPersonnel );
         Refresh(null, false);

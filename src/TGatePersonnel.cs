@@ -149,9 +149,7 @@ public class TGatePersonnel
 		}
 		else
 		{
-			// The null check never applies here, since the earlier branch already handles a null
-			// worker.
-			TVehicle xVehicle = (xPersonnel == null) ? null : xPersonnel.m_xVehicleService.m_xGameVehicle;
+			TVehicle xVehicle = (xPersonnel.m_xVehicleService == null) ? null : xPersonnel.m_xVehicleService.m_xGameVehicle;
 
 			m_xPersonnelTextName.text = xPersonnel.m_sName;
 			m_xPersonnelTextFunction.text = LocalizationManager.L( "EngineerLevelReadout", xPersonnel.m_xEngineer.m_iLevel.ToString(), string.Empty, string.Empty, string.Empty );

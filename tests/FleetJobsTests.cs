@@ -576,6 +576,16 @@ public class FleetJobsTests
 		Assert.Equal(1, xGate.m_xGameGate.m_iUpgradeWorker);
 		Assert.Equal(100000 - 5000, Money);
 		Assert.Equal("Personnel not assigned", xText.text);
+
+		// Assign lists the workers; the player takes the post.
+		Transform xRow = Forms.formGate.transform.FindDeepChild("Personnel1");
+		xRow.FindDeepChild<Button>("btnAction1").onClick.Invoke();
+		Assert.True(Forms.formList.gameObject.activeSelf);
+		Forms.formList.Hide();
+		xRow.FindDeepChild<Button>("btnAction2").onClick.Invoke();
+		xHost.Frames(5);
+		Assert.Same(Staffs.m_xPlayer, xGate.m_xGameGate.m_xWorker0);
+		Assert.Equal(EStation.GasStation, Staffs.m_xPlayer.m_eStation);
 	}
 
 	//---------------------------------------------------------- rules the jobs rest on
