@@ -1,4 +1,4 @@
-// Stand-in for Unity's prefab/asset deserialization: reads .layout files (format in the brief) into asset objects (engine not available here).
+// Stand-in for Unity's prefab/asset deserialization: reads .layout files (format in README.md, "Views") into asset objects (engine not available here).
 using System;
 using System.Collections;
 using System.Collections.Generic;
