@@ -567,8 +567,10 @@ public class FleetJobsTests
 			xGate.PersonnelUpdate = new GameObject("Worker").AddComponent<BuildingUpgrade>();
 			xGate.PersonnelUpdate.Level = new[] { new TBuildingUpgradeLevel { Value = 1, Price = 5000 } };
 		});
-		Forms.formGate.Show(FlightManager.me.m_axUserFlight[0]);
+		Click(xHost, "btnTasks");
+		Forms.formTaskFlightList.GetComponentsInChildren<ListAdapterFlightReferences>()[0].GetComponent<Button>().onClick.Invoke();
 		xHost.Frames(5);
+		Assert.True(Forms.formGate.isShown());
 		TMP_Text xText = Forms.formGate.transform.FindDeepChild("Personnel1").FindDeepChild<TMP_Text>("textPersonnelFunction");
 		Assert.Equal("Personnel upgrade required.", xText.text);
 

@@ -189,7 +189,7 @@ public class FlightJobsTests
 	{
 		Start();
 		AcceptSetup();
-		Forms.formAdministration.OnTaskClicks();
+		Assert.True(m_xHost.Click("btnTasks"));
 		m_xHost.Frames(2);
 		Assert.Equal(2, Forms.formTaskFlightList.GetComponentsInChildren<ListAdapterFlightReferences>().Length);
 		ListAdapterFlightShortReferences[] axRow = Forms.formFlightList.GetComponentsInChildren<ListAdapterFlightShortReferences>();
@@ -293,10 +293,14 @@ public class FlightJobsTests
 	{
 		TFlight xFlight = StartDocked();
 		TFlightTask xTask = Task(xFlight, ETaskType.Bus);
-		double fMoney = Game.Money;
-		BuyTask(xTask);
+		Game.Money = xTask.m_iCost - 1;
+		BuyTask(xTask);                         // short of the price: refused, the task stays open
+		Assert.False(xTask.m_bCompleted);
+		Assert.Equal(xTask.m_iCost - 1, Game.Money, 3);
+		Game.Money = xTask.m_iCost;
+		BuyTask(xTask);                         // the whole balance may be spent
 		Assert.True(xTask.m_bCompleted && !xFlight.m_bTasksCompleted);
-		Assert.Equal(fMoney - xTask.m_iCost, Game.Money, 3);
+		Assert.Equal(0, Game.Money, 3);
 		Assert.Equal(0, Game.XP);
 		Assert.Equal(("TaskBought", -xTask.m_iCost), (LedgerEntries.Last().action, LedgerEntries.Last().money));
 	}

@@ -290,25 +290,6 @@ public class MenuJobsTests
 	}
 
 	[Fact]
-	public void J16_ControllerDisconnectDialogUntilAJoystickButton()
-	{
-		ConsoleHost xHost = Boot.Menu();
-		UserInput.DisconnectController();
-		xHost.Frames(10);
-		Assert.True(Menu.controllerDisconnectDialog.isShown());
-		Assert.Contains("controller_disconnect_title", Boot.Screen(xHost));
-		Press(xHost, "Down");
-		Assert.True(Menu.controllerDisconnectDialog.isShown());
-
-		Rewired.Joystick xPad = Rewired.ReInput.controllers.ConnectJoystick();
-		xPad.SetButton(0, true);
-		xHost.Frames(1);
-		xPad.SetButton(0, false);
-		xHost.Frames(10);
-		Assert.False(Menu.controllerDisconnectDialog.isShown());
-	}
-
-	[Fact]
 	public void J14_PauseMenuAndResume()
 	{
 		ConsoleHost xHost = NewGame(null);
@@ -335,14 +316,17 @@ public class MenuJobsTests
 	}
 
 	[Fact]
-	public void J16_ControllerDialogPausesARunningGame()
+	public void J16_ControllerDisconnectDialogPausesTheGameUntilAJoystickButton()
 	{
 		ConsoleHost xHost = NewGame(null);
 		UserInput.DisconnectController();
 		xHost.Frames(2);
+		Assert.True(Menu.controllerDisconnectDialog.isShown());
+		Assert.Contains("controller_disconnect_title", Boot.Screen(xHost));
 		Assert.Equal(EGameSpeed.Pause, MainGame.me.Game.m_eGameSpeed);
-		Press(xHost, "Pause");
+		Press(xHost, "Pause");                  // not a joystick button: no menu, the dialog stays
 		Assert.False(Menu.MainMenu.m_bVisible);
+		Assert.True(Menu.controllerDisconnectDialog.isShown());
 
 		Rewired.Joystick xPad = Rewired.ReInput.controllers.ConnectJoystick();
 		xPad.SetButton(0, true);
@@ -482,6 +466,7 @@ public class MenuJobsTests
 		Assert.False(File.Exists(Slot(sFolder, 3)));
 	}
 
+
 	[Fact]
 	public void J3_ContinueResumesTheGameOrLoadsTheSaveAfterARestart()
 	{
@@ -532,7 +517,7 @@ public class MenuJobsTests
 	}
 
 	[Fact]
-	public void J15_SignOutInARunningGameUnloadsIt()
+	public void ProfileSignOutInARunningGameUnloadsIt()
 	{
 		ConsoleHost xHost = NewGame(null);
 		Profiles.SignOut();

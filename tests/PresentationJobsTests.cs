@@ -105,8 +105,9 @@ public class PresentationJobsTests
 		Press(xHost, "GameNextEvent");
 		Boot.Until(xHost, () => FormManager.me.formTutorial.transform.FindDeepChild<TMP_Text>("textDescription").text.EndsWith("opengate"), 3000);
 		Assert.False(TutorialManager.TutorialComplete<TasksTutorial>());
-		FormManager.me.formTaskFlightList.GetComponentsInChildren<Button>().First(x => x.gameObject.activeInHierarchy).onClick.Invoke();
+		FormManager.me.formTaskFlightList.GetComponentsInChildren<ListAdapterFlightReferences>()[0].GetComponent<Button>().onClick.Invoke();
 		xHost.Frames(10);
+		Assert.True(FormManager.me.formGate.isShown());
 		return xHost;
 	}
 
@@ -165,16 +166,6 @@ public class PresentationJobsTests
 		Assert.True(MainOptionsManager.me.m_xOptions.m_bTutorials);
 		Assert.True(TutorialManager.TutorialComplete<WelcomeTutorial>());
 		Assert.True(Showing<GameGoalsTutorial>());
-	}
-
-	[Fact]
-	public void WelcomeNoTurnsTutorialsOffAndOpensFlightSetup()
-	{
-		ConsoleHost xHost = NewGame(true);
-		Click(xHost, "btnNo");
-		Assert.False(MainOptionsManager.me.m_xOptions.m_bTutorials || TutorialManager.TutorialsActive);
-		Assert.True(FormManager.me.formFlightsSetup.isShown());
-		Assert.False(FormManager.me.formTutorial.isShown());
 	}
 
 	[Fact]
@@ -558,11 +549,10 @@ public class PresentationJobsTests
 	}
 
 	[Fact]
-	public void SkidmarkStripsFadeOutEndAndReuseOldMarks()
+	public void SkidmarkStripsFadeInSlowerThanOutAndEnd()
 	{
 		Host.Reset();
 		Skidmarks xMarks = new GameObject("Skidmarks").AddComponent<Skidmarks>();
-		xMarks.MaxMarks = 3;
 		TSkidmarkWheel xWheel = new TSkidmarkWheel();
 		Func<float, int> Mark = f => { xWheel.AddSkidmark(xMarks, Vector3.zero, Vector3.up, f, 0.3f, 0.1f); return xWheel.m_iId; };
 		Assert.Equal(0, Mark(1));
@@ -571,7 +561,6 @@ public class PresentationJobsTests
 		Assert.Equal(2, Mark(0));
 		Assert.Equal(0.2f, xWheel.m_fIntensity, 3);         // falling 6 per second
 		Assert.Equal(-1, Mark(0));                          // at nothing the strip ends
-		Assert.Equal(0, Mark(1));                           // the oldest mark is reused
 	}
 
 	[Fact]

@@ -41,7 +41,7 @@ public class StartJobsTests
 		// Declining the tutorials leads on to today's flight setup.
 		Assert.True(xHost.Click("btnNo"));
 		Boot.Until(xHost, () => FormManager.me.formFlightsSetup.isShown(), 60);
-		Assert.False(MainOptionsManager.me.m_xOptions.m_bTutorials);
+		Assert.False(MainOptionsManager.me.m_xOptions.m_bTutorials || TutorialManager.TutorialsActive || FormManager.me.formTutorial.isShown());
 	}
 
 	[Fact]
