@@ -135,7 +135,7 @@ public class ButtonImageSwap : MonoBehaviour
 		m_eTextureState = !m_bEnabled ? EButtonTextureState.Disabled : (m_eState == EButtonState.Active ? EButtonTextureState.Active : EButtonTextureState.Normal);
 
 		int iState = (int)m_eTextureState;
-		if (Image != null && Sprites != null && iState < Sprites.Length && Sprites[iState] != null)
+		if (Image != null && iState < Sprites.Length && Sprites[iState] != null)
 		{
 			Image.sprite = Sprites[iState];
 		}

@@ -84,7 +84,7 @@ public static class MainMusic
 	//----------------------------------------------------------
 	static TAudioOptions Audio()
 	{
-		return MainOptionsManager.me != null && MainOptionsManager.me.m_xOptions != null ? MainOptionsManager.me.m_xOptions.m_xAudio : new TAudioOptions();
+		return MainOptionsManager.me != null ? MainOptionsManager.me.m_xOptions.m_xAudio : new TAudioOptions();
 	}
 
 	static float MusicVolume()

@@ -24,7 +24,7 @@ public class TListAdapterVehicleService : TListAdapter
 
         foreach (TVehicle v in VehicleManager.me.m_axVehicle)
         {
-            // Vehicles with no status or no parking space can belong to neither kind of place.
+            // Shop vehicles and vehicles with no parking space can belong to neither kind of place.
             if (v.m_eStatus == EVehicleStatus.Shop || v.m_xParkingSpace == null)
                 continue;
 

@@ -101,9 +101,9 @@ public static class eMath
 	public static string NumToCurrency(long i)
 	{
 		ECurrencyType eCurrency = ECurrencyType.Auto;
-		if (MainGame.me != null && MainGame.me.Game != null)
+		if (MainGame.me != null)
 			eCurrency = MainGame.me.Game.currencyType;
-		else if (MainOptionsManager.me != null && MainOptionsManager.me.m_xOptions != null)
+		else if (MainOptionsManager.me != null)
 			eCurrency = MainOptionsManager.me.m_xOptions.m_eCurrencyType;
 
 		if (eCurrency == ECurrencyType.Auto)

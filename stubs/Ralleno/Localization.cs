@@ -32,15 +32,6 @@ namespace Ralleno
 {
 	public interface ILocalization
 	{
-		CultureInfo CurrentCulture { get; }
-		Framework20.Language CurrentSystemLanguage { get; }
-		string FormatNumber(double number, string format);
-		string FormatNumber(string text, string format);
-		string FormatTime(TimeSpan timeSpan);
-		string FormatTime(string text, LocalizationManager.TimeFromNumber timeFromNumber);
-		string GetString(string id);
-		void Load();
-		bool NeedsLocalization(string s);
 	}
 
 	// The framework holds the game's localization implementation; the game supplies it.

@@ -1,5 +1,5 @@
 // Stand-in for the Rewired input library (ReInput, Player, controllers and maps); the library is not available here.
-// Action states come from the host (Player.SetButton/SetAxis) and from keyboard bindings (Player.Bind) read through UnityEngine.Input.
+// Action states come from the host (Player.SetButton/SetAxis); keys held (UnityEngine.Input) add to actions bound in enabled keyboard maps.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -109,13 +109,12 @@ namespace Rewired
 			public MapHelper maps { get; } = new MapHelper();
 		}
 
-		public int id { get; }
 		public ControllerHelper controllers { get; } = new ControllerHelper();
 
 		Dictionary<string, float> m_dValues = new Dictionary<string, float>();
 		Dictionary<string, Edge> m_dEdges = new Dictionary<string, Edge>();
 
-		internal Player(int iId) { id = iId; }
+		internal Player() { }
 
 		// An action bound only in disabled maps reads 0; bound keys held add their pole's direction.
 		float Value(string a)
@@ -156,14 +155,6 @@ namespace Rewired
 			m_dValues[action] = value;
 			if (value != 0f) ReInput.controllers.m_eLastActive = source;
 		}
-
-		// Host-facing: binds a keyboard key to an action in the keyboard map of the given category.
-		public void Bind(string action, KeyCode key, Pole pole = Pole.Positive, string category = "Default")
-		{
-			ControllerMap xMap = controllers.maps.m_axMaps.Find(x => x.categoryName == category);
-			if (xMap == null) controllers.maps.m_axMaps.Add(xMap = new ControllerMap { controllerType = ControllerType.Keyboard, categoryName = category });
-			xMap.m_axElements.Add(new ActionElementMap { actionId = ReInput.mapping.Find(action).id, axisContribution = pole, keyboardKeyCode = key });
-		}
 	}
 
 	public static class ReInput
@@ -174,7 +165,7 @@ namespace Rewired
 
 			public Player GetPlayer(int id)
 			{
-				while (m_axPlayers.Count <= id) m_axPlayers.Add(new Player(m_axPlayers.Count));
+				while (m_axPlayers.Count <= id) m_axPlayers.Add(new Player());
 				return m_axPlayers[id];
 			}
 		}

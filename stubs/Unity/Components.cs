@@ -133,10 +133,7 @@ namespace UnityEngine
 	public class Texture2D : Texture { public Texture2D(int width, int height) { this.width = width; this.height = height; } }
 	public class Sprite : Object
 	{
-		public Texture2D texture { get; private set; }
-		public Rect rect { get; private set; }
-		public Vector2 pivot { get; private set; }
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture, rect = rect, pivot = pivot, name = texture ? texture.name : "" };
+		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { name = texture ? texture.name : "" };
 	}
 	public class Material : Object
 	{

@@ -1,4 +1,4 @@
-// Stand-in for Unity's coroutine types (YieldInstruction, WaitForSeconds, Coroutine, AsyncOperation) (engine not available here).
+// Stand-in for Unity's coroutine types (YieldInstruction, Coroutine, AsyncOperation) (engine not available here).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -7,12 +7,6 @@ namespace UnityEngine
 {
 	public class YieldInstruction { }
 
-	public sealed class WaitForSeconds : YieldInstruction
-	{
-		internal readonly float m_seconds;
-		public WaitForSeconds(float seconds) { m_seconds = seconds; }
-	}
-
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal MonoBehaviour m_owner;
@@ -20,14 +14,12 @@ namespace UnityEngine
 		internal bool m_done;
 		object m_wait;
 		int m_resumeFrame;
-		float m_resumeTime;
 
 		internal bool Ready()
 		{
 			if (Time.frameCount < m_resumeFrame) return false;
 			return m_wait switch
 			{
-				WaitForSeconds _ => Time.time >= m_resumeTime - 1e-6f,
 				AsyncOperation op => op.isDone,
 				Coroutine c => c.m_done,
 				_ => true,
@@ -48,7 +40,6 @@ namespace UnityEngine
 				if (top.Current is IEnumerator sub) { m_stack.Push(sub); continue; }
 				m_wait = top.Current;
 				m_resumeFrame = Time.frameCount + 1;
-				if (m_wait is WaitForSeconds w) m_resumeTime = Time.time + w.m_seconds;
 				return;
 			}
 		}

@@ -14,9 +14,7 @@ namespace UnityEngine.EventSystems
 	public abstract class AbstractEventData { }
 	public class BaseEventData : AbstractEventData
 	{
-		public BaseEventData(EventSystem eventSystem) { currentEventSystem = eventSystem; }
-		public EventSystem currentEventSystem { get; }
-		public GameObject selectedObject => currentEventSystem ? currentEventSystem.currentSelectedGameObject : null;
+		public BaseEventData(EventSystem eventSystem) { }
 	}
 	public class PointerEventData : BaseEventData { public PointerEventData(EventSystem eventSystem) : base(eventSystem) { } }
 

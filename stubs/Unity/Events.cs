@@ -13,14 +13,12 @@ namespace UnityEngine.Events
 		[NonSerialized] internal List<Delegate> m_calls = new();
 		public void RemoveAllListeners() => m_calls.Clear();
 		internal void Add(Delegate d) => m_calls.Add(d);
-		internal void Remove(Delegate d) => m_calls.Remove(d);
 	}
 
 	[Serializable]
 	public class UnityEvent : UnityEventBase
 	{
 		public void AddListener(UnityAction call) => Add(call);
-		public void RemoveListener(UnityAction call) => Remove(call);
 		public void Invoke() { foreach (UnityAction a in m_calls.ToArray()) a(); }
 	}
 
@@ -28,7 +26,6 @@ namespace UnityEngine.Events
 	public class UnityEvent<T0> : UnityEventBase
 	{
 		public void AddListener(UnityAction<T0> call) => Add(call);
-		public void RemoveListener(UnityAction<T0> call) => Remove(call);
 		public void Invoke(T0 arg0) { foreach (UnityAction<T0> a in m_calls.ToArray()) a(arg0); }
 	}
 }

@@ -16,7 +16,6 @@ namespace UnityEngine
 		internal SceneData m_scene;   // kept on root objects
 		internal bool m_asset;        // kept on root objects: loaded asset, never alive
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, null, false, false, true) { }
 		internal GameObject(string name, Transform parent, bool rect, bool asset, bool active)
 		{
@@ -35,7 +34,6 @@ namespace UnityEngine
 		public bool activeInHierarchy => m_active && (m_transform.m_parent == null || m_transform.m_parent.gameObject.activeInHierarchy);
 		internal GameObject Root => m_transform.root.gameObject;
 		internal bool IsAsset => Root.m_asset;
-		internal SceneData Scene => Root.m_scene;
 
 		public void SetActive(bool value)
 		{
@@ -89,7 +87,6 @@ namespace UnityEngine
 		public Transform transform => m_gameObject?.transform;
 		public override string name { get => m_gameObject?.name; set => m_gameObject.name = value; }
 		public T GetComponent<T>() => m_gameObject.GetComponent<T>();
-		public Component GetComponent(Type t) => m_gameObject.GetComponent(t);
 		public T[] GetComponents<T>() => m_gameObject.GetComponents<T>();
 		public T GetComponentInChildren<T>() => m_gameObject.GetComponentInChildren<T>(false);
 		public T GetComponentInChildren<T>(bool includeInactive) => m_gameObject.GetComponentInChildren<T>(includeInactive);
@@ -131,11 +128,5 @@ namespace UnityEngine
 	public class ScriptableObject : Object
 	{
 		public ScriptableObject() { Host.s_scriptables.Add(this); }
-		public static T CreateInstance<T>() where T : ScriptableObject
-		{
-			T so = (T)Cloner.Create(typeof(T));
-			Host.Call(so, "Awake"); Host.Call(so, "OnEnable");
-			return so;
-		}
 	}
 }

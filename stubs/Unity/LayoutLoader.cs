@@ -12,7 +12,7 @@ namespace UnityEngine
 {
 	static class LayoutLoader
 	{
-		sealed class Entry { public int depth; public GameObject go; public string path; }
+		sealed class Entry { public int depth; public GameObject go; }
 
 		internal static Object Load(string file)
 		{

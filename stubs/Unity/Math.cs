@@ -15,7 +15,6 @@ namespace UnityEngine
 		public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
 		public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
 		public static Vector2 operator *(float d, Vector2 a) => new Vector2(a.x * d, a.y * d);
-		public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
 		public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
 		public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
 		public static bool operator ==(Vector2 a, Vector2 b) => (a - b).magnitude < 1e-5f;
@@ -126,7 +125,6 @@ namespace UnityEngine
 			else { float s = (float)Math.Sqrt(1 + m22 - m00 - m11) * 2; q = new Quaternion((m02 + m20) / s, (m12 + m21) / s, 0.25f * s, (m10 - m01) / s); }
 			return q.Normalized();
 		}
-		public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
 		public void SetLookRotation(Vector3 view) => this = LookRotation(view, Vector3.up);
 		internal static Quaternion FromTo(Vector3 a, Vector3 b)
 		{
@@ -287,7 +285,6 @@ namespace UnityEngine
 	[Serializable]
 	public struct LayerMask
 	{
-		public int value;
 		static readonly System.Collections.Generic.List<string> s_names = new() { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "" };
 		public static int NameToLayer(string n)
 		{

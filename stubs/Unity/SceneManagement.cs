@@ -11,7 +11,6 @@ namespace UnityEngine.SceneManagement
 	{
 		internal readonly SceneData m_data;
 		internal Scene(SceneData d) { m_data = d; }
-		public string name => m_data?.name;
 		public bool isLoaded => m_data != null && m_data.loaded;
 	}
 
@@ -37,7 +36,6 @@ namespace UnityEngine.SceneManagement
 			if (op != null) { op.m_started = true; op.progress = 0.9f; }
 		}
 
-		public static AsyncOperation LoadSceneAsync(string name) => LoadSceneAsync(name, LoadSceneMode.Single);
 		public static AsyncOperation LoadSceneAsync(string name, LoadSceneMode mode)
 		{
 			if (!s_builders.ContainsKey(name))

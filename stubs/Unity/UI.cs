@@ -63,7 +63,6 @@ namespace UnityEngine.UI
 		[SerializeField] float m_MinValue, m_MaxValue = 1, m_Value;
 		[SerializeField] SliderEvent m_OnValueChanged = new SliderEvent();
 		public SliderEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
-		public float minValue { get => m_MinValue; set { m_MinValue = value; this.value = m_Value; } }
 		public float maxValue { get => m_MaxValue; set { m_MaxValue = value; this.value = m_Value; } }
 		public float value
 		{
