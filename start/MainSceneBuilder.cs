@@ -35,31 +35,6 @@ public static class MainSceneBuilder
 			if (xForm.GetComponent<CanvasGroup>() != null) { axCanvasGroup.Add(xForm.GetComponent<CanvasGroup>()); }
 		}
 
-		// Button handlers set in the forms' inspector (the views hold no listeners).
-		FormAdministration xAdmin = xForms.formAdministration;
-		xAdmin.m_xBtnHome.onClick.AddListener(xAdmin.OnHomeClick);
-		xAdmin.m_xBtnTasks.onClick.AddListener(xAdmin.OnTaskClicks);
-		xAdmin.m_xBtnDrive.onClick.AddListener(xAdmin.OnDrivingClick);
-		xAdmin.m_xBtnService.onClick.AddListener(xAdmin.OnServiceClick);
-		xAdmin.m_xBtnGasStation.onClick.AddListener(xAdmin.OnGasStationClick);
-		MenuSceneBuilder.OnClick(xForms.formFlightsSetup, "btnAccept", xForms.formFlightsSetup.OnAcceptClick);
-		FormMainGameStatus xStatus = xForms.formMainGameStatus;
-		MenuSceneBuilder.OnClick(xStatus, "btnPause", xStatus.OnGamePause);
-		MenuSceneBuilder.OnClick(xStatus, "btnSlowDown", xStatus.OnSlowDown);
-		MenuSceneBuilder.OnClick(xStatus, "btnSpeedUp", xStatus.OnSpeedUp);
-		MenuSceneBuilder.OnClick(xStatus, "btnNextTask", xStatus.OnNextTask);
-		MenuSceneBuilder.OnClick(xStatus, "btnNextDay", xStatus.OnNextDay);
-		MenuSceneBuilder.OnClick(xForms.formHQ, "btnVehicles", xForms.formHQ.OnVehiclesClick);
-		MenuSceneBuilder.OnClick(xForms.formHQ, "btnPersonnel", xForms.formHQ.OnPersonnelClick);
-		MenuSceneBuilder.OnClick(xForms.formHQ, "btnAvailableVehicles", xForms.formHQ.OnAvailableVehiclesClick);
-		MenuSceneBuilder.OnClick(xForms.formHQ, "btnAvailablePersonnel", xForms.formHQ.OnAvailablePersonnelClick);
-		MenuSceneBuilder.OnClick(xForms.formList, "btnSort", xForms.formList.OnClickSort);
-		MenuSceneBuilder.OnClick(xForms.formTaskFlightList, "btnSort", xForms.formTaskFlightList.OnClickSort);
-		MenuSceneBuilder.QueryClicks(xForms.formQuery);
-		MenuSceneBuilder.OnClick(xForms.formTutorial, "btnOk", xForms.formTutorial.OnOk);
-		MenuSceneBuilder.OnClick(xForms.formTutorial, "btnYes", xForms.formTutorial.OnYes);
-		MenuSceneBuilder.OnClick(xForms.formTutorial, "btnNo", xForms.formTutorial.OnNo);
-
 		// HUD: driving gauges with the switch panel, the minimap, the fade.
 		Transform xHUD = Add<RectTransform>("HUD", null, true);
 		VehicleHud xVehicleHud = Add<VehicleHud>("VehicleHud", xHUD, true);
@@ -89,7 +64,7 @@ public static class MainSceneBuilder
 
 		Main xMain = Add<Main>("Main", null);
 		xMain.GameCamera = xCamera;
-		xMain.Administration = xAdmin;
+		xMain.Administration = xForms.formAdministration;
 		xMain.FreeCamera = xFreeCamera;
 		xMain.ParkingSpotMarker = Add<VisualSizeMarker>("ParkingSpotMarker", null).gameObject;
 		xMain.HUD = xHUD;

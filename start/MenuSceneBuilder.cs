@@ -30,24 +30,6 @@ public static class MenuSceneBuilder
 		xMenu.controllerDisconnectDialog = Spawn<FormControllerDisconnect>("Menu/FormControllerDisconnect");
 
 		new GameObject("MainMenuMonitor").AddComponent<MainMenuMonitor>();
-
-		// The dialogs' click handlers, set in the inspector.
-		QueryClicks(xMenu.mainMenuDialog);
-		OnClick(xMenu.videoSettingsDialog, "btnOK", xMenu.videoSettingsDialog.OnOKClick);
-		OnClick(xMenu.videoSettingsDialog, "btnCancel", xMenu.videoSettingsDialog.OnCancelClick);
-		OnClick(xMenu.controllerDisconnectDialog, "btnCancel", xMenu.controllerDisconnectDialog.OnCancel);
-	}
-
-	internal static void QueryClicks(FormQuery xQuery)
-	{
-		OnClick(xQuery, "btnOK", xQuery.OnOKClick);
-		OnClick(xQuery, "btnOK2", xQuery.OnOKClick);
-		OnClick(xQuery, "btnCancel", xQuery.OnCancelClick);
-	}
-
-	internal static void OnClick(Component xForm, string sButton, UnityEngine.Events.UnityAction xAction)
-	{
-		xForm.transform.FindDeepChild<Button>(sButton).onClick.AddListener(xAction);
 	}
 
 	public static void BuildGlobals()

@@ -128,6 +128,17 @@ namespace UnityEngine
 			Type nt = Nullable.GetUnderlyingType(t);
 			if (nt != null) t = nt;
 			if (raw.StartsWith("\"")) return Unquote(raw);
+			if (typeof(Events.UnityEventBase).IsAssignableFrom(t))
+			{
+				// Persistent calls: `@path Type.Method` or a list of them.
+				var ev = (Events.UnityEventBase)Cloner.Create(t);
+				foreach (string call in raw.StartsWith("[") ? Split(raw.Substring(1, raw.Length - 2)) : new List<string> { raw })
+				{
+					int sp = call.LastIndexOf(' '), dot = call.LastIndexOf('.');
+					ev.m_PersistentCalls.Add(new() { m_Target = (Object)Reference(call.Substring(1, sp - 1), FindType(call.Substring(sp + 1, dot - sp - 1)), root, at), m_MethodName = call.Substring(dot + 1) });
+				}
+				return ev;
+			}
 			if (raw.StartsWith("@")) return Reference(raw.Substring(1), t, root, at);
 			if (raw.StartsWith("$")) return Resources.Load(raw.Substring(1), t) ?? throw new FormatException($"{at}: asset {raw} not found");
 			if (raw.StartsWith("["))
