@@ -15,7 +15,6 @@ public static class Boot
 	public static ConsoleHost Menu(string sDataFolder = null)
 	{
 		Host.Reset();
-		Host.QuitRequested = false;
 		// A new process: the game's static state starts empty too.
 		TSaveLoadManager.CurrentGameState.Clear();
 		LocalizationManager.m_xActiveLanguage = null;
