@@ -4,17 +4,12 @@ using UnityEngine.UI;
 using TMPro;
 
 /// <summary>
-/// Menu button visuals: swaps the image sprite by state (Normal, Active, Disabled) and can act
+/// Menu button visuals: keeps the texture state (Normal, Active, Disabled) and can act
 /// as an option picker (OptionsList shown in OptionsTarget) or carry a slider, both stepped by
 /// Left/Right. Clicks come through the Button on the same object (MenuPage wires them).
 /// </summary>
 public class ButtonImageSwap : MonoBehaviour
 {
-	/// <summary>
-	/// The image whose sprite is swapped; Sprites is indexed by EButtonTextureState.
-	/// </summary>
-	public Image Image;
-	public Sprite[] Sprites = new Sprite[0];
 	public ESoundEffect SoundEffectSelect = ESoundEffect.MenuSelectionChanged;
 
 	public string[] OptionsList = new string[0];
@@ -133,11 +128,5 @@ public class ButtonImageSwap : MonoBehaviour
 	void UpdateTexture()
 	{
 		m_eTextureState = !m_bEnabled ? EButtonTextureState.Disabled : (m_eState == EButtonState.Active ? EButtonTextureState.Active : EButtonTextureState.Normal);
-
-		int iState = (int)m_eTextureState;
-		if (Image != null && iState < Sprites.Length && Sprites[iState] != null)
-		{
-			Image.sprite = Sprites[iState];
-		}
 	}
 }

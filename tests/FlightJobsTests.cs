@@ -487,6 +487,7 @@ public class FlightJobsTests
 	public void TaskPricesShareThePayAndDoubleForATaskWithASecondary()
 	{
 		Start(AddSecondary);
+		Assert.Contains(Flights.m_axFlight, x => x.m_eDirection == EFlightDirection.Arrival);
 		foreach (TFlight xFlight in Flights.m_axFlight.Where(x => x.m_eDirection == EFlightDirection.Arrival))
 		{
 			int iBase = (int)Math.Ceiling(xFlight.m_fPay / 3 / 100) * 100;

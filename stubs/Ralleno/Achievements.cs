@@ -19,12 +19,10 @@ namespace Ralleno.Framework20
 		public static event Action<Profile, bool> OnAchievementsLoaded;
 		internal static void Prune() => OnAchievementsLoaded = Platform.Prune(OnAchievementsLoaded);
 
-		static Build.SKUInfo s_xSku;
 		static Dictionary<Profile, UserData.File> s_dFiles = new Dictionary<Profile, UserData.File>();
 
 		public static void Initialize(Build.SKUInfo sku)
 		{
-			s_xSku = sku;
 		}
 
 		public static void SetAchievementsFile(Profile p, UserData.File f)

@@ -14,9 +14,6 @@ namespace Ralleno.UI
 		public static HelpIconManager Instance { get; private set; }
 		public static HelpResources.Type ControllerType { get; private set; }
 
-		// Host-facing: the gamepad family shown while a joystick is the last active controller.
-		public static HelpResources.Type GamepadType = HelpResources.Type.GenericGamepad;
-
 		void Awake()
 		{
 			Instance = this;
@@ -31,7 +28,7 @@ namespace Ralleno.UI
 		public void Refresh()
 		{
 			bool bGamepad = Rewired.ReInput.controllers.GetLastActiveControllerType() == Rewired.ControllerType.Joystick;
-			ControllerType = bGamepad ? GamepadType : HelpResources.Type.Keyboard;
+			ControllerType = bGamepad ? HelpResources.Type.GenericGamepad : HelpResources.Type.Keyboard;
 		}
 	}
 }

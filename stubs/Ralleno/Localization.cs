@@ -39,11 +39,8 @@ namespace Ralleno
 	{
 		public delegate TimeSpan TimeFromNumber(double number);
 
-		static ILocalization s_xImpl;
-
 		public static void SetImpl(ILocalization impl)
 		{
-			s_xImpl = impl;
 		}
 	}
 }

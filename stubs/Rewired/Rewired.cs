@@ -11,7 +11,6 @@ namespace Rewired
 
 	public class ControllerStatusChangedEventArgs : EventArgs
 	{
-		public Controller controller;
 	}
 
 	public class InputAction
@@ -56,11 +55,10 @@ namespace Rewired
 
 	public class Controller
 	{
-		public ControllerType type { get; }
 		Dictionary<int, bool> m_dButtons = new Dictionary<int, bool>();
 		Dictionary<int, Edge> m_dEdges = new Dictionary<int, Edge>();
 
-		internal Controller(ControllerType eType) { type = eType; }
+		internal Controller() { }
 
 		public bool GetButton(int i) => m_dButtons.TryGetValue(i, out bool b) && b;
 
@@ -75,19 +73,18 @@ namespace Rewired
 		public void SetButton(int i, bool down)
 		{
 			m_dButtons[i] = down;
-			if (down) ReInput.controllers.m_eLastActive = type;
 		}
 	}
 
 	public class Joystick : Controller
 	{
 		public long? systemId { get; internal set; }
-		internal Joystick() : base(ControllerType.Joystick) { }
+		internal Joystick() { }
 	}
 
 	public class Mouse : Controller
 	{
-		internal Mouse() : base(ControllerType.Mouse) { }
+		internal Mouse() { }
 	}
 
 	public class Player
@@ -185,7 +182,7 @@ namespace Rewired
 			{
 				Joystick xJoystick = new Joystick { systemId = m_lNextSystemId++ };
 				m_axJoysticks.Add(xJoystick);
-				ControllerConnectedEvent?.Invoke(new ControllerStatusChangedEventArgs { controller = xJoystick });
+				ControllerConnectedEvent?.Invoke(new ControllerStatusChangedEventArgs());
 				return xJoystick;
 			}
 

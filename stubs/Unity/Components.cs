@@ -208,8 +208,7 @@ namespace UnityEngine
 
 	public static class QualitySettings
 	{
-		static int s_level;
-		public static void SetQualityLevel(int index) => s_level = index;
+		public static void SetQualityLevel(int index) { }
 	}
 
 	public static class ScreenCapture

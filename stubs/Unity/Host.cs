@@ -193,28 +193,25 @@ namespace UnityEngine
 
 	public enum KeyCode
 	{
-		None, Backspace, Tab, Return, Escape, Space, Delete, UpArrow, DownArrow, RightArrow, LeftArrow,
-		A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-		Alpha0, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-		F1, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
-		LeftShift, RightShift, LeftControl, RightControl, LeftAlt, RightAlt, Mouse0, Mouse1, Mouse2
+		None,
+		A, C, N, O, P, S, T, X, Y, Z,
+		F2, F3, F4, F6,
+		LeftControl, RightControl, LeftAlt
 	}
 
 	public static class Input
 	{
 		static readonly HashSet<KeyCode> s_held = new(), s_prev = new(), s_down = new();
-		static readonly Dictionary<string, float> s_axes = new();
 		public static void SetKey(KeyCode k, bool down) { if (down) s_held.Add(k); else s_held.Remove(k); }
-		public static void SetAxis(string axis, float value) => s_axes[axis] = value;
 		public static bool GetKey(KeyCode k) => s_held.Contains(k);
 		public static bool GetKeyDown(KeyCode k) => s_down.Contains(k);
-		public static float GetAxis(string axis) => s_axes.TryGetValue(axis, out float v) ? v : 0;
+		public static float GetAxis(string axis) => 0;
 		internal static void NewFrame()
 		{
 			s_down.Clear();
 			foreach (KeyCode k in s_held) if (!s_prev.Contains(k)) s_down.Add(k);
 			s_prev.Clear(); s_prev.UnionWith(s_held);
 		}
-		internal static void Reset() { s_held.Clear(); s_prev.Clear(); s_down.Clear(); s_axes.Clear(); }
+		internal static void Reset() { s_held.Clear(); s_prev.Clear(); s_down.Clear(); }
 	}
 }

@@ -156,7 +156,6 @@ namespace UnityEngine
 				float F(int i, float d) => i < v.Length ? v[i] : d;
 				if (t == typeof(Vector2)) return new Vector2(F(0, 0), F(1, 0));
 				if (t == typeof(Vector3)) return new Vector3(F(0, 0), F(1, 0), F(2, 0));
-				if (t == typeof(Vector4)) return new Vector4(F(0, 0), F(1, 0), F(2, 0), F(3, 0));
 				if (t == typeof(Quaternion)) return v.Length == 3 ? Quaternion.Euler(v[0], v[1], v[2]) : new Quaternion(F(0, 0), F(1, 0), F(2, 0), F(3, 1));
 				if (t == typeof(Color)) return new Color(F(0, 0), F(1, 0), F(2, 0), F(3, 1));
 				if (t == typeof(Rect)) return new Rect(F(0, 0), F(1, 0), F(2, 0), F(3, 0));

@@ -1,4 +1,4 @@
-// Stand-in for Unity's math types (Vector2/3/4, Quaternion, Mathf, Bounds, Ray, Rect, Color, AnimationCurve, Random) (engine not available here).
+// Stand-in for Unity's math types (Vector2/3, Quaternion, Mathf, Bounds, Ray, Rect, Color, AnimationCurve, Random) (engine not available here).
 using System;
 
 namespace UnityEngine
@@ -60,14 +60,6 @@ namespace UnityEngine
 		public override bool Equals(object o) => o is Vector3 v && x == v.x && y == v.y && z == v.z;
 		public override int GetHashCode() => HashCode.Combine(x, y, z);
 		public override string ToString() => $"({x:F2}, {y:F2}, {z:F2})";
-	}
-
-	[Serializable]
-	public struct Vector4
-	{
-		public float x, y, z, w;
-		public Vector4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
-		public override string ToString() => $"({x:F2}, {y:F2}, {z:F2}, {w:F2})";
 	}
 
 	[Serializable]
