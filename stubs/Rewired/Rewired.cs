@@ -55,10 +55,11 @@ namespace Rewired
 
 	public class Controller
 	{
+		ControllerType m_eType;
 		Dictionary<int, bool> m_dButtons = new Dictionary<int, bool>();
 		Dictionary<int, Edge> m_dEdges = new Dictionary<int, Edge>();
 
-		internal Controller() { }
+		internal Controller(ControllerType eType) { m_eType = eType; }
 
 		public bool GetButton(int i) => m_dButtons.TryGetValue(i, out bool b) && b;
 
@@ -73,18 +74,19 @@ namespace Rewired
 		public void SetButton(int i, bool down)
 		{
 			m_dButtons[i] = down;
+			if (down) ReInput.controllers.m_eLastActive = m_eType;
 		}
 	}
 
 	public class Joystick : Controller
 	{
 		public long? systemId { get; internal set; }
-		internal Joystick() { }
+		internal Joystick() : base(ControllerType.Joystick) { }
 	}
 
 	public class Mouse : Controller
 	{
-		internal Mouse() { }
+		internal Mouse() : base(ControllerType.Mouse) { }
 	}
 
 	public class Player
