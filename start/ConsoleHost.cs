@@ -107,7 +107,7 @@ public class ConsoleHost
 		return false;
 	}
 
-	/// <summary>Prints the active forms and each active text's object name and text.</summary>
+	/// <summary>Prints the active forms, the active interactable buttons and each active text's object name and text.</summary>
 	public void Show()
 	{
 		foreach (MonoBehaviour xForm in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>())
@@ -115,6 +115,11 @@ public class ConsoleHost
 			string sType = xForm.GetType().Name;
 			if (sType.StartsWith("Form") || sType == "MenuPage")
 				m_xOut.WriteLine("[" + sType + "] " + xForm.gameObject.name);
+		}
+		foreach (Button xButton in UnityEngine.Object.FindObjectsOfType<Button>())
+		{
+			if (xButton.interactable)
+				m_xOut.WriteLine("[Button] " + xButton.gameObject.name);
 		}
 		foreach (TMP_Text xText in UnityEngine.Object.FindObjectsOfType<TMP_Text>())
 		{

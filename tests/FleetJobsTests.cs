@@ -204,6 +204,7 @@ public class FleetJobsTests
 		ConsoleHost xHost = HQ();
 		TPersonnel xPersonnel = Candidate();
 		CandidateAction(xHost, xPersonnel, "Hire");
+		Assert.Contains("textMessage: Hire " + xPersonnel.m_sFunction + " " + xPersonnel.m_sName + "?", Boot.Screen(xHost));
 		Click(xHost, "btnOK");
 
 		Assert.Equal(EPersonnelMode.Hired, xPersonnel.m_eMode);
@@ -750,7 +751,7 @@ public class FleetJobsTests
 		Rented.m_xVehicle.Requirements = xHeavy;
 		Act(xHost, Open(xHost, Rented), "Drive");
 		Assert.True(Vehicle.m_xActiveVehicle == null);
-		Assert.Contains("textMessage: NotMeetRequirementsVehicle", Boot.Screen(xHost));
+		Assert.Contains("textMessage: You do not meet the requirements of this vehicle: Truck driver level 2, Engineer level 1.", Boot.Screen(xHost));
 		Click(xHost, "btnOK2");
 		Act(xHost, Open(xHost, Rented), "Assign Driver");
 		ClickRow(xHost, xWeak.m_sName);

@@ -131,6 +131,7 @@ public class FlightJobsTests
 		foreach (TFlightTask xTask in xFlight.m_axTask.ToArray())
 			BuyTask(xTask);
 		Assert.Equal((4000, 3), (Game.XP, Game.Level));
+		Assert.Contains("textLevel: Level 3", Boot.Screen(m_xHost));
 		Assert.True(MainGame.me.Service.m_bEnable && Forms.formAdministration.m_xBtnService.interactable);
 		Game.Time = Game.Time.Date.AddHours(21.9);
 		RunUntil(() => Forms.formFlightsSetup.isShown() && Game.day == 1);
@@ -173,7 +174,7 @@ public class FlightJobsTests
 		Assert.Contains("textNumFlights: 3/2", Boot.Screen(m_xHost));
 		Forms.formFlightsSetup.transform.FindDeepChild<Button>("btnAccept").onClick.Invoke();
 		m_xHost.Frames(2);
-		Assert.Contains("textMessage: flight_setup_error", Boot.Screen(m_xHost));
+		Assert.Contains("textMessage: You can manage at most 2 flights today.", Boot.Screen(m_xHost));
 		Confirm();
 		Assert.True(Forms.formFlightsSetup.isShown());
 		axRow[iExtra].buttonAccept.onClick.Invoke();

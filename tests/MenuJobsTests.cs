@@ -169,6 +169,7 @@ public class MenuJobsTests
 		xHost.Frames(3);
 		Assert.Equal(1600, Screen.width);
 		Assert.False(Screen.fullScreen);
+		Assert.Contains("reverted in 15 seconds", Boot.Screen(xHost));
 
 		xHost.Frames((int)(15.5f / Host.FrameTime));
 		Assert.False(Menu.videoSettingsDialog.isShown());

@@ -321,6 +321,7 @@ public class PresentationJobsTests
 		Assert.Equal(fMoney, MainGame.me.Game.Money);
 		xHost.Execute("key LeftAlt+P");
 		Assert.Equal(fMoney + 500000, MainGame.me.Game.Money);
+		Assert.Contains("You received $500,000", Boot.Screen(xHost));
 		xHost.Execute("key F2");
 		Assert.False(Main.me.HUD.gameObject.activeSelf || Main.me.Forms.gameObject.activeSelf);
 	}
