@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 /// <summary>
@@ -22,7 +23,17 @@ public class VehicleSwitchBoard : MonoBehaviour
 			m_axSwitch = new List<TSwitch>();
 			foreach (Button xButton in GetComponentsInChildren<Button>(true))
 			{
-				m_axSwitch.Add(new TSwitch(xButton));
+				TSwitch xSwitch = new TSwitch(xButton);
+				m_axSwitch.Add(xSwitch);
+				// Pointer down on a button moves its switch (negative pole: down) until pointer up.
+				EventTrigger xTrigger = xButton.gameObject.AddComponent<EventTrigger>();
+				foreach (EventTriggerType eType in new[] { EventTriggerType.PointerDown, EventTriggerType.PointerUp })
+				{
+					EventTrigger.Entry xEntry = new EventTrigger.Entry();
+					xEntry.eventID = eType;
+					xEntry.callback.AddListener(xData => xSwitch.m_xSwitch.UIControl(eType == EventTriggerType.PointerDown, xSwitch.m_iSwitchIdx == 0));
+					xTrigger.triggers.Add(xEntry);
+				}
 			}
 		}
 

@@ -1,10 +1,11 @@
 // The console start's host: registers the scenes' builders, loads the first scene, runs the frame
-// loop at a fixed step and carries out input lines (frames, click, press, key, show, quit).
+// loop at a fixed step and carries out input lines (frames, click, hold, press, key, show, quit).
 using System;
 using System.IO;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using TMPro;
 
@@ -57,6 +58,14 @@ public class ConsoleHost
 					m_xOut.WriteLine("no active button " + sArg);
 				Frames(1);
 				break;
+			case "hold":
+				string[] asHold = sArg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+				int iHold = 1;
+				if (asHold.Length > 1) int.TryParse(asHold[1], out iHold);
+				if (asHold.Length == 0 || !Hold(asHold[0], Math.Max(1, iHold)))
+					m_xOut.WriteLine("no active button " + sArg);
+				Frames(1);
+				break;
 			case "press":
 				Rewired.Player xPlayer = Rewired.ReInput.players.GetPlayer(0);
 				xPlayer.SetButton(sArg, true);
@@ -91,6 +100,23 @@ public class ConsoleHost
 				Frames(1);
 				break;
 		}
+	}
+
+	/// <summary>The active, interactable button of that name is pressed by the pointer, held for iFrames frames and released.</summary>
+	public bool Hold(string sName, int iFrames)
+	{
+		foreach (Button xButton in UnityEngine.Object.FindObjectsOfType<Button>())
+		{
+			if (xButton.gameObject.name != sName || !xButton.gameObject.activeInHierarchy || !xButton.interactable)
+				continue;
+			PointerEventData xData = new PointerEventData(EventSystem.current);
+			xButton.Select();
+			ExecuteEvents.Execute(xButton.gameObject, xData, ExecuteEvents.pointerDownHandler);
+			Frames(iFrames);
+			ExecuteEvents.Execute(xButton.gameObject, xData, ExecuteEvents.pointerUpHandler);
+			return true;
+		}
+		return false;
 	}
 
 	/// <summary>The active, interactable button of that name is selected and clicked, as the pointer would.</summary>

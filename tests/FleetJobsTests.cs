@@ -441,6 +441,16 @@ public class FleetJobsTests
 		Assert.Equal(2, xBoard.GetComponentsInChildren<Button>().Length);
 		Assert.True(xLift.Value > 0 && !xBoard.isInNeutral());
 		Assert.Equal(vPos, Rented.m_xVehicle.transform.position);
+		// The board's buttons: the positive pole raises the lift while held, the negative lowers it.
+		float fValue = xLift.Value;
+		xHost.Execute("hold btnSwitch2 10");
+		Assert.True(xLift.Value > fValue);
+		fValue = xLift.Value;
+		xHost.Execute("hold btnSwitch1 5");
+		Assert.True(xLift.Value < fValue);
+		fValue = xLift.Value;
+		xHost.Frames(5);
+		Assert.Equal(fValue, xLift.Value);
 		Rented.ResetVehicleOperation();
 		xHost.Frames(30);
 		Assert.True(xBoard.isInNeutral());

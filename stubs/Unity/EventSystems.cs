@@ -1,5 +1,7 @@
-// Stand-in for Unity's UnityEngine.EventSystems (EventSystem selection, ExecuteEvents, handler interfaces) (engine not available here).
+// Stand-in for Unity's UnityEngine.EventSystems (EventSystem selection, ExecuteEvents, handler interfaces, EventTrigger) (engine not available here).
 using System;
+using System.Collections.Generic;
+using UnityEngine.Events;
 
 namespace UnityEngine.EventSystems
 {
@@ -10,6 +12,8 @@ namespace UnityEngine.EventSystems
 	public interface IDeselectHandler : IEventSystemHandler { void OnDeselect(BaseEventData eventData); }
 	public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
 	public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
+	public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
+	public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
 
 	public abstract class AbstractEventData { }
 	public class BaseEventData : AbstractEventData
@@ -17,6 +21,20 @@ namespace UnityEngine.EventSystems
 		public BaseEventData(EventSystem eventSystem) { }
 	}
 	public class PointerEventData : BaseEventData { public PointerEventData(EventSystem eventSystem) : base(eventSystem) { } }
+
+	public enum EventTriggerType { PointerDown = 2, PointerUp = 3 }
+
+	// Calls each entry's callback for the pointer events of its object.
+	public class EventTrigger : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
+	{
+		[Serializable] public class TriggerEvent : UnityEvent<BaseEventData> { }
+		[Serializable] public class Entry { public EventTriggerType eventID; public TriggerEvent callback = new TriggerEvent(); }
+		[SerializeField] List<Entry> m_Delegates = new List<Entry>();
+		public List<Entry> triggers { get => m_Delegates; set => m_Delegates = value; }
+		void Execute(EventTriggerType id, BaseEventData eventData) { foreach (Entry e in triggers) if (e.eventID == id) e.callback.Invoke(eventData); }
+		public virtual void OnPointerDown(PointerEventData eventData) => Execute(EventTriggerType.PointerDown, eventData);
+		public virtual void OnPointerUp(PointerEventData eventData) => Execute(EventTriggerType.PointerUp, eventData);
+	}
 
 	public class EventSystem : UIBehaviour
 	{
@@ -47,6 +65,8 @@ namespace UnityEngine.EventSystems
 		public static EventFunction<IDeselectHandler> deselectHandler { get; } = (h, d) => h.OnDeselect(d);
 		public static EventFunction<IPointerEnterHandler> pointerEnterHandler { get; } = (h, d) => h.OnPointerEnter((PointerEventData)d);
 		public static EventFunction<IPointerExitHandler> pointerExitHandler { get; } = (h, d) => h.OnPointerExit((PointerEventData)d);
+		public static EventFunction<IPointerDownHandler> pointerDownHandler { get; } = (h, d) => h.OnPointerDown((PointerEventData)d);
+		public static EventFunction<IPointerUpHandler> pointerUpHandler { get; } = (h, d) => h.OnPointerUp((PointerEventData)d);
 
 		// Calls the handler on every active, enabled component of the target that implements T.
 		public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
