@@ -50,6 +50,7 @@ public class FormList : TList
 		if(GetListName() != sName) return false;
 		
 		ListRefresh();
+		m_xTextFooterCount.text = m_xAdapter.GetItemCount().ToString();
 		
 		return true;
 	}

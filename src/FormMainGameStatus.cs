@@ -74,12 +74,11 @@ public class FormMainGameStatus : MonoBehaviour
 			datePrev = MainGame.me.Game.Time.Day;
 		}
 
-		// Only the minute is compared; a jump of exactly whole hours leaves the clock label stale
-		// until the minute changes.
-		if( timeMinutesPrev != MainGame.me.Game.Time.Minute )
+		// Hour and minute are compared as minutes of the day, so a jump of whole hours refreshes too.
+		if( timeMinutesPrev != MainGame.me.Game.Time.Hour * 60 + MainGame.me.Game.Time.Minute )
 		{
 			m_xTextTime.text = MainGame.me.Game.Time.ToString( "HH:mm" );
-			timeMinutesPrev = MainGame.me.Game.Time.Minute;
+			timeMinutesPrev = MainGame.me.Game.Time.Hour * 60 + MainGame.me.Game.Time.Minute;
 		}
 
 		// The wait flag is tracked beside speed because waiting swaps the readout without the

@@ -422,9 +422,9 @@ public class FormVehicleProperties : MonoBehaviourInputFocus
             buttonsToHide[i].gameObject.SetActive(false);
         }
 
-        // This compares the enum's numeric order, so statuses declared after Maintenance show the
-        // service person and all others the driver.
-        if ((int)xVehicle.m_eStatus > (int)EVehicleStatus.Maintenance)
+        // This compares the enum's numeric order, so Maintenance and the statuses declared after it
+        // show the service person and all others the driver.
+        if ((int)xVehicle.m_eStatus >= (int)EVehicleStatus.Maintenance)
         {
             UpdatePersonnel(xVehicle, xVehicle.m_xPersonnelService);
         }

@@ -174,6 +174,7 @@ public class MainGameMenu : MonoBehaviour
 		if (!MainMenu.m_bVisible)
 			MainMenu.gameObject.SetActive(true);
 
+		m_bGameActive = false;
 		StartCoroutine(UnloadScene(null, false));
 	}
 
@@ -382,7 +383,7 @@ public class MainGameMenu : MonoBehaviour
 				string[] languages = LocalizationManager.GetLanguages();
 				for(int i = 0; i < languages.Length; ++i)
 				{
-					if(languages[i] == MainOptionsManager.me.m_xOptions.m_sLanguage)
+					if(languages[i] == LocalizationManager.m_xActiveLanguage.m_sName)
 					{
 						currentLanguageIndex = i;
 						break;

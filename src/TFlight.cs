@@ -61,8 +61,8 @@ public class TFlight : TLink
 				continue;
 			if (m_eDirection == EFlightDirection.Departure && !xArea.Departure)
 				continue;
-			// A follow-me task is only possible when the airstrip has a taxi point; once one is
-			// kept, every task added after it is tagged PlaneTaxi.
+			// A follow-me task is only possible when the airstrip has a taxi point; only its work
+			// area is tagged PlaneTaxi.
 			if (xArea.Task == ETaskType.FollowMe)
 			{
 				if (m_xAirstrip.m_xTaxiTransform == null)
@@ -85,7 +85,7 @@ public class TFlight : TLink
 			xTask.m_xTimeStart = m_xTime.AddMinutes (xArea.WorkTimeStart);
 			xTask.m_xTimeEnd = m_xTime.AddMinutes (xArea.WorkTimeEnd);
 			xTask.AddTask (xArea.GetStartActionArea (m_eDirection), false, ETaskTag.None);
-			xTask.AddTask (xArea, true, m_bTaxiTask ? ETaskTag.PlaneTaxi : ETaskTag.None);
+			xTask.AddTask (xArea, true, xArea.Task == ETaskType.FollowMe ? ETaskTag.PlaneTaxi : ETaskTag.None);
             xTask.AddTask (xArea.GetEndActionArea (m_eDirection), false, ETaskTag.None);
             // Only the work area's end step is marked last; the remove-from-gate step after it is
             // not, so UpdateDoneCount counts a task as finished once the end step is done.

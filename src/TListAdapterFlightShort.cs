@@ -48,11 +48,11 @@ public class TListAdapterFlightShort : TListAdapter
   {
 		TFlight xFlight = m_axFlight[iIndex];
 		
-	  	// Don't update if nothing changed
-	  	if (!bInitialize && !xFlight.m_xChanged.isChanged) return;
+	  	// Don't update if nothing changed; user flights always update, their badges follow the clock
+	  	if (!bInitialize && !xFlight.m_xChanged.isChanged && !xFlight.m_bUserHandled) return;
 	  	
-	  	// The flag is cleared here, so later refreshes skip this row until the flight is marked
-	  	// changed again. Initial binds ignore the flag.
+	  	// The flag is cleared here, so later refreshes skip this row (unless it is a user flight)
+	  	// until the flight is marked changed again. Initial binds ignore the flag.
 	  	xFlight.m_xChanged.Reset();
 	  	
 		  // configure the node

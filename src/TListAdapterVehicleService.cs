@@ -119,8 +119,7 @@ public class TListAdapterVehicleService : TListAdapter
             OnItemClicked(m_axVehicle[iIndex], listItemObj, iIndex);
             });
 
-        // The raw enum name is shown here, not the localized text used by the other lists.
-        name.text = v.TaskType.ToString();
+        name.text = LocalizationManager.L(v.TaskType);
         licensePlate.text = v.m_sLicensePlate.Trim();
         year.text = v.m_iYear.ToString();
         kilometers.text = eMath.Num((int)v.m_fKm) + "km";

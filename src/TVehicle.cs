@@ -590,8 +590,8 @@ public class TVehicle
         }
         if (m_fKm >= m_fNextIncidentKm)
         {
-            // The upper bound is exclusive, so this gives enum values 7 through 11.
-            m_eIncident = (EVehicleIncident)UnityEngine.Random.Range(7, 12);
+            // The upper bound is exclusive, so Last + 1 lets every incident from First to Last occur.
+            m_eIncident = (EVehicleIncident)UnityEngine.Random.Range((int)EVehicleIncident.First, (int)EVehicleIncident.Last + 1);
         }
     }
 

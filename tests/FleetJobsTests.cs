@@ -222,6 +222,7 @@ public class FleetJobsTests
 		Assert.DoesNotContain(xPersonnel, Staffs.m_axAvailable);
 		Assert.False(Forms.formPersonnelProperties.isShown());
 		Assert.Equal(Staffs.m_axAvailable.Count, Forms.formList.transform.FindDeepChild("Content").GetComponentsInChildren<Button>().Length);
+		Assert.Contains("textFooterCount: " + Staffs.m_axAvailable.Count, Boot.Screen(xHost));
 	}
 
 	[Fact]
@@ -484,6 +485,7 @@ public class FleetJobsTests
 		ParkAt(xVehicle, EParkingUsage.GasStation);
 		xVehicle.m_fFuel = 5;
 		Click(xHost, "btnGasStation");
+		Assert.Contains("textName: " + LocalizationManager.L(xVehicle.TaskType), Boot.Screen(xHost));
 		Act(xHost, Forms.formGasStation, "AssignPlayer");
 		Act(xHost, Forms.formGasStation, "StartRefuel");
 
@@ -511,6 +513,7 @@ public class FleetJobsTests
 
 		Assert.Equal(EVehicleStatus.Maintenance, xVehicle.m_eStatus);
 		Assert.Same(Player, xVehicle.m_xPersonnelService);
+		Assert.Equal(Player.m_sName, Open(xHost, xVehicle).transform.FindDeepChild<TMP_Text>("textPersonnelName").text);
 		double fMoney = Money;
 		Run(xHost, () => !xVehicle.m_xTask.m_bActive);
 		Assert.Equal(1, xVehicle.m_fMaintenance);
@@ -787,7 +790,8 @@ public class FleetJobsTests
 		Assert.InRange(xVehicle.m_fNextIncidentKm, 1050, 1200);
 		xVehicle.m_fKm = 1200;
 		xVehicle.UpdateIncidents();
-		Assert.InRange(xVehicle.m_eIncident, EVehicleIncident.DPF, EVehicleIncident.Battery);
+		Assert.InRange(xVehicle.m_eIncident, EVehicleIncident.First, EVehicleIncident.Last);
+		Assert.Contains(EVehicleIncident.CoolantTemp, Enumerable.Range(0, 200).Select(i => { xVehicle.m_eIncident = EVehicleIncident.None; xVehicle.UpdateIncidents(); return xVehicle.m_eIncident; }).ToArray());
 
 		xVehicle.m_eIncident = EVehicleIncident.Battery;
 		FormVehicleProperties xForm = Open(xHost, xVehicle);

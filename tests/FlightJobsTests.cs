@@ -140,7 +140,13 @@ public class FlightJobsTests
 	[Fact]
 	public void J23_TheDayScheduleGivesTheGatePairedFlightsFrom6To20()
 	{
-		Start();
+		// A follow-me area listed first (under the stand's plane position), and a taxi point at each airstrip.
+		Start(xGate =>
+		{
+			World.Area(xGate, ETaskType.FollowMe, new Vector3(30, 0, 10), true, false).transform.SetParent(xGate.GetComponentInChildren<AirportGateSetup>().PlanePosition);
+			foreach (AirstripPart xPart in UnityEngine.Object.FindObjectsOfType<AirstripPart>())
+				new GameObject("Taxi").transform.SetParent(xPart.transform);
+		});
 		TFlight xPrevious = null;
 		foreach (TFlight xArrival in Flights.m_axFlight.Where(x => x.m_eDirection == EFlightDirection.Arrival))
 		{
@@ -152,7 +158,9 @@ public class FlightJobsTests
 			Assert.InRange((xDeparture.m_xTime - xArrival.m_xTime).TotalMinutes, 60, 75);
 			Assert.InRange((xArrival.m_xTime - (xPrevious ?? xArrival).m_xTime).TotalMinutes, xPrevious == null ? 0 : 30, 60);
 			xPrevious = xDeparture;
-			Assert.Equal(new[] { ETaskType.Bus, ETaskType.BaggageTransport }, xArrival.m_axTask.Select(x => x.m_xArea.Task));
+			Assert.Equal(new[] { ETaskType.FollowMe, ETaskType.Bus, ETaskType.BaggageTransport }, xArrival.m_axTask.Select(x => x.m_xArea.Task));
+			Assert.Equal(new[] { ETaskTag.PlaneTaxi, ETaskTag.None, ETaskTag.None }, xArrival.m_axTask.Select(x => x.m_axTask.First(t => t.m_bMainTask).m_eTag));
+			Assert.True(xArrival.m_bTaxiTask);
 			Assert.Equal(new[] { ETaskType.Bus }, xDeparture.m_axTask.Select(x => x.m_xArea.Task));
 		}
 		Assert.True(Flights.m_axFlight.Count >= 14);
@@ -201,6 +209,14 @@ public class FlightJobsTests
 		Assert.Same(s_xGate, GameBuilding.m_xActiveBuilding);
 		Assert.True(s_xGate.OrbitCamera.gameObject.activeSelf);
 		Assert.Contains("textName: Gate.Label A1", Boot.Screen(m_xHost));
+		// The task badges of a user flight follow the clock: both waiting tasks past their end.
+		TFlight xUser = Flights.m_axUserFlight.First(x => x.m_eDirection == EFlightDirection.Arrival);
+		Dock(xUser);
+		m_xHost.Frames(70);                     // the row drawn once more after docking (the list refreshes each second)
+		Game.Time = Game.Time.AddMinutes(40);
+		m_xHost.Frames(70);
+		Image xBadge = Forms.formFlightList.GetComponentsInChildren<ListAdapterFlightShortReferences>()[Flights.m_axFlight.IndexOf(xUser)].ImageTaskInfo[0];
+		Assert.Equal((TFlightTask.GetColor(EFlightTaskTimeStatus.VeryLate, true), "2"), (xBadge.color, xBadge.GetComponentInChildren<TMPro.TextMeshProUGUI>().text));
 	}
 
 	[Fact]
@@ -407,6 +423,7 @@ public class FlightJobsTests
 		Assert.Contains("textTitle: Game Over", Boot.Screen(m_xHost));
 		Confirm();
 		Boot.Until(m_xHost, () => MainGameMenu.me.MainMenu.m_bVisible && FlightManager.me == null, 200);
+		Assert.False(MainGameMenu.me.MainMenu.FindPage("Page_Main").FindButton("Continue").Enabled, "no game runs and no save exists");
 	}
 
 	[Fact]

@@ -222,9 +222,10 @@ public class MenuJobsTests
 		string[] asLanguages = LocalizationManager.GetLanguages();
 		Assert.Equal(5, asLanguages.Length);
 		Click(xHost, "Options");
+		Assert.Contains("Value: English", Boot.Screen(xHost));   // no language stored: the list shows the active one
 		Press(xHost, "Down", 4);
 		Press(xHost, "Right");
-		string sChosen = asLanguages[1];        // no language stored: the list starts at the first
+		string sChosen = asLanguages[(Array.IndexOf(asLanguages, "English") + 1) % 5];
 		Assert.Equal(sChosen, LocalizationManager.m_xActiveLanguage.m_sName);
 		Assert.Contains("Value: " + sChosen, Boot.Screen(xHost));
 
@@ -251,7 +252,7 @@ public class MenuJobsTests
 			int iDeutsch = Array.IndexOf(asLanguages, "Deutsch"), iKlingon = Array.IndexOf(asLanguages, "Klingon");
 			Click(xHost, "Options");
 			Press(xHost, "Down", 4);
-			Press(xHost, "Right", iDeutsch == 0 ? 3 : iDeutsch);   // no language stored: the list starts at 0
+			Press(xHost, "Right", (iDeutsch + 3 - Array.IndexOf(asLanguages, "English")) % 3);   // the list starts at the active English
 			Assert.Equal("Deutsch", LocalizationManager.m_xActiveLanguage.m_sName);
 			Press(xHost, (iDeutsch + 1) % 3 == iKlingon ? "Right" : "Left");
 			Assert.Equal("English", LocalizationManager.m_xActiveLanguage.m_sName);

@@ -61,9 +61,14 @@ public class StartJobsTests
 	public void J19_NextDayEndsTheDayAndShowsTheFlightSetup()
 	{
 		ConsoleHost xHost = Running();
+		MainGame.me.Game.Time = MainGame.me.Game.Time.Date.AddHours(19.99);   // the label at 19:59, then 20:00
+		xHost.Frames(1);
+		MainGame.me.Game.Time = MainGame.me.Game.Time.Date.AddHours(20);
+		xHost.Frames(1);
 		xHost.Execute("press GameNextDay");
 		Boot.Until(xHost, () => MainGame.me.Game.day == 1 && FormManager.me.formFlightsSetup.isShown(), 300);
 		Assert.Equal(TGame.GAME_START_HOUR, MainGame.me.Game.Time.Hour);
+		Assert.Contains("textTime: 06:00", Boot.Screen(xHost));    // from 20:00: a jump of whole hours
 	}
 
 	[Fact]
