@@ -137,9 +137,10 @@ public class RoadNavigation : MonoBehaviour
 	//----------------------------------------------------------
 	/// <summary>
 	/// Turns a corner path into drivable pieces on the ground plane (x, z): straight lines joined by
-	/// arcs of fRadius, each arc touching both lines of its corner. Null when fewer than two
-	/// distinct points are given, when the path turns straight back, or when a segment is too
-	/// short to hold the arcs at its two ends.
+	/// arcs of fRadius, each arc touching both lines of its corner. A segment too short to hold the
+	/// arcs at its two ends shrinks them (with their radii) until they fit; a turn straight back
+	/// turns on a circle, over a point two radii to the left. Null when fewer than two distinct
+	/// points are given.
 	/// </summary>
 	public static TNavigationPiece[] SmoothenPath( List<TNavigationPoint> axPath, float fRadius )
 	{
@@ -155,6 +156,18 @@ public class RoadNavigation : MonoBehaviour
 			}
 		}
 
+		// A turn straight back becomes two right-angled corners that turn on one circle.
+		for( int i = 1; i < avPoint.Count - 1; i++ )
+		{
+			Vector2			v0 = ( avPoint[ i ] - avPoint[ i - 1 ] ).normalized;
+			Vector2			v1 = ( avPoint[ i + 1 ] - avPoint[ i ] ).normalized;
+
+			if( Mathf.Acos( Mathf.Clamp( v0.x * v1.x + v0.y * v1.y, -1f, 1f ) ) > Mathf.PI - 0.01f )
+			{
+				avPoint.Insert( i + 1, avPoint[ i ] + new Vector2( -v0.y, v0.x ) * 2f * Mathf.Max( fRadius, 0f ) );
+			}
+		}
+
 		int				n = avPoint.Count;
 
 		if( n < 2 )
@@ -165,6 +178,7 @@ public class RoadNavigation : MonoBehaviour
 		// An arc turning by angle a touches its two lines r * tan(a/2) before and after the corner,
 		// e.g. a right angle with radius 3 takes 3 units off each line.
 		float[]			afTangent = new float[ n ];
+		float[]			afRadius = new float[ n ];
 
 		for( int i = 1; i < n - 1; i++ )
 		{
@@ -172,19 +186,20 @@ public class RoadNavigation : MonoBehaviour
 			Vector2			v1 = ( avPoint[ i + 1 ] - avPoint[ i ] ).normalized;
 			float			fAngle = Mathf.Acos( Mathf.Clamp( v0.x * v1.x + v0.y * v1.y, -1f, 1f ) );
 
-			if( fAngle > Mathf.PI - 0.01f )
-			{
-				return null;
-			}
-
-			afTangent[ i ] = Mathf.Max( fRadius, 0f ) * (float)Math.Tan( fAngle * 0.5f );
+			afRadius[ i ] = Mathf.Max( fRadius, 0f );
+			afTangent[ i ] = afRadius[ i ] * (float)Math.Tan( fAngle * 0.5f );
 		}
 
+		// Arcs too long for their segment shrink, radius and all, to the largest that fits, e.g.
+		// radius 8 at a right angle after a lead-in of 5 turns with radius 5.
 		for( int i = 1; i < n; i++ )
 		{
-			if( afTangent[ i - 1 ] + afTangent[ i ] > ( avPoint[ i ] - avPoint[ i - 1 ] ).magnitude + 0.001f )
+			float			fFit = ( avPoint[ i ] - avPoint[ i - 1 ] ).magnitude / ( afTangent[ i - 1 ] + afTangent[ i ] + 0.001f );
+
+			for( int j = i - 1; j <= i && fFit < 1f; j++ )
 			{
-				return null;
+				afTangent[ j ] *= fFit;
+				afRadius[ j ] *= fFit;
 			}
 		}
 
@@ -211,7 +226,7 @@ public class RoadNavigation : MonoBehaviour
 			Vector2			vNormal = fCross > 0f ? new Vector2( -v0.y, v0.x ) : new Vector2( v0.y, -v0.x );
 
 			AddLine( axPiece, vCurrent, vArc0 );
-			axPiece.Add( new TNavigationArc( vArc0 + vNormal * fRadius, vArc0, vArc1 ) );
+			axPiece.Add( new TNavigationArc( vArc0 + vNormal * afRadius[ i ], vArc0, vArc1 ) );
 			vCurrent = vArc1;
 		}
 

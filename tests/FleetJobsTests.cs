@@ -385,7 +385,13 @@ public class FleetJobsTests
 	{
 		ConsoleHost xHost = Fleet();
 		TVehicle xVehicle = Rented;
-		HireWorking(xHost).AssignVehicleDriving(xVehicle);
+		TPersonnel xDriver = HireWorking(xHost);
+		// The player drove it off and left it facing north, away from the road behind it.
+		Act(xHost, Open(xHost, xVehicle), "Drive");
+		xVehicle.m_xVehicle.transform.position = new Vector3(0, 0, 70);
+		xVehicle.m_xVehicle.transform.forward = Vector3.forward;
+		Click(xHost, "btnHome");
+		xDriver.AssignVehicleDriving(xVehicle);
 		Act(xHost, Open(xHost, xVehicle), "Drive to Refuel");
 
 		ParkingSpace xSpace = xVehicle.m_xParkingSpace;

@@ -182,6 +182,15 @@ public class FlightJobsTests
 		Assert.False(Forms.formFlightsSetup.isShown());
 		Assert.Equal(EAdminGroup.HQ, Forms.formAdministration.SelectedGroup);
 		Assert.Equal((2, 3), ((int)Private(Statistics.Instance, "dayFlightCount"), (int)Private(Statistics.Instance, "dayTaskCount")));
+		m_xHost.Execute("press GameNextDay");
+		Confirm();
+		Boot.Until(m_xHost, () => Game.day == 1 && Forms.formFlightsSetup.isShown(), 300);
+		Assert.NotEmpty(Flights.m_axUserFlight);
+		m_xHost.Frames(30);
+		m_xHost.Execute("press Cancel");
+		Confirm();
+		Assert.Empty(Flights.m_axUserFlight);
+		Assert.DoesNotContain(Flights.m_axAvailableFlight, x => x.m_bUserHandled);
 	}
 
 	[Fact]
@@ -234,10 +243,15 @@ public class FlightJobsTests
 		Assert.Same(xBus.m_xVehicle, Task(xFlight, ETaskType.Bus).m_xVehicle);
 		Assert.Same(Task(xFlight, ETaskType.Bus), xBus.m_xTask.m_xFlightTask);
 		Assert.False(Task(xFlight, ETaskType.Bus).m_bAI);
+		// The player left it facing north, the road straight behind it: it turns round on a circle.
+		xBaggage.m_xVehicle.transform.position = new Vector3(0, 0, 70);
+		xBaggage.m_xVehicle.transform.forward = Vector3.forward;
 		xBaggage.AssignVehicleDriving(PersonnelManager.me.m_axAvailable[0]);
 		TFlightTask xTask = Task(xFlight, ETaskType.BaggageTransport);
 		AssignVehicle(xTask, xBaggage);
 		Assert.True(xTask.m_bAI);
+		TNavigationPiece[] axPath = xBaggage.m_xVehicle.m_xAIVehicle.m_xGameAIVehicle.m_axPath;
+		Assert.All(Enumerable.Range(1, axPath.Length - 1), i => Assert.True(Vector3.Dot(axPath[i - 1].TangentEnd(), axPath[i].Tangent(0)) > 0.99f, "kink at " + axPath[i].PositionStart()));
 		RunUntil(() => xTask.GetActiveTask().m_eStatus >= ETaskStatus.PerformingTask);
 		Assert.True((xBaggage.m_xVehicle.transform.position - xTask.m_xArea.transform.position).magnitude < 2);
 	}
