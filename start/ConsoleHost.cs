@@ -144,7 +144,9 @@ public class ConsoleHost
 		}
 		foreach (Button xButton in UnityEngine.Object.FindObjectsOfType<Button>())
 		{
-			if (xButton.interactable)
+			// A menu button is greyed out by its image swap, not by the Button.
+			ButtonImageSwap xSwap = xButton.GetComponent<ButtonImageSwap>();
+			if (xButton.interactable && (xSwap == null || xSwap.Enabled))
 				m_xOut.WriteLine("[Button] " + xButton.gameObject.name);
 		}
 		foreach (TMP_Text xText in UnityEngine.Object.FindObjectsOfType<TMP_Text>())
