@@ -105,32 +105,36 @@ public class ConsoleHost
 	/// <summary>The active, interactable button of that name is pressed by the pointer, held for iFrames frames and released.</summary>
 	public bool Hold(string sName, int iFrames)
 	{
-		foreach (Button xButton in UnityEngine.Object.FindObjectsOfType<Button>())
-		{
-			if (xButton.gameObject.name != sName || !xButton.gameObject.activeInHierarchy || !xButton.interactable)
-				continue;
-			PointerEventData xData = new PointerEventData(EventSystem.current);
-			xButton.Select();
-			ExecuteEvents.Execute(xButton.gameObject, xData, ExecuteEvents.pointerDownHandler);
-			Frames(iFrames);
-			ExecuteEvents.Execute(xButton.gameObject, xData, ExecuteEvents.pointerUpHandler);
-			return true;
-		}
-		return false;
+		Button xButton = FindButton(sName);
+		if (xButton == null)
+			return false;
+		PointerEventData xData = new PointerEventData(EventSystem.current);
+		xButton.Select();
+		ExecuteEvents.Execute(xButton.gameObject, xData, ExecuteEvents.pointerDownHandler);
+		Frames(iFrames);
+		ExecuteEvents.Execute(xButton.gameObject, xData, ExecuteEvents.pointerUpHandler);
+		return true;
 	}
 
 	/// <summary>The active, interactable button of that name is selected and clicked, as the pointer would.</summary>
 	public bool Click(string sName)
 	{
+		Button xButton = FindButton(sName);
+		if (xButton == null)
+			return false;
+		xButton.Select();
+		xButton.onClick.Invoke();
+		return true;
+	}
+
+	Button FindButton(string sName)
+	{
 		foreach (Button xButton in UnityEngine.Object.FindObjectsOfType<Button>())
 		{
-			if (xButton.gameObject.name != sName || !xButton.gameObject.activeInHierarchy || !xButton.interactable)
-				continue;
-			xButton.Select();
-			xButton.onClick.Invoke();
-			return true;
+			if (xButton.gameObject.name == sName && xButton.gameObject.activeInHierarchy && xButton.interactable)
+				return xButton;
 		}
-		return false;
+		return null;
 	}
 
 	/// <summary>Prints the active forms, the active interactable buttons and each active text's object name and text.</summary>
