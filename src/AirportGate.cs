@@ -204,10 +204,10 @@ public class AirportGate : GameBuilding
 					}
 				}
 			}
-			// The local pose is captured before reparenting and reapplied after, so the clone
-			// keeps the template's offset relative to this gate rather than its world pose.
-			Vector3 localPosition = newGateSetup.transform.localPosition;
-			Vector3 localEulerAngles = newGateSetup.transform.localEulerAngles;
+			// The pose relative to the template gate is captured before reparenting and reapplied
+			// as local after, so the clone keeps the template's offset relative to this gate rather than its world pose.
+			Vector3 localPosition = TemplateGate.transform.InverseTransformPoint(newGateSetup.transform.position);
+			Vector3 localEulerAngles = (Quaternion.Inverse(TemplateGate.transform.rotation) * newGateSetup.transform.rotation).eulerAngles;
 			newGateSetup.transform.SetParent(this.transform);
 			newGateSetup.transform.localPosition = localPosition;
 			newGateSetup.transform.localEulerAngles = localEulerAngles;
