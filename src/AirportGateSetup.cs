@@ -22,14 +22,15 @@ public class AirportGateSetup : MonoBehaviourLink
 
 	public void Initialize()
 	{
+		// The sky bridge is searched under the parent gate, not under this setup. A setup restored
+		// by LoadData is already initialized, and only gets its parent gate after loading.
+		this.m_xSkyBridge = base.transform.parent.GetComponentInChildren<SkyBridge>();
 		if (this.initialized)
 		{
 			return;
 		}
 		this.initialized = true;
 		this.m_axActionArea = base.GetComponentsInChildren<ActionArea>();
-		// The sky bridge is searched under the parent gate, not under this setup.
-		this.m_xSkyBridge = base.transform.parent.GetComponentInChildren<SkyBridge>();
 		Reset();
 	}
 
