@@ -87,6 +87,12 @@ public class FocusManager
 		// Does nothing while no panel is focused; otherwise focus goes to whatever is then on top
 		// of the stack.
 		m_axStack.Remove(xReleaseFocus);
+
+		if (m_axStack.Count == 0)
+		{
+			m_xActiveInputFocus.SetFocus(false);
+			m_xActiveInputFocus = null;
+		}
 		
 		ActivateFocus();
 	}
@@ -125,8 +131,8 @@ public class FocusManager
 			{
 				case EInputAction.Left:		fCurrentDot = -xVector.x;		break;
 				case EInputAction.Right:	fCurrentDot =  xVector.x;		break;
-				case EInputAction.Up:		fCurrentDot = -xVector.y;		break;
-				case EInputAction.Down:		fCurrentDot =  xVector.y;		break;
+				case EInputAction.Up:		fCurrentDot =  xVector.y;		break;
+				case EInputAction.Down:		fCurrentDot = -xVector.y;		break;
 			}
 
 			if (fCurrentDot > 0.0f)
