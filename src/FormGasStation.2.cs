@@ -159,6 +159,8 @@ public class TGasStationPersonnel
                 else
                 {
                     m_xPersonnelSliderProgress.transform.parent.gameObject.SetActive( false );
+                    m_xPersonnelLabel1.gameObject.SetActive( true );
+                    m_xPersonnelText1.gameObject.SetActive( true );
                     m_xPersonnelLabel1.text = LocalizationManager.L( "Idle" );
                     m_xPersonnelText1.text = LocalizationManager.L( sText1 );
                 }
@@ -287,10 +289,10 @@ public class FormGate : TList
     {
         if( m_iActiveIndex < 0 || m_iActiveIndex >= m_axTask.Count ) { return false; }
         TFlightTask xTask = m_axTask[m_iActiveIndex];
-        // A higher set bit makes m_iListButtons larger than the current bit alone, e.g. selected 1
-        // (value 2) and buttons 0b1010 (10) gives 2 < 10. The cap at 3 keeps the step from going
-        // past the buy button at index 4.
-        return m_iSelectedButton < 3 && ( 1 << m_iSelectedButton ) < xTask.m_iListButtons;
+        // Shifting out the current bit and all below leaves a nonzero value only when a higher bit
+        // is set, e.g. selected 1 and buttons 0b1010 gives 0b10. The cap at 3 keeps the step from
+        // going past the buy button at index 4.
+        return m_iSelectedButton < 3 && ( xTask.m_iListButtons >> ( m_iSelectedButton + 1 ) ) > 0;
     }
 
     bool MoveButtonLeft()
