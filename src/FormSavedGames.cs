@@ -87,10 +87,8 @@ public class FormSavedGames : MonoBehaviourInputFocus
         if (newGameButton != null)
         {
             newGameButton.gameObject.SetActive(currentAction == SaveAction.Save);
-            // childCount counts every child of saveGameList: the New Game button itself, the save
-            // entries and any "No results" entry. Destroyed entries also stay counted until the
-            // end of the frame, because Unity defers Destroy.
-            newGameButton.interactable = (saveGameList.childCount <= MAX_SAVE_SLOTS);
+            // Only the save entries count, not the New Game button or a "No results" entry.
+            newGameButton.interactable = (savedGames.Count < MAX_SAVE_SLOTS);
 
             // Focus only moves on an actual mode change, so re-applying the same mode keeps the
             // player's current selection.
@@ -319,7 +317,7 @@ public class FormSavedGames : MonoBehaviourInputFocus
             // Add event
         newGameButton.onClick.AddListener(delegate 
             {
-                if (currentAction == SaveAction.Save && newSaveFileDefinition == null && saveGameList.childCount <= MAX_SAVE_SLOTS)
+                if (currentAction == SaveAction.Save && newSaveFileDefinition == null && savedGames.Count < MAX_SAVE_SLOTS)
                 {
                     MainGameMenu.me.LoadingSpinner.SetActive(true);
                     MainGameMenu.me.HelpIcons.SetActive(false);
@@ -345,7 +343,7 @@ public class FormSavedGames : MonoBehaviourInputFocus
             // interactability are applied again here.
             newBtn.SetActive(currentAction == SaveAction.Save);
             
-            newGameButton.interactable = (saveGameList.childCount <= MAX_SAVE_SLOTS);
+            newGameButton.interactable = (savedGames.Count < MAX_SAVE_SLOTS);
         }
         else
         {
@@ -409,7 +407,7 @@ public class FormSavedGames : MonoBehaviourInputFocus
             {
                 newGameButton.gameObject.SetActive(currentAction == SaveAction.Save);
                 // Six is the same limit as MAX_SAVE_SLOTS. This check uses the result count, while
-                // SetSaveAction and Start use childCount.
+                // SetSaveAction and Start use the save entries.
                 newGameButton.interactable = (searchResults == null || searchResults.Count < 6);
             }
 
