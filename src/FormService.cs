@@ -950,6 +950,8 @@ public class TServicePersonnel
                 else
                 {
                     m_xPersonnelSliderProgress.transform.parent.gameObject.SetActive(false);
+                    m_xPersonnelLabel1.gameObject.SetActive(true);
+                    m_xPersonnelText1.gameObject.SetActive(true);
                     m_xPersonnelLabel1.text = LocalizationManager.L("Idle");
                     m_xPersonnelText1.text = LocalizationManager.L(sStatus);
                 }
