@@ -134,7 +134,9 @@ public class MainGame : MonoBehaviour
 				parkingSpace.Park(v);
 			}
 
-			TutorialManager.SetTutorialsActive(MainOptionsManager.me.m_xOptions.m_bTutorials);
+			if (MainOptionsManager.me != null) {
+				TutorialManager.SetTutorialsActive(MainOptionsManager.me.m_xOptions.m_bTutorials);
+			}
 
 			if (TutorialManager.TutorialsActive)
 			{
