@@ -158,9 +158,8 @@ public class MainMenu : MonoBehaviourInputFocus
         }
 
         MenuPage xPage = m_axNavigationPage[m_axNavigationPage.Count - 1];
-        // Removes the first matching entry; if a page appears twice in history, an earlier copy
-        // goes, not the last one.
-        m_axNavigationPage.Remove(xPage);
+        // Removes the last entry, so earlier copies of the same page stay in history.
+        m_axNavigationPage.RemoveAt(m_axNavigationPage.Count - 1);
 
         Navigate(xPage, false);
     }
@@ -251,6 +250,7 @@ public class MainMenu : MonoBehaviourInputFocus
         if (bInstant)
         {
             gameObject.SetActive(false);
+            navigationInProgress = false;
         }
         else
         {
