@@ -35,9 +35,9 @@ public class MultiDoors : MonoBehaviour
     void Update()
 	{
         if (Locked) return;
-        // Auto-open only works while a camera is currently rendering.
-        if ( !AutoOpen ) return; if( Camera.current == null ) return;
-		Vector3 vCamPos = Camera.current.transform.position;
+        // Auto-open only works while a main camera exists.
+        if ( !AutoOpen ) return; if( Camera.main == null ) return;
+		Vector3 vCamPos = Camera.main.transform.position;
 		float l = ( vCamPos - transform.position ).magnitude;
 		// Open within 50 units, close beyond 60; between them the door keeps its state, which
 		// avoids flicker at the boundary.
