@@ -176,8 +176,8 @@ public class ParkingSpace : MonoBehaviourLink
 	public void HideArea()
 	{
 		if( m_xMarker == null ) return;
-		// Only the marker component is destroyed, not its GameObject.
-		Destroy( m_xMarker );
+		// The whole marker GameObject is destroyed.
+		Destroy( m_xMarker.gameObject );
 		m_xMarker = null;
 	}
 
