@@ -91,9 +91,9 @@ public class SkeletonModifier : VehicleSwitch
 				return;
 			}
 		}
-		// Player input moves only the active vehicle's parts; neutral and source motion still runs
+		// Player input moves only the active vehicle's parts; neutral, AI and source motion still runs
 		// for others.
-		if( !m_bMovingIntoNeutral && m_xVehicle != Vehicle.m_xActiveVehicle && ( SourceModifier == null || !SourceModifier.m_bMovingIntoNeutral ) ) return;
+		if( !m_bMovingIntoNeutral && !m_bAIControl && m_xVehicle != Vehicle.m_xActiveVehicle && ( SourceModifier == null || !SourceModifier.m_bMovingIntoNeutral ) ) return;
 
 		float fDelta = Speed * MainGame.me.Game.GetDeltaTime;
 		float fOldValue = Value;
