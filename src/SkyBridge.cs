@@ -193,10 +193,7 @@ public class SkyBridge : MonoBehaviourInputFocus, ILink
 		m_xInitialPos = ((Component)Drive).transform.position - base.transform.position;
 		// A bridge restored by LoadData keeps its saved immobilized state; only a fresh bridge
 		// starts immobilized.
-		if (!loaded)
-		{
-			Immobilize(bImmobilize: true);
-		}
+		Immobilize(bImmobilize: !loaded || immobilized);
 		TSaveLoadManager.Register(this);
 		// The vehicle is re-registered under the bridge's own id, so both save entries share one
 		// id; an earlier non-empty id is unregistered first so it does not linger.
