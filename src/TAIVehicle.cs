@@ -124,10 +124,10 @@ public class TAIVehicle
             Collider[] xVehicleColliders = m_xAIVehicle.GetComponentsInChildren<Collider>();
             if (xVehicleColliders != null && xVehicleColliders.Length > 0)
             {
-                // Bounds start at the origin with zero size, and Encapsulate grows them to the
-                // colliders. The extents cover the world origin as well as the colliders, and are
-                // later used as the half-size of the respawn overlap box.
-                vehicleBounds.center = Vector3.zero;
+                // Bounds start at the first collider's center with zero size, and Encapsulate grows
+                // them to the colliders. The extents are later used as the half-size of the respawn
+                // overlap box.
+                vehicleBounds.center = xVehicleColliders[0].bounds.center;
                 vehicleBounds.extents = Vector3.zero;
                 for (int i = 0; i < xVehicleColliders.Length; i++)
                     vehicleBounds.Encapsulate(xVehicleColliders[i].bounds);
@@ -271,11 +271,11 @@ public class TAIVehicle
 
     public void SimulateDrive()
     {
-        // Jumps to the last piece and places the vehicle there. m_fSegmentPos is set from the path
-        // length rather than zero, so the sampled point clamps to the path end.
+        // Jumps to the last piece and places the vehicle there. m_fSegmentPos is set to the piece
+        // length, so the sampled point is the path end.
         m_iSegmentIndex = m_axPath.Length - 1;
         m_fSegmentLength = m_axPath[m_iSegmentIndex].Length();
-        m_fSegmentPos = m_fPathLength - m_fSegmentLength;
+        m_fSegmentPos = m_fSegmentLength;
         m_fPathPos = m_fPathLength;
         SetupFinalPosition();
         m_bDone = true;
@@ -757,16 +757,20 @@ public class TAIVehicle
     {
         for (int i = m_iSegmentIndex + 1; i < m_axPath.Length - 1; i++)
         {
-            Vector3 vPos = MainGame.PutOnGround((Vector3)m_axPath[i].Position(0.0f), true);
-            Vector3 vTangent = (Vector3)m_axPath[i].Tangent(0.0f);
+            Vector3 vPos = MainGame.PutOnGround(eMath.Vec3D(m_axPath[i].Position(0.0f), 0.0f), true);
+            Vector3 vTangent = eMath.Vec3D(m_axPath[i].Tangent(0.0f), 0.0f);
             Vector3 vNTangent = vTangent.normalized;
             Vector3 vSpawnPos = vPos - vNTangent * m_fVehicleLength;
             Vector3 vCheckPos = vSpawnPos - Vector3.up * m_xAIVehicle.AxisRear.transform.localPosition.y + vNTangent * m_fVehicleReadAxisLength;
-            // LAYER_CAR is passed directly as the layer mask argument.
-            if (!Physics.CheckBox(vCheckPos, vehicleBounds.extents, Quaternion.identity, LAYER_CAR))
+            // LAYER_CAR is converted to a layer mask for the check.
+            if (!Physics.CheckBox(vCheckPos, vehicleBounds.extents, Quaternion.identity, 1 << LAYER_CAR))
             {
                 m_fSegmentPos = 0f;
                 m_iSegmentIndex = i;
+                m_fSegmentLength = m_axPath[i].Length();
+                m_fPathPos = 0f;
+                for (int j = 0; j < i; j++)
+                    m_fPathPos += m_axPath[j].Length();
                 idleTimeS = 0.0f;
                 SetupFinalPosition();
                 return;
