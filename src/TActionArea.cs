@@ -118,10 +118,14 @@ public class TActionArea
                     float  fMinDist = 0f;
                     ActionArea  xPickedArea = null;
 
-                    // Availability is not checked here; the area nearest the flight's airstrip
+                    // Unavailable areas are skipped; the area nearest the flight's airstrip
                     // taxi point wins, with ties kept by the first found.
                     foreach (ActionArea xArea in m_xSourceArea.m_xTaskArea.m_axActionArea)
                     {
+                        if (!xArea.isAreaAvailable(xTask.m_xFlightTask.m_xVehicle))
+                        {
+                            continue;
+                        }
                         float fDist = (xArea.transform.position - xTask.m_xFlightTask.m_xFlight.m_xAirstrip.m_xTaxiTransform.position).magnitude;
                         if (xPickedArea == null || fDist < fMinDist)
                         {
