@@ -232,7 +232,7 @@ public class TFlightTask : TLink
         else
         {
             TFlightTask xWorkDependendTask = m_xFlight.FindAreaTask(m_xArea.WorkDependendArea);
-            if( xWorkDependendTask == null || xWorkDependendTask.m_bCanceled  || xWorkDependendTask.m_bCompleted)
+            if( xWorkDependendTask == null || xWorkDependendTask.m_bCanceled  || xWorkDependendTask.m_bCompleted || xWorkDependendTask.m_xVehicle == null)
             {
                 return;
             }
