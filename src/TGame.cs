@@ -90,6 +90,10 @@ public class TGame
 		// above 1.
 		int levelStart = NextLevelXP(Level - 1);
 		int levelRange = NextLevelXP() - levelStart;
+		if (levelRange <= 0)
+		{
+			return 1f;
+		}
 
         return (float)(XP - levelStart) / (float)levelRange;
     }
