@@ -540,7 +540,7 @@ public class TGameState
 				if (registeredVehicle != null)
 				{
 					registeredVehicle.LoadData(vehicleData);
-					vehicles.Add(registeredVehicle);
+					if (vehicles.Contains(registeredVehicle) == false) { vehicles.Add(registeredVehicle); }
 
 					AIVehicle aiVehicle = registeredVehicle.GetComponent<AIVehicle>();
 					if (aiVehicle != null)
@@ -636,7 +636,7 @@ public class TGameState
 				if (registeredPlane != null)
 				{
 					registeredPlane.LoadData(planeData);
-					planes.Add(registeredPlane);
+					if (planes.Contains(registeredPlane) == false) { planes.Add(registeredPlane); }
 
 					AIVehicle aiVehicle = registeredPlane.GetComponent<AIVehicle>();
 					if (aiVehicle != null)
