@@ -105,6 +105,11 @@ public class TGate
 
 	public TVehicle VehicleJobAvailable()
 	{
+		if (m_xGate.Parking == null)
+		{
+			return null;
+		}
+
 		foreach (ParkingSpace xSpace in m_xGate.Parking.m_axParkingSpace)
 		{
 			if (xSpace.m_xParkedVehicle != null && xSpace.m_xParkedVehicle.m_eStatus == EVehicleStatus.Parked)
