@@ -201,6 +201,8 @@ public class TGatePersonnel
 				else
 				{
 					m_xPersonnelSliderProgress.transform.parent.gameObject.SetActive(false);
+					m_xPersonnelLabel1.gameObject.SetActive(true);
+					m_xPersonnelText1.gameObject.SetActive(true);
 					m_xPersonnelLabel1.text = LocalizationManager.L("Idle");
 					m_xPersonnelText1.text = LocalizationManager.L(sActionText);
 				}
