@@ -46,8 +46,8 @@ public class TVehicleUpgradeLevel
   }
 
   /// <summary>
-  /// Builds the tooltip text for this upgrade level. Each factor line assigns sToolTip rather than
-  /// appending to it, so only the last factor that differs from 0 and 1 remains in the text.
+  /// Builds the tooltip text for this upgrade level. Each factor that differs from 0 and 1 is
+  /// appended to sToolTip, separated by ", ".
   /// </summary>
   public string GetToolTip(bool bMoreInfo = false, bool bRequirements = false)
   {
@@ -56,15 +56,15 @@ public class TVehicleUpgradeLevel
     if ((SpeedFactor != 0) && (SpeedFactor != 1))
       sToolTip = "SpeedFactor " + FactorNum(SpeedFactor);
     if ((FuelConsumptionFactor != 0) && (FuelConsumptionFactor != 1))
-      sToolTip = "FuelConsumptionFactor " + FactorNum(FuelConsumptionFactor);
+      sToolTip += (sToolTip.Length > 0 ? ", " : "") + "FuelConsumptionFactor " + FactorNum(FuelConsumptionFactor);
     if ((BrakeFactor != 0) && (BrakeFactor != 1))
-      sToolTip = "BrakeFactor " + FactorNum(BrakeFactor);
+      sToolTip += (sToolTip.Length > 0 ? ", " : "") + "BrakeFactor " + FactorNum(BrakeFactor);
     if ((CapacityFactor != 0) && (CapacityFactor != 1))
-      sToolTip = "CapacityFactor " + FactorNum(CapacityFactor);
+      sToolTip += (sToolTip.Length > 0 ? ", " : "") + "CapacityFactor " + FactorNum(CapacityFactor);
     if ((ReliabilityModifier != 0) && (ReliabilityModifier != 1))
-      sToolTip = "ReliabilityModifier " + FactorNum(ReliabilityModifier);
+      sToolTip += (sToolTip.Length > 0 ? ", " : "") + "ReliabilityModifier " + FactorNum(ReliabilityModifier);
     if ((TireFactor != 0) && (TireFactor != 1))
-      sToolTip = "TireFactor " + FactorNum(TireFactor);
+      sToolTip += (sToolTip.Length > 0 ? ", " : "") + "TireFactor " + FactorNum(TireFactor);
 
     // UpgradeTime is appended as it stands, with "h" after it. Example: 30 gives ". Est time
     // 30h.".
