@@ -946,7 +946,7 @@ public class Vehicle : MonoBehaviourInputFocus, ILink
             fWant = TopSpeedReverse;
         }
 
-        if (VehicleHud.SwitchBoard.isInNeutral() == false)
+        if (VehicleHud != null && VehicleHud.SwitchBoard.isInNeutral() == false)
         {
             fWant = TopSpeedWhenNotInNeutral;
         }
@@ -1152,9 +1152,6 @@ public class Vehicle : MonoBehaviourInputFocus, ILink
                 m_fSteering = fSteering;
             }
         }
-
-        if (Skidmarks == null)
-            return;
 
 		// Number of skidmarksections.
         int aiSkids = 0;
