@@ -275,7 +275,7 @@ public class VehicleCollisionAvoidanceHelper : MonoBehaviour {
 				bool canCollideWithThis = false;
 
 				// Ignore the vehicle this plane is attached to
-				if(parentPlane != null && parentPlane.m_xAttachedCarrier != null && parentPlane.m_xAttachedCarrier.gameObject == helperVehicle.gameObject){
+				if(parentPlane != null && parentPlane.m_xAttachedCarrier != null && helperVehicle != null && parentPlane.m_xAttachedCarrier.gameObject == helperVehicle.gameObject){
 					canCollideWithThis = true;
 				}
 
