@@ -323,7 +323,7 @@ public class VehicleManager : MonoBehaviour
 		xVehicle.m_bOwned	= true;
 		m_axAvailable.Remove(xVehicle);
 		m_axVehicle.Add(xVehicle);
-		// Nothing here checks funds before paying for a purchase. The game-over check below runs
+		// Funds were checked when VehicleBuyQuery opened the confirm. The game-over check below runs
 		// after the payment.
 		MainGame.me.Game.Pay(xVehicle.m_fPrice);
 		MainGame.me.ledger.BuyVehicle(xVehicle, xVehicle.m_fPrice);
@@ -352,6 +352,12 @@ public class VehicleManager : MonoBehaviour
 
 	public void VehicleBuyQuery(TVehicle xVehicle)
 	{
+		if(!MainGame.me.Game.CanPay(xVehicle.m_fPrice))
+		{
+			FormManager.me.formWarning.Show(LocalizationManager.L("Buy"), LocalizationManager.L("NoFundsForBuyX", eMath.NumToCurrency((int)xVehicle.m_fPrice), string.Empty, string.Empty, string.Empty), EWarningType.Error);
+			return;
+		}
+
 		ParkingSpace xSpace = MainGame.me.FindParkingSpace(xVehicle.VehicleSize, EParkingUsage.NewVehicles);
 		if(xSpace == null)
 		{
