@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Text;
+using System.Globalization;
 using System.Reflection;
 using System.Collections.Generic;
 using System.Collections;
@@ -100,15 +101,15 @@ namespace torralor
 
 				if( sType == "Vector3" )
 				{
-					// Expects "(x, y, z)" as Vector3.ToString writes it; anything other than three
-					// parts is reported and yields null.
+					// Expects "(x, y, z)" with invariant-culture numbers as the writer writes it; anything
+					// other than three parts is reported and yields null.
 					string[] asPos = sValue.Trim( new char[] { '(' } ).Trim( new char[] { ')' } ).Trim().Split( new char[] { ',' } );
 					if( asPos.Length != 3 )
 					{
 						xObject.m_xReader.Error( "Invalid Vector3 value '" + sValue + "'" );
 						return null;
 					}
-					return new Vector3( float.Parse( asPos[ 0 ] ), float.Parse( asPos[ 1 ] ), float.Parse( asPos[ 2 ] ) );
+					return new Vector3( float.Parse( asPos[ 0 ], CultureInfo.InvariantCulture ), float.Parse( asPos[ 1 ], CultureInfo.InvariantCulture ), float.Parse( asPos[ 2 ], CultureInfo.InvariantCulture ) );
 				}
 
 				xObject.m_xReader.Error( "Unable to deserialize field " + sType + " value '" + sValue + "'" );
@@ -258,8 +259,10 @@ namespace torralor
 
 			if( xType.IsValueType || xType.IsPrimitive || xType.FullName == "System.String" )
 			{
-				// Value types and strings are stored as a single unnamed field in their own node.
-				return TReaderField.DeserializePrimitive( m_axField[ 0 ].m_sType, m_axField[ 0 ].m_sValue, this );
+				// Value types and strings are stored as a single unnamed field in their own node. An
+				// enum is read as its number, which an enum array only takes as the enum itself.
+				object						xValue = TReaderField.DeserializePrimitive( m_axField[ 0 ].m_sType, m_axField[ 0 ].m_sValue, this );
+				return xType.IsEnum && xValue != null ? Enum.ToObject( xType, xValue ) : xValue;
 			}
 
 			object						xElement = CreateObject( xType );
@@ -270,7 +273,7 @@ namespace torralor
 
 			foreach( TReaderField x in m_axField )
 			{
-				FieldInfo				xField = xType.GetField( x.m_sName );
+				FieldInfo				xField = xType.GetField( x.m_sName, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance );
 
 				if( xField == null )
 				{
@@ -295,7 +298,7 @@ namespace torralor
 				{
 					sFieldName = sFieldName.Substring( 1 );
 
-					FieldInfo				xField = xType.GetField( sFieldName );
+					FieldInfo				xField = xType.GetField( sFieldName, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance );
 
 					if( xField == null )
 					{
@@ -318,7 +321,7 @@ namespace torralor
 				}
 				else
 				{
-					FieldInfo					xField = xType.GetField( sFieldName );
+					FieldInfo					xField = xType.GetField( sFieldName, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance );
 
 					if( xField == null )
 					{
@@ -482,7 +485,7 @@ namespace torralor
 				}
 				else if( cType == ':' )
 				{
-					string[]		asStringValue = sLine.Split( new char[] { '=' } );
+					string[]		asStringValue = sLine.Split( new char[] { '=' }, 2 );
 					if( asStringValue.Length != 2 )
 					{
 						Error();
@@ -498,9 +501,14 @@ namespace torralor
 				}
 				else if( cType == '|' )
 				{
-					// Splits on both '=' and ':', so a value containing either character gives
-					// more than three parts and the line is dropped.
-					string[]		asField = sLine.Split( new char[] { '=', ':' } );
+					// The name ends at the first ':' and the type at the next '=', so the value
+					// may contain either character.
+					string[]		asField = sLine.Split( new char[] { ':' }, 2 );
+					if( asField.Length == 2 )
+					{
+						string[]	asTypeValue = asField[ 1 ].Split( new char[] { '=' }, 2 );
+						asField = asTypeValue.Length == 2 ? new string[] { asField[ 0 ], asTypeValue[ 0 ], asTypeValue[ 1 ] } : asField;
+					}
 					if( asField.Length != 3 )
 					{
 						Error();
@@ -528,9 +536,8 @@ namespace torralor
 		{
 			sText = m_sLevelStringOffset + sText + '\n';
 
-			// ASCII encoding turns non-ASCII characters into '?', so such strings do not
-			// round-trip.
-			byte[] bytes = Encoding.ASCII.GetBytes( sText );
+			// Written as UTF-8, which the reader's StreamReader reads by default.
+			byte[] bytes = Encoding.UTF8.GetBytes( sText );
 			m_xStream.Write( bytes, 0, bytes.Length );
 		}
 
@@ -539,10 +546,10 @@ namespace torralor
 			string				sSave = string.Empty;
 
 			// Equal name and type mark a list element or bare value, written as ':' so the reader
-			// wraps it in its own node.
-			if( sName == sType )
+			// wraps it in its own node; an enum element's type carries the '^' mark.
+			if( sName == sType || ( bArray && '^' + sName == sType ) )
 			{
-				sSave = ':' + sName + '=' + sValue;
+				sSave = ':' + sType + '=' + sValue;
 			}
 			else
 			{
@@ -627,7 +634,7 @@ namespace torralor
 		{
 			Type						xType = xObject.GetType();
 
-			// Every struct, such as Vector3, is written with ToString, but the reader only parses
+			// Structs are written with ToString, Vector3 in full precision, but the reader only parses
 			// the types it lists.
 			if( xObject.GetType().IsValueType ||
 				xObject.GetType().IsPrimitive ||
@@ -640,6 +647,15 @@ namespace torralor
 				{
 					sType = '^' + sType;
 					sValue = GetEnumStringValue( xObject );
+				}
+				else if( xObject is Vector3 )
+				{
+					Vector3				xVec = (Vector3) xObject;
+					sValue = "(" + xVec.x.ToString( "R", CultureInfo.InvariantCulture ) + ", " + xVec.y.ToString( "R", CultureInfo.InvariantCulture ) + ", " + xVec.z.ToString( "R", CultureInfo.InvariantCulture ) + ")";
+				}
+				else if( xObject is float )
+				{
+					sValue = ( (float) xObject ).ToString( "R" );
 				}
 				else
 				{
