@@ -1,4 +1,5 @@
 using System.IO;
+using System.Security;
 using System.Text;
 using UnityEngine;
 
@@ -61,9 +62,8 @@ namespace torralor
 
 		public void SaveRawString(string sText)
 		{
-			// ASCII encoding turns any non-ASCII character into '?', so text written here must
-			// stay within ASCII.
-			byte[] vBytes = Encoding.ASCII.GetBytes(sText);
+			// Written as UTF-8, the encoding XML assumes without a declaration.
+			byte[] vBytes = Encoding.UTF8.GetBytes(sText);
 			m_xStream.Write(vBytes, 0, vBytes.Length);
 		}
 
@@ -98,13 +98,13 @@ namespace torralor
 			// queued.
 			if (bNameSaved)
 			{
-				SaveRawString(sValue);
+				SaveRawString(SecurityElement.Escape(sValue));
 				m_bSkipLevelOffset = true;
 				m_sPostValueString = string.Empty;
 			}
 			else
 			{
-				string sData = "<" + sName + ">" + sValue +
+				string sData = "<" + sName + ">" + SecurityElement.Escape(sValue) +
 				"</" + sName + ">";
 
 				// Indent is applied only for array items; otherwise the element joins the current
