@@ -295,6 +295,16 @@ public class FleetJobsTests
 		Assert.Equal(fMoney - xVehicle.m_fPrice, Money, 3);
 		Assert.Equal(EParkingUsage.NewVehicles, xVehicle.m_xParkingSpace.m_xParking.Usage);
 		Assert.True(xVehicle.m_xVehicle.gameObject.activeInHierarchy);
+
+		// The money is spent while the next offer is open: Buy warns and nothing is bought.
+		TVehicle xNext = Offer(ETaskType.Bus);
+		FormVehicleProperties xForm = Open(xHost, xNext);
+		Game.Money = xNext.m_fPrice - 1;
+		Act(xHost, xForm, "Buy");
+		xHost.Click("btnOK");
+		xHost.Frames(5);
+		Assert.False(xNext.m_bOwned);
+		Assert.Equal(xNext.m_fPrice - 1, Money, 3);
 	}
 
 	[Fact]
