@@ -352,6 +352,10 @@ public class PresentationJobsTests
 		xHost.Frames(10);
 		Assert.Same(FormManager.me.formList, TInput.m_xFocusManager.m_xActiveInputFocus);
 		Assert.Contains("textTitle: Personnel", Screen(xHost));
+		// With the list below the HQ panel, Up finds the HQ panel and Down finds nothing.
+		FormManager.me.formList.transform.position = FormManager.me.formHQ.transform.position + Vector3.down * 100;
+		Assert.Same(FormManager.me.formHQ, TInput.m_xFocusManager.FindFocus(EInputAction.Up));
+		Assert.Null(TInput.m_xFocusManager.FindFocus(EInputAction.Down));
 		Press(xHost, "Cancel");
 		xHost.Frames(10);
 		Assert.False(FormManager.me.formList.isShown());
