@@ -136,6 +136,10 @@ public class FlightJobsTests
 		Game.Time = Game.Time.Date.AddHours(21.9);
 		RunUntil(() => Forms.formFlightsSetup.isShown() && Game.day == 1);
 		Assert.Equal(4, Flights.m_axUserFlight.Count);
+
+		// From level 9 the next threshold equals the last one: the bar stays full.
+		(Game.Level, Game.XP) = (9, 900000);
+		Assert.Equal(1f, Game.GetLevelProgress());
 	}
 
 	[Fact]
