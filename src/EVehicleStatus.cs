@@ -1,0 +1,17 @@
+[LocaEnum()]
+public enum EVehicleStatus {
+  /// <summary>
+  /// Vehicle state.
+  /// </summary>
+  Shop,
+  Parked,
+  Outside,
+  Working,
+  OutOfFuel,
+  Broken,
+  WaitActions,
+  Maintenance,
+  Upgrade,
+  Refueling,
+  RentDue
+};
