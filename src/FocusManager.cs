@@ -117,7 +117,7 @@ public class FocusManager
 
 		// what is the closest of the stack
 		float fDot = 0.0f;
-		MonoBehaviourInputFocus xFark = null;
+		MonoBehaviourInputFocus xClosest = null;
 		// Picks the stack panel with the smallest positive offset in the pressed direction. For
 		// example, with the focused panel at x=0 and others at x=3 and x=5, Right picks x=3.
 		// Panels at or behind the focused one, itself included, are skipped.
@@ -138,15 +138,15 @@ public class FocusManager
 			if (fCurrentDot > 0.0f)
 			{
 				// test if we found a closer dot
-				if (xFark == null || fCurrentDot < fDot)
+				if (xClosest == null || fCurrentDot < fDot)
 				{
-					xFark = m_axStack[iStack];
+					xClosest = m_axStack[iStack];
 					fDot = fCurrentDot;
 				}
 			}
 		}
 
-		return xFark;
+		return xClosest;
 	}
 
 	public void MoveFocus(EInputAction eAction)
