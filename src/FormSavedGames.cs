@@ -406,9 +406,9 @@ public class FormSavedGames : MonoBehaviourInputFocus
             if (newGameButton != null)
             {
                 newGameButton.gameObject.SetActive(currentAction == SaveAction.Save);
-                // Six is the same limit as MAX_SAVE_SLOTS. This check uses the result count, while
-                // SetSaveAction and Start use the save entries.
-                newGameButton.interactable = (searchResults == null || searchResults.Count < 6);
+                // This check uses the result count, while SetSaveAction and Start use the save
+                // entries.
+                newGameButton.interactable = (searchResults == null || searchResults.Count < MAX_SAVE_SLOTS);
             }
 
             //Repopulate with current save entries

@@ -907,8 +907,8 @@ public class TServicePersonnel
                 {
                     case EVehicleStatus.Maintenance:
                         sStatus = "Maintenance";
-                        // Can be replaced by "Cancel" or "Release" below when the status value is
-                        // 6 or higher.
+                        // Replaced by "Cancel" or "Release" below, as Maintenance comes after
+                        // WaitActions.
                         sAction1 = "StartService";
                         break;
                     case EVehicleStatus.Upgrade:
@@ -922,9 +922,9 @@ public class TServicePersonnel
                         break;
                 }
 
-                // Status values from 6 up are treated as a running task with progress. Lower
+                // Statuses from WaitActions up are treated as a running task with progress. Lower
                 // values show only the status text.
-                if ((int)xVehicle.m_eStatus >= 6)
+                if (xVehicle.m_eStatus >= EVehicleStatus.WaitActions)
                 {
                     m_xPersonnelText1.gameObject.SetActive(false);
 
