@@ -222,7 +222,7 @@ public class FlightManager : MonoBehaviour
     public TFlight CreateFlight(EPlaneSize ePlaneSize, EFlightType eType = EFlightType.Passengers)
     {
         Plane xPlane = FindPlane(ePlaneSize, eType);
-        Agency xAgency = m_axAgency[(int) UnityEngine.Random.Range(0, m_axAgency.Length)];
+        Agency xAgency = m_axAgency[UnityEngine.Random.Range(0, m_axAgency.Length)];
         Plane xPlaneInstance = CreatePlane(xPlane);
         AirportGateSetup xGateSetup = FindGate(xPlane);
         return CreateFlight(xGateSetup, xAgency, xPlaneInstance, EFlightDirection.Arrival);
@@ -254,7 +254,7 @@ public class FlightManager : MonoBehaviour
                 Plane xPlane = xGateSetup.Plane;
                 EFlightType xFlightType = xGateSetup.FlightType;
 
-                Agency xAgency = xGate.Agency[(int)UnityEngine.Random.Range(0, xGate.Agency.Length)];
+                Agency xAgency = xGate.Agency[UnityEngine.Random.Range(0, xGate.Agency.Length)];
                   
                 if (xPlane == null ||
                     xAgency == null)

@@ -301,7 +301,7 @@ public class FormFlightsSetup : TList
 	                    // flights with 3 and 4 tasks record 2 flights and 7 tasks.
 	                    for (int i = 0; i < iUserFlightNum; i++)
 	                    {
-	                        TFlight xFlight = (TFlight) FlightManager.me.m_axUserFlight[i];
+	                        TFlight xFlight = FlightManager.me.m_axUserFlight[i];
 	                        iNumTasks += xFlight.m_axTask.Count;
 	                    }
 	                    Statistics.SetDayFlightCount(iUserFlightNum, iNumTasks);

@@ -532,7 +532,7 @@ public class FormPersonnelProperties : MonoBehaviourInputFocus
 
 		// Assignment goes through the vehicle, then the open forms are refreshed to show the new
 		// pairing.
-		xVehicle.AssignVehicleDriving( (TPersonnel)m_xPersonnel );
+		xVehicle.AssignVehicleDriving( m_xPersonnel );
 
 		FormManager.me.formList.Refresh();
 		FormManager.me.formVehicleProperties.Refresh();

@@ -222,7 +222,7 @@ public class Plane : MonoBehaviourLink
 		localTransform = transform;
 		m_xAIVehicle = GetComponent<AIVehicle>();
         // The search is deep because the wheels can sit anywhere in the hierarchy.
-        m_xFrontWheels = transform.FindDeepChild("FrontWheels") as Transform;
+        m_xFrontWheels = transform.FindDeepChild("FrontWheels");
         renderers = GetComponentsInChildren<Renderer>();
 
         // Visual Warning

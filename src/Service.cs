@@ -46,7 +46,7 @@ public class Service : GameBuilding
     {
         if (xSpace == null)
             return 1.0f;
-        Service service = xSpace.transform.GetComponentInParent<Service>() as Service;
+        Service service = xSpace.transform.GetComponentInParent<Service>();
         if (service == null)
             return 1.0f;
 
@@ -57,7 +57,7 @@ public class Service : GameBuilding
     {
         if (xSpace == null)
             return 1;
-        Service service = xSpace.transform.GetComponentInParent<Service>() as Service;
+        Service service = xSpace.transform.GetComponentInParent<Service>();
         if (service == null)
             return 1;
 

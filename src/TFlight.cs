@@ -111,7 +111,7 @@ public class TFlight : TLink
 		// e.g. pay 2500 over 3 tasks gives 833.3, which becomes 900. Zero tasks divides by zero
 		// here.
 		float fHalf = m_fPay / m_axTask.Count;
-		int iHalf = (int)Mathf.CeilToInt (fHalf / 100.0f) * 100;
+		int iHalf = Mathf.CeilToInt (fHalf / 100.0f) * 100;
 		for (int i = 0; i < m_axTask.Count; ++i) 
 		{
 			if (m_axTask [i].m_xArea.CancelIfSkyBridge && m_xGateSetup.m_xSkyBridge != null)

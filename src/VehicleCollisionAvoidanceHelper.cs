@@ -269,7 +269,7 @@ public class VehicleCollisionAvoidanceHelper : MonoBehaviour {
 					}
 				}
 			}
-			else if (aiType == VehicleCollisionAvoidance.AIType.Plane && (int)helper.aiType == (int)VehicleCollisionAvoidance.AIType.Vehicle)
+			else if (aiType == VehicleCollisionAvoidance.AIType.Plane && helper.aiType == VehicleCollisionAvoidance.AIType.Vehicle)
 			{
 				bool thisCanBrake = aiVehicle.m_xGameAIVehicle.CanBrake;
 				bool canCollideWithThis = false;
