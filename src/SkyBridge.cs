@@ -163,7 +163,7 @@ public class SkyBridge : MonoBehaviourInputFocus, ILink
 		Rigidbody[] componentsInChildren = GetComponentsInChildren<Rigidbody>();
 		foreach (Rigidbody rigidbody in componentsInChildren)
 		{
-			if (!(((Component)rigidbody).transform.name == "Joint0"))
+			if (!(rigidbody.transform.name == "Joint0"))
 			{
 				rigidbody.isKinematic = bImmobilize;
 			}
@@ -187,10 +187,10 @@ public class SkyBridge : MonoBehaviourInputFocus, ILink
 			m_xBodyDrive = base.transform.FindDeepChild<Rigidbody>("BodyDrive");
 		}
 		m_xLiftJoint = base.transform.FindDeepChild<ConfigurableJoint>("Bridge");
-		bridgeTransform = ((Component)m_xLiftJoint).transform;
+		bridgeTransform = m_xLiftJoint.transform;
 		// The offset from the bridge root to the Drive modifier at startup; its length is the
 		// reference for the extension values.
-		m_xInitialPos = ((Component)Drive).transform.position - base.transform.position;
+		m_xInitialPos = Drive.transform.position - base.transform.position;
 		// A bridge restored by LoadData keeps its saved immobilized state; only a fresh bridge
 		// starts immobilized.
 		Immobilize(bImmobilize: !loaded || immobilized);
@@ -220,7 +220,7 @@ public class SkyBridge : MonoBehaviourInputFocus, ILink
 			frameCount++;
 			if (Rotate != null)
 			{
-				((Component)Rotate).gameObject.SetActive(false);
+				Rotate.gameObject.SetActive(false);
 			}
 		}
 		else if (frameCount < 2)
@@ -228,7 +228,7 @@ public class SkyBridge : MonoBehaviourInputFocus, ILink
 			frameCount++;
 			if (Rotate != null)
 			{
-				((Component)Rotate).gameObject.SetActive(true);
+				Rotate.gameObject.SetActive(true);
 			}
 		}
 		else if (frameCount < 3)
@@ -324,9 +324,9 @@ public class SkyBridge : MonoBehaviourInputFocus, ILink
 		m_sSourceGuid = skyBridgeData.sourceGuid;
 		m_xLinkId.m_sType = "JetBridge";
 		m_xLinkId.m_sId = skyBridgeData.guid;
-		((Component)this).gameObject.SetActive(skyBridgeData.active);
-		((Component)this).transform.localPosition = new Vector3(skyBridgeData.posX, skyBridgeData.posY, skyBridgeData.posZ);
-		((Component)this).transform.localRotation = new Quaternion(skyBridgeData.qtX, skyBridgeData.qtY, skyBridgeData.qtZ, skyBridgeData.qtW);
+		gameObject.SetActive(skyBridgeData.active);
+		transform.localPosition = new Vector3(skyBridgeData.posX, skyBridgeData.posY, skyBridgeData.posZ);
+		transform.localRotation = new Quaternion(skyBridgeData.qtX, skyBridgeData.qtY, skyBridgeData.qtZ, skyBridgeData.qtW);
 		TopSpeed = skyBridgeData.topSpeed;
 		Acceleration = skyBridgeData.acceleration;
 		SteeringSpeed = skyBridgeData.steeringSpeed;
@@ -335,7 +335,7 @@ public class SkyBridge : MonoBehaviourInputFocus, ILink
 		m_xGameSkyBridge.LoadData(skyBridgeData.gameSkyBridge);
 		m_sAirportGateGuid = skyBridgeData.gateGuid;
 		immobilized = skyBridgeData.immobilized;
-		SkeletonDynamics[] componentsInChildren = ((Component)this).GetComponentsInChildren<SkeletonDynamics>();
+		SkeletonDynamics[] componentsInChildren = GetComponentsInChildren<SkeletonDynamics>();
 		if (componentsInChildren != null)
 		{
 			for (int i = 0; i < componentsInChildren.Length; i++)
@@ -345,7 +345,7 @@ public class SkyBridge : MonoBehaviourInputFocus, ILink
 		}
 		// Joint1, bridge and drive poses are restored only when those children are found; missing
 		// children keep their current pose.
-		Transform val = ((Component)this).transform.FindDeepChild<Transform>("Joint1");
+		Transform val = transform.FindDeepChild<Transform>("Joint1");
 		if (val != null)
 		{
 			val.localPosition = new Vector3(skyBridgeData.joint1PosX, skyBridgeData.joint1PosY, skyBridgeData.joint1PosZ);
@@ -356,7 +356,7 @@ public class SkyBridge : MonoBehaviourInputFocus, ILink
 		if (m_xLiftJoint == null)
 		{
 			m_xLiftJoint = base.transform.FindDeepChild<ConfigurableJoint>("Bridge");
-			bridgeTransform = ((Component)m_xLiftJoint).transform;
+			bridgeTransform = m_xLiftJoint.transform;
 		}
 		if (bridgeTransform != null)
 		{
@@ -369,8 +369,8 @@ public class SkyBridge : MonoBehaviourInputFocus, ILink
 		}
 		if (m_xBodyDrive != null)
 		{
-			((Component)m_xBodyDrive).transform.localPosition = new Vector3(skyBridgeData.drivePosX, skyBridgeData.drivePosY, skyBridgeData.drivePosZ);
-			((Component)m_xBodyDrive).transform.localRotation = new Quaternion(skyBridgeData.driveQtX, skyBridgeData.driveQtY, skyBridgeData.driveQtZ, skyBridgeData.driveQtW);
+			m_xBodyDrive.transform.localPosition = new Vector3(skyBridgeData.drivePosX, skyBridgeData.drivePosY, skyBridgeData.drivePosZ);
+			m_xBodyDrive.transform.localRotation = new Quaternion(skyBridgeData.driveQtX, skyBridgeData.driveQtY, skyBridgeData.driveQtZ, skyBridgeData.driveQtW);
 		}
 		// Marks the bridge as restored so Start does not override the saved immobilized state.
 		loaded = true;
@@ -394,12 +394,12 @@ public class SkyBridge : MonoBehaviourInputFocus, ILink
 		skyBridgeData.version = 0;
 		skyBridgeData.sourceGuid = m_sSourceGuid;
 		skyBridgeData.guid = m_xLinkId.m_sId;
-		skyBridgeData.active = ((Component)this).gameObject.activeSelf;
-		Vector3 localPosition = ((Component)this).transform.localPosition;
+		skyBridgeData.active = gameObject.activeSelf;
+		Vector3 localPosition = transform.localPosition;
 		skyBridgeData.posX = localPosition.x;
 		skyBridgeData.posY = localPosition.y;
 		skyBridgeData.posZ = localPosition.z;
-		Quaternion localRotation = ((Component)this).transform.localRotation;
+		Quaternion localRotation = transform.localRotation;
 		skyBridgeData.qtX = localRotation.x;
 		skyBridgeData.qtY = localRotation.y;
 		skyBridgeData.qtZ = localRotation.z;
@@ -412,7 +412,7 @@ public class SkyBridge : MonoBehaviourInputFocus, ILink
 		skyBridgeData.gameSkyBridge = m_xGameSkyBridge.GetSaveData();
 		skyBridgeData.gateGuid = m_sAirportGateGuid;
 		skyBridgeData.immobilized = immobilized;
-		Transform val = ((Component)this).transform.FindDeepChild<Transform>("Joint1");
+		Transform val = transform.FindDeepChild<Transform>("Joint1");
 		if (val != null)
 		{
 			Vector3 localPosition2 = val.localPosition;
@@ -439,8 +439,8 @@ public class SkyBridge : MonoBehaviourInputFocus, ILink
 		}
 		if (m_xBodyDrive != null)
 		{
-			Vector3 localPosition4 = ((Component)m_xBodyDrive).transform.localPosition;
-			Quaternion localRotation4 = ((Component)m_xBodyDrive).transform.localRotation;
+			Vector3 localPosition4 = m_xBodyDrive.transform.localPosition;
+			Quaternion localRotation4 = m_xBodyDrive.transform.localRotation;
 			skyBridgeData.drivePosX = localPosition4.x;
 			skyBridgeData.drivePosY = localPosition4.y;
 			skyBridgeData.drivePosZ = localPosition4.z;
