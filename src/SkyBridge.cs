@@ -163,7 +163,7 @@ public class SkyBridge : MonoBehaviourInputFocus, ILink
 		Rigidbody[] componentsInChildren = GetComponentsInChildren<Rigidbody>();
 		foreach (Rigidbody rigidbody in componentsInChildren)
 		{
-			if (!(rigidbody.transform.name == "Joint0"))
+			if (rigidbody.transform.name != "Joint0")
 			{
 				rigidbody.isKinematic = bImmobilize;
 			}
@@ -260,7 +260,7 @@ public class SkyBridge : MonoBehaviourInputFocus, ILink
 		}
 		if (axis != 0f)
 		{
-			m_xGameSkyBridge.m_fSpeed = Mathf.Clamp(m_xGameSkyBridge.m_fSpeed + axis * Acceleration * deltaTime, 0f - TopSpeed, TopSpeed);
+			m_xGameSkyBridge.m_fSpeed = Mathf.Clamp(m_xGameSkyBridge.m_fSpeed + axis * Acceleration * deltaTime, -TopSpeed, TopSpeed);
 		}
 		else
 		{
