@@ -160,16 +160,14 @@ public class SkyBridge : MonoBehaviourInputFocus, ILink
 		}
 		// Every child rigidbody except the one named "Joint0" follows the immobilize flag;
 		// "Joint0" keeps its own kinematic setting.
-		Rigidbody[] componentsInChildren = GetComponentsInChildren<Rigidbody>();
-		foreach (Rigidbody rigidbody in componentsInChildren)
+		foreach (Rigidbody rigidbody in GetComponentsInChildren<Rigidbody>())
 		{
 			if (rigidbody.transform.name != "Joint0")
 			{
 				rigidbody.isKinematic = bImmobilize;
 			}
 		}
-		SkeletonDynamics[] componentsInChildren2 = GetComponentsInChildren<SkeletonDynamics>();
-		foreach (SkeletonDynamics skeletonDynamics in componentsInChildren2)
+		foreach (SkeletonDynamics skeletonDynamics in GetComponentsInChildren<SkeletonDynamics>())
 		{
 			skeletonDynamics.m_bEnable = !bImmobilize;
 		}
