@@ -238,36 +238,36 @@ public class SkyBridge : MonoBehaviourInputFocus, ILink
 			return;
 		}
 		float deltaTime = MainGame.me.Game.GetDeltaTime;
-		float axis = TInput.GetAxis("SkyBridgeMove");
-		float axis2 = TInput.GetAxis("SkyBridgeSteering");
-		float axis3 = TInput.GetAxis("SkyBridgeControl");
-		float axis4 = TInput.GetAxis("SkyBridgeLift");
-		if (axis4 != 0f)
+		float fMoveAxis = TInput.GetAxis("SkyBridgeMove");
+		float fSteeringAxis = TInput.GetAxis("SkyBridgeSteering");
+		float fControlAxis = TInput.GetAxis("SkyBridgeControl");
+		float fLiftAxis = TInput.GetAxis("SkyBridgeLift");
+		if (fLiftAxis != 0f)
 		{
 			// Lift input is subtracted, so positive axis lowers the value; it moves at 0.5 per
 			// second and stays within -0.5 to 1.5.
-			m_xGameSkyBridge.m_fLift = Mathf.Clamp(m_xGameSkyBridge.m_fLift - axis4 * 0.5f * deltaTime, -0.5f, 1.5f);
+			m_xGameSkyBridge.m_fLift = Mathf.Clamp(m_xGameSkyBridge.m_fLift - fLiftAxis * 0.5f * deltaTime, -0.5f, 1.5f);
 		}
-		if (axis2 != 0f)
+		if (fSteeringAxis != 0f)
 		{
-			m_xGameSkyBridge.m_fMovementOrientation = Mathf.Clamp(m_xGameSkyBridge.m_fMovementOrientation + axis2 * SteeringSpeed * deltaTime, -180f, 180f);
+			m_xGameSkyBridge.m_fMovementOrientation = Mathf.Clamp(m_xGameSkyBridge.m_fMovementOrientation + fSteeringAxis * SteeringSpeed * deltaTime, -180f, 180f);
 		}
-		if (axis3 != 0f)
+		if (fControlAxis != 0f)
 		{
-			m_xGameSkyBridge.m_fControlOrientation = Mathf.Clamp(m_xGameSkyBridge.m_fControlOrientation + axis3 * ControlRotationSpeed * deltaTime, -180f, 180f);
+			m_xGameSkyBridge.m_fControlOrientation = Mathf.Clamp(m_xGameSkyBridge.m_fControlOrientation + fControlAxis * ControlRotationSpeed * deltaTime, -180f, 180f);
 		}
-		if (axis != 0f)
+		if (fMoveAxis != 0f)
 		{
-			m_xGameSkyBridge.m_fSpeed = Mathf.Clamp(m_xGameSkyBridge.m_fSpeed + axis * Acceleration * deltaTime, -TopSpeed, TopSpeed);
+			m_xGameSkyBridge.m_fSpeed = Mathf.Clamp(m_xGameSkyBridge.m_fSpeed + fMoveAxis * Acceleration * deltaTime, -TopSpeed, TopSpeed);
 		}
 		else
 		{
 			// With no drive input, speed decays toward zero by 10 units per second and is clamped
 			// at zero, so it never overshoots into reverse.
-			float num = deltaTime * 10f;
+			float fSpeedDecay = deltaTime * 10f;
 			if (m_xGameSkyBridge.m_fSpeed > 0f)
 			{
-				m_xGameSkyBridge.m_fSpeed -= num;
+				m_xGameSkyBridge.m_fSpeed -= fSpeedDecay;
 				if (m_xGameSkyBridge.m_fSpeed < 0f)
 				{
 					m_xGameSkyBridge.m_fSpeed = 0f;
@@ -275,7 +275,7 @@ public class SkyBridge : MonoBehaviourInputFocus, ILink
 			}
 			if (m_xGameSkyBridge.m_fSpeed < 0f)
 			{
-				m_xGameSkyBridge.m_fSpeed += num;
+				m_xGameSkyBridge.m_fSpeed += fSpeedDecay;
 				if (m_xGameSkyBridge.m_fSpeed > 0f)
 				{
 					m_xGameSkyBridge.m_fSpeed = 0f;
@@ -296,13 +296,13 @@ public class SkyBridge : MonoBehaviourInputFocus, ILink
 		{
 			Rotate.SetValue(m_xGameSkyBridge.m_fOrientation);
 		}
-		float magnitude = m_xInitialPos.magnitude;
+		float fInitialLength = m_xInitialPos.magnitude;
 		float fExtendedLength = m_xGameSkyBridge.m_fExtendedLength;
 		// Each of the two extension segments takes half of the extra length over the starting
 		// distance. Example: initial distance 10, extended length 14, each segment gets 2.
-		float value = (fExtendedLength - magnitude) / 2f;
-		Extension1.SetValue(value);
-		Extension2.SetValue(value);
+		float fSegmentExtension = (fExtendedLength - fInitialLength) / 2f;
+		Extension1.SetValue(fSegmentExtension);
+		Extension2.SetValue(fSegmentExtension);
 		Plane.SetValue(m_xGameSkyBridge.m_fControlOrientation);
 	}
 
@@ -333,21 +333,21 @@ public class SkyBridge : MonoBehaviourInputFocus, ILink
 		m_xGameSkyBridge.LoadData(skyBridgeData.gameSkyBridge);
 		m_sAirportGateGuid = skyBridgeData.gateGuid;
 		immobilized = skyBridgeData.immobilized;
-		SkeletonDynamics[] componentsInChildren = GetComponentsInChildren<SkeletonDynamics>();
-		if (componentsInChildren != null)
+		SkeletonDynamics[] axDynamics = GetComponentsInChildren<SkeletonDynamics>();
+		if (axDynamics != null)
 		{
-			for (int i = 0; i < componentsInChildren.Length; i++)
+			for (int i = 0; i < axDynamics.Length; i++)
 			{
-				componentsInChildren[i].m_bEnable = !immobilized;
+				axDynamics[i].m_bEnable = !immobilized;
 			}
 		}
 		// Joint1, bridge and drive poses are restored only when those children are found; missing
 		// children keep their current pose.
-		Transform val = transform.FindDeepChild<Transform>("Joint1");
-		if (val != null)
+		Transform xJoint1 = transform.FindDeepChild<Transform>("Joint1");
+		if (xJoint1 != null)
 		{
-			val.localPosition = new Vector3(skyBridgeData.joint1PosX, skyBridgeData.joint1PosY, skyBridgeData.joint1PosZ);
-			val.localRotation = new Quaternion(skyBridgeData.joint1QtX, skyBridgeData.joint1QtY, skyBridgeData.joint1QtZ, skyBridgeData.joint1QtW);
+			xJoint1.localPosition = new Vector3(skyBridgeData.joint1PosX, skyBridgeData.joint1PosY, skyBridgeData.joint1PosZ);
+			xJoint1.localRotation = new Quaternion(skyBridgeData.joint1QtX, skyBridgeData.joint1QtY, skyBridgeData.joint1QtZ, skyBridgeData.joint1QtW);
 		}
 		// LoadData can run before Start, so the lift joint and drive body are looked up here if
 		// still unset.
@@ -410,42 +410,42 @@ public class SkyBridge : MonoBehaviourInputFocus, ILink
 		skyBridgeData.gameSkyBridge = m_xGameSkyBridge.GetSaveData();
 		skyBridgeData.gateGuid = m_sAirportGateGuid;
 		skyBridgeData.immobilized = immobilized;
-		Transform val = transform.FindDeepChild<Transform>("Joint1");
-		if (val != null)
+		Transform xJoint1 = transform.FindDeepChild<Transform>("Joint1");
+		if (xJoint1 != null)
 		{
-			Vector3 localPosition2 = val.localPosition;
-			Quaternion localRotation2 = val.localRotation;
-			skyBridgeData.joint1PosX = localPosition2.x;
-			skyBridgeData.joint1PosY = localPosition2.y;
-			skyBridgeData.joint1PosZ = localPosition2.z;
-			skyBridgeData.joint1QtX = localRotation2.x;
-			skyBridgeData.joint1QtY = localRotation2.y;
-			skyBridgeData.joint1QtZ = localRotation2.z;
-			skyBridgeData.joint1QtW = localRotation2.w;
+			Vector3 vJoint1Pos = xJoint1.localPosition;
+			Quaternion qJoint1Rot = xJoint1.localRotation;
+			skyBridgeData.joint1PosX = vJoint1Pos.x;
+			skyBridgeData.joint1PosY = vJoint1Pos.y;
+			skyBridgeData.joint1PosZ = vJoint1Pos.z;
+			skyBridgeData.joint1QtX = qJoint1Rot.x;
+			skyBridgeData.joint1QtY = qJoint1Rot.y;
+			skyBridgeData.joint1QtZ = qJoint1Rot.z;
+			skyBridgeData.joint1QtW = qJoint1Rot.w;
 		}
 		if (bridgeTransform != null)
 		{
-			Vector3 localPosition3 = bridgeTransform.localPosition;
-			Quaternion localRotation3 = bridgeTransform.localRotation;
-			skyBridgeData.bridgePosX = localPosition3.x;
-			skyBridgeData.bridgePosY = localPosition3.y;
-			skyBridgeData.bridgePosZ = localPosition3.z;
-			skyBridgeData.bridgeQtX = localRotation3.x;
-			skyBridgeData.bridgeQtY = localRotation3.y;
-			skyBridgeData.bridgeQtZ = localRotation3.z;
-			skyBridgeData.bridgeQtW = localRotation3.w;
+			Vector3 vBridgePos = bridgeTransform.localPosition;
+			Quaternion qBridgeRot = bridgeTransform.localRotation;
+			skyBridgeData.bridgePosX = vBridgePos.x;
+			skyBridgeData.bridgePosY = vBridgePos.y;
+			skyBridgeData.bridgePosZ = vBridgePos.z;
+			skyBridgeData.bridgeQtX = qBridgeRot.x;
+			skyBridgeData.bridgeQtY = qBridgeRot.y;
+			skyBridgeData.bridgeQtZ = qBridgeRot.z;
+			skyBridgeData.bridgeQtW = qBridgeRot.w;
 		}
 		if (m_xBodyDrive != null)
 		{
-			Vector3 localPosition4 = m_xBodyDrive.transform.localPosition;
-			Quaternion localRotation4 = m_xBodyDrive.transform.localRotation;
-			skyBridgeData.drivePosX = localPosition4.x;
-			skyBridgeData.drivePosY = localPosition4.y;
-			skyBridgeData.drivePosZ = localPosition4.z;
-			skyBridgeData.driveQtX = localRotation4.x;
-			skyBridgeData.driveQtY = localRotation4.y;
-			skyBridgeData.driveQtZ = localRotation4.z;
-			skyBridgeData.driveQtW = localRotation4.w;
+			Vector3 vDrivePos = m_xBodyDrive.transform.localPosition;
+			Quaternion qDriveRot = m_xBodyDrive.transform.localRotation;
+			skyBridgeData.drivePosX = vDrivePos.x;
+			skyBridgeData.drivePosY = vDrivePos.y;
+			skyBridgeData.drivePosZ = vDrivePos.z;
+			skyBridgeData.driveQtX = qDriveRot.x;
+			skyBridgeData.driveQtY = qDriveRot.y;
+			skyBridgeData.driveQtZ = qDriveRot.z;
+			skyBridgeData.driveQtW = qDriveRot.w;
 		}
 		return skyBridgeData;
 	}
