@@ -25,8 +25,8 @@ public class TSkyBridge
         m_fExtendedLength = m_xSkyBridge.m_xInitialPos.magnitude;
         m_fAITime = 0f;
         m_fAIduration = (float)UnityEngine.Random.Range(90, 120);
-        ((Behaviour)m_xSkyBridge.Rotate).enabled = true;
-        ((Behaviour)m_xSkyBridge.Nivelate).enabled = true;
+        m_xSkyBridge.Rotate.enabled = true;
+        m_xSkyBridge.Nivelate.enabled = true;
         m_xFlightTask = xFlightTask;
         m_bAIMoveToPlane = true;
         m_bDone = false;
@@ -45,8 +45,8 @@ public class TSkyBridge
         m_fExtendedLength = m_xSkyBridge.m_xInitialPos.magnitude;
         m_fAITime = 0f;
         m_fAIduration = (float)UnityEngine.Random.Range(90, 120);
-        ((Behaviour)m_xSkyBridge.Rotate).enabled = true;
-        ((Behaviour)m_xSkyBridge.Nivelate).enabled = true;
+        m_xSkyBridge.Rotate.enabled = true;
+        m_xSkyBridge.Nivelate.enabled = true;
         m_bAIMoveToPlane = false;
         m_bDone = false;
         m_bAIactive = true;
@@ -60,8 +60,8 @@ public class TSkyBridge
         m_xSkyBridge.Immobilize(true);
         m_bAI = false;
         m_xSkyBridge.m_bActive = false;
-        ((Behaviour)m_xSkyBridge.Rotate).enabled = false;
-        ((Behaviour)m_xSkyBridge.Nivelate).enabled = false;
+        m_xSkyBridge.Rotate.enabled = false;
+        m_xSkyBridge.Nivelate.enabled = false;
         m_bDone = true;
         m_bAIactive = false;
     }
@@ -89,14 +89,14 @@ public class TSkyBridge
         // Aims 3 units behind and 3 units to the side of the target, along the plane's own axes.
         vector -= m_xFlightTask.m_xFlight.m_xPlane.transform.right * 3f;
         vector -= m_xFlightTask.m_xFlight.m_xPlane.transform.forward * 3f;
-        Vector3 vector2 = vector - ((Component)m_xSkyBridge).transform.position;
+        Vector3 vector2 = vector - m_xSkyBridge.transform.position;
         // 57.29578 converts radians to degrees. The result is the yaw still needed relative to the
         // bridge's current heading.
-        float num = Mathf.Atan2(vector2.x, vector2.z) * 57.29578f - ((Component)m_xSkyBridge).transform.eulerAngles.y;
-        Vector3 vector3 = vector - ((Component)m_xSkyBridge.m_xBodyDrive).transform.position;
+        float num = Mathf.Atan2(vector2.x, vector2.z) * 57.29578f - m_xSkyBridge.transform.eulerAngles.y;
+        Vector3 vector3 = vector - m_xSkyBridge.m_xBodyDrive.transform.position;
         float num2 = Mathf.Atan2(vector3.z, vector3.x) * 57.29578f;
-        Debug.DrawLine(((Component)m_xSkyBridge.m_xBodyDrive).transform.position, vector, Color.red);
-        Debug.DrawLine(((Component)m_xSkyBridge).transform.position, vector, Color.blue);
+        Debug.DrawLine(m_xSkyBridge.m_xBodyDrive.transform.position, vector, Color.red);
+        Debug.DrawLine(m_xSkyBridge.transform.position, vector, Color.blue);
         Debug.DrawLine(vector, vector + Vector3.up * 5f, Color.green);
         // When pulling back the clock runs backwards, so a bridge starting from docked state
         // unwinds along the same curves.
@@ -166,8 +166,8 @@ public class TSkyBridge
                     m_xSkyBridge.m_xWheel.brakeTorque = brakeTorque;
                 }
                 m_xSkyBridge.m_xLiftJoint.targetPosition = new Vector3(0f, m_fLift, 0f);
-                Vector3 vector = ((Component)m_xSkyBridge.m_xBodyDrive).transform.position - ((Component)m_xSkyBridge).transform.position;
-                m_fExtendedLength = (((Component)m_xSkyBridge.Drive).transform.position - ((Component)m_xSkyBridge).transform.position).magnitude;
+                Vector3 vector = m_xSkyBridge.m_xBodyDrive.transform.position - m_xSkyBridge.transform.position;
+                m_fExtendedLength = (m_xSkyBridge.Drive.transform.position - m_xSkyBridge.transform.position).magnitude;
                 m_fOrientation = 90f - Mathf.Atan2(vector.z, vector.x) * 57.29578f;
             }
         }
