@@ -100,7 +100,7 @@ public class TSkyBridge
         Debug.DrawLine(vector, vector + Vector3.up * 5f, Color.green);
         // When pulling back the clock runs backwards, so a bridge starting from docked state
         // unwinds along the same curves.
-        float num3 = (!m_bAIMoveToPlane) ? (m_fAIduration - m_fAITime) : m_fAITime;
+        float num3 = m_bAIMoveToPlane ? m_fAITime : (m_fAIduration - m_fAITime);
         // Orientation finishes in half the run, control orientation in a third and extension over
         // the full run. At 100 s, for example, the bridge has turned by 50 s and is still
         // extending until 100 s.
