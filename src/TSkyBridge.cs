@@ -143,15 +143,13 @@ public class TSkyBridge
             }
             else
             {
-                Rigidbody component = m_xSkyBridge.m_xBodyDrive;
-                Vector3 velocity = component.velocity;
+                Vector3 velocity = m_xSkyBridge.m_xBodyDrive.velocity;
                 if (m_xSkyBridge.m_xWheel != null)
                 {
                     m_xSkyBridge.m_xWheel.steerAngle = m_fMovementOrientation - m_fOrientation;
                     // Torque is proportional to the speed error, scaled by 150 and signed by the
                     // requested direction. A target of 2 at a current speed of 1.5 gives 75.
-                    float num = Mathf.Sign(m_fSpeed) * (Mathf.Abs(m_fSpeed) - velocity.magnitude) * 150f;
-                    m_xSkyBridge.m_xWheel.motorTorque = num;
+                    m_xSkyBridge.m_xWheel.motorTorque = Mathf.Sign(m_fSpeed) * (Mathf.Abs(m_fSpeed) - velocity.magnitude) * 150f;
                     float brakeTorque = 0f;
                     // Below 0.1 requested speed the bridge holds with a full brake. When it is
                     // faster than requested it brakes lightly.
