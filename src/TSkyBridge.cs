@@ -85,32 +85,32 @@ public class TSkyBridge
             return;
         }
 
-        Vector3 vector = m_xAITarget.position;
+        Vector3 vAimPoint = m_xAITarget.position;
         // Aims 3 units behind and 3 units to the side of the target, along the plane's own axes.
-        vector -= m_xFlightTask.m_xFlight.m_xPlane.transform.right * 3f;
-        vector -= m_xFlightTask.m_xFlight.m_xPlane.transform.forward * 3f;
-        Vector3 vector2 = vector - m_xSkyBridge.transform.position;
+        vAimPoint -= m_xFlightTask.m_xFlight.m_xPlane.transform.right * 3f;
+        vAimPoint -= m_xFlightTask.m_xFlight.m_xPlane.transform.forward * 3f;
+        Vector3 vBridgeToAim = vAimPoint - m_xSkyBridge.transform.position;
         // 57.29578 converts radians to degrees. The result is the yaw still needed relative to the
         // bridge's current heading.
-        float num = Mathf.Atan2(vector2.x, vector2.z) * 57.29578f - m_xSkyBridge.transform.eulerAngles.y;
-        Vector3 vector3 = vector - m_xSkyBridge.m_xBodyDrive.transform.position;
-        float num2 = Mathf.Atan2(vector3.z, vector3.x) * 57.29578f;
-        Debug.DrawLine(m_xSkyBridge.m_xBodyDrive.transform.position, vector, Color.red);
-        Debug.DrawLine(m_xSkyBridge.transform.position, vector, Color.blue);
-        Debug.DrawLine(vector, vector + Vector3.up * 5f, Color.green);
+        float fYawToAim = Mathf.Atan2(vBridgeToAim.x, vBridgeToAim.z) * 57.29578f - m_xSkyBridge.transform.eulerAngles.y;
+        Vector3 vDriveToAim = vAimPoint - m_xSkyBridge.m_xBodyDrive.transform.position;
+        float fDriveToAimAngle = Mathf.Atan2(vDriveToAim.z, vDriveToAim.x) * 57.29578f;
+        Debug.DrawLine(m_xSkyBridge.m_xBodyDrive.transform.position, vAimPoint, Color.red);
+        Debug.DrawLine(m_xSkyBridge.transform.position, vAimPoint, Color.blue);
+        Debug.DrawLine(vAimPoint, vAimPoint + Vector3.up * 5f, Color.green);
         // When pulling back the clock runs backwards, so a bridge starting from docked state
         // unwinds along the same curves.
-        float num3 = m_bAIMoveToPlane ? m_fAITime : (m_fAIduration - m_fAITime);
+        float fBlendTime = m_bAIMoveToPlane ? m_fAITime : (m_fAIduration - m_fAITime);
         // Orientation finishes in half the run, control orientation in a third and extension over
         // the full run. At 100 s, for example, the bridge has turned by 50 s and is still
         // extending until 100 s.
-        m_fOrientation = eMath.Blend(num3, 0f, m_fAIduration / 2f, 0f, num, true);
-        m_fWheelRotation = -90f - num2;
-        float fLiftDirection = -90f - num;
-        m_fControlOrientation = eMath.Blend(num3, 0f, m_fAIduration / 3f, 0f, fLiftDirection, true);
+        m_fOrientation = eMath.Blend(fBlendTime, 0f, m_fAIduration / 2f, 0f, fYawToAim, true);
+        m_fWheelRotation = -90f - fDriveToAimAngle;
+        float fLiftDirection = -90f - fYawToAim;
+        m_fControlOrientation = eMath.Blend(fBlendTime, 0f, m_fAIduration / 3f, 0f, fLiftDirection, true);
         // Length blends from the rest length, the magnitude of m_xInitialPos, to the distance from
         // the drive body to the aim point.
-        m_fExtendedLength = eMath.Blend(num3, 0f, m_fAIduration, m_xSkyBridge.m_xInitialPos.magnitude, vector3.magnitude, true);
+        m_fExtendedLength = eMath.Blend(fBlendTime, 0f, m_fAIduration, m_xSkyBridge.m_xInitialPos.magnitude, vDriveToAim.magnitude, true);
         if (m_fAITime >= m_fAIduration)
         {
             AIStop();
@@ -164,9 +164,9 @@ public class TSkyBridge
                     m_xSkyBridge.m_xWheel.brakeTorque = brakeTorque;
                 }
                 m_xSkyBridge.m_xLiftJoint.targetPosition = new Vector3(0f, m_fLift, 0f);
-                Vector3 vector = m_xSkyBridge.m_xBodyDrive.transform.position - m_xSkyBridge.transform.position;
+                Vector3 vBridgeToDrive = m_xSkyBridge.m_xBodyDrive.transform.position - m_xSkyBridge.transform.position;
                 m_fExtendedLength = (m_xSkyBridge.Drive.transform.position - m_xSkyBridge.transform.position).magnitude;
-                m_fOrientation = 90f - Mathf.Atan2(vector.z, vector.x) * 57.29578f;
+                m_fOrientation = 90f - Mathf.Atan2(vBridgeToDrive.z, vBridgeToDrive.x) * 57.29578f;
             }
         }
     }
@@ -193,10 +193,10 @@ public class TSkyBridge
         m_xFlightTask = gameState.GetItemForGuid<TFlightTask>(gameSkyBridgeData.flightTaskGuid, null);
         // The AI target is saved as its parent ActionArea id and restored here as that area's
         // action target transform.
-        ActionArea itemForGuid = gameState.GetItemForGuid<ActionArea>(gameSkyBridgeData.aiActionAreaTargetGuid, null);
-        if (itemForGuid != null)
+        ActionArea xTargetArea = gameState.GetItemForGuid<ActionArea>(gameSkyBridgeData.aiActionAreaTargetGuid, null);
+        if (xTargetArea != null)
         {
-            m_xAITarget = itemForGuid.m_xActionTarget.transform;
+            m_xAITarget = xTargetArea.m_xActionTarget.transform;
         }
     }
 
@@ -222,10 +222,10 @@ public class TSkyBridge
         if (this.m_xAITarget != null)
         {
             // Only targets under an ActionArea can be saved. Any other target is lost on reload.
-            ActionArea componentInParent = this.m_xAITarget.GetComponentInParent<ActionArea>();
-            if (componentInParent != null)
+            ActionArea xTargetArea = this.m_xAITarget.GetComponentInParent<ActionArea>();
+            if (xTargetArea != null)
             {
-                result.aiActionAreaTargetGuid = componentInParent.m_xLinkId.m_sId;
+                result.aiActionAreaTargetGuid = xTargetArea.m_xLinkId.m_sId;
             }
         }
         result.aiTime = this.m_fAITime;
