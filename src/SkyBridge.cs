@@ -160,16 +160,14 @@ public class SkyBridge : MonoBehaviourInputFocus, ILink
 		}
 		// Every child rigidbody except the one named "Joint0" follows the immobilize flag;
 		// "Joint0" keeps its own kinematic setting.
-		Rigidbody[] componentsInChildren = GetComponentsInChildren<Rigidbody>();
-		foreach (Rigidbody rigidbody in componentsInChildren)
+		foreach (Rigidbody rigidbody in GetComponentsInChildren<Rigidbody>())
 		{
-			if (!(((Component)rigidbody).transform.name == "Joint0"))
+			if (rigidbody.transform.name != "Joint0")
 			{
 				rigidbody.isKinematic = bImmobilize;
 			}
 		}
-		SkeletonDynamics[] componentsInChildren2 = GetComponentsInChildren<SkeletonDynamics>();
-		foreach (SkeletonDynamics skeletonDynamics in componentsInChildren2)
+		foreach (SkeletonDynamics skeletonDynamics in GetComponentsInChildren<SkeletonDynamics>())
 		{
 			skeletonDynamics.m_bEnable = !bImmobilize;
 		}
@@ -187,10 +185,10 @@ public class SkyBridge : MonoBehaviourInputFocus, ILink
 			m_xBodyDrive = base.transform.FindDeepChild<Rigidbody>("BodyDrive");
 		}
 		m_xLiftJoint = base.transform.FindDeepChild<ConfigurableJoint>("Bridge");
-		bridgeTransform = ((Component)m_xLiftJoint).transform;
+		bridgeTransform = m_xLiftJoint.transform;
 		// The offset from the bridge root to the Drive modifier at startup; its length is the
 		// reference for the extension values.
-		m_xInitialPos = ((Component)Drive).transform.position - base.transform.position;
+		m_xInitialPos = Drive.transform.position - base.transform.position;
 		// A bridge restored by LoadData keeps its saved immobilized state; only a fresh bridge
 		// starts immobilized.
 		Immobilize(bImmobilize: !loaded || immobilized);
@@ -220,7 +218,7 @@ public class SkyBridge : MonoBehaviourInputFocus, ILink
 			frameCount++;
 			if (Rotate != null)
 			{
-				((Component)Rotate).gameObject.SetActive(false);
+				Rotate.gameObject.SetActive(false);
 			}
 		}
 		else if (frameCount < 2)
@@ -228,7 +226,7 @@ public class SkyBridge : MonoBehaviourInputFocus, ILink
 			frameCount++;
 			if (Rotate != null)
 			{
-				((Component)Rotate).gameObject.SetActive(true);
+				Rotate.gameObject.SetActive(true);
 			}
 		}
 		else if (frameCount < 3)
@@ -240,36 +238,36 @@ public class SkyBridge : MonoBehaviourInputFocus, ILink
 			return;
 		}
 		float deltaTime = MainGame.me.Game.GetDeltaTime;
-		float axis = TInput.GetAxis("SkyBridgeMove");
-		float axis2 = TInput.GetAxis("SkyBridgeSteering");
-		float axis3 = TInput.GetAxis("SkyBridgeControl");
-		float axis4 = TInput.GetAxis("SkyBridgeLift");
-		if (axis4 != 0f)
+		float fMoveAxis = TInput.GetAxis("SkyBridgeMove");
+		float fSteeringAxis = TInput.GetAxis("SkyBridgeSteering");
+		float fControlAxis = TInput.GetAxis("SkyBridgeControl");
+		float fLiftAxis = TInput.GetAxis("SkyBridgeLift");
+		if (fLiftAxis != 0f)
 		{
 			// Lift input is subtracted, so positive axis lowers the value; it moves at 0.5 per
 			// second and stays within -0.5 to 1.5.
-			m_xGameSkyBridge.m_fLift = Mathf.Clamp(m_xGameSkyBridge.m_fLift - axis4 * 0.5f * deltaTime, -0.5f, 1.5f);
+			m_xGameSkyBridge.m_fLift = Mathf.Clamp(m_xGameSkyBridge.m_fLift - fLiftAxis * 0.5f * deltaTime, -0.5f, 1.5f);
 		}
-		if (axis2 != 0f)
+		if (fSteeringAxis != 0f)
 		{
-			m_xGameSkyBridge.m_fMovementOrientation = Mathf.Clamp(m_xGameSkyBridge.m_fMovementOrientation + axis2 * SteeringSpeed * deltaTime, -180f, 180f);
+			m_xGameSkyBridge.m_fMovementOrientation = Mathf.Clamp(m_xGameSkyBridge.m_fMovementOrientation + fSteeringAxis * SteeringSpeed * deltaTime, -180f, 180f);
 		}
-		if (axis3 != 0f)
+		if (fControlAxis != 0f)
 		{
-			m_xGameSkyBridge.m_fControlOrientation = Mathf.Clamp(m_xGameSkyBridge.m_fControlOrientation + axis3 * ControlRotationSpeed * deltaTime, -180f, 180f);
+			m_xGameSkyBridge.m_fControlOrientation = Mathf.Clamp(m_xGameSkyBridge.m_fControlOrientation + fControlAxis * ControlRotationSpeed * deltaTime, -180f, 180f);
 		}
-		if (axis != 0f)
+		if (fMoveAxis != 0f)
 		{
-			m_xGameSkyBridge.m_fSpeed = Mathf.Clamp(m_xGameSkyBridge.m_fSpeed + axis * Acceleration * deltaTime, 0f - TopSpeed, TopSpeed);
+			m_xGameSkyBridge.m_fSpeed = Mathf.Clamp(m_xGameSkyBridge.m_fSpeed + fMoveAxis * Acceleration * deltaTime, -TopSpeed, TopSpeed);
 		}
 		else
 		{
 			// With no drive input, speed decays toward zero by 10 units per second and is clamped
 			// at zero, so it never overshoots into reverse.
-			float num = deltaTime * 10f;
+			float fSpeedDecay = deltaTime * 10f;
 			if (m_xGameSkyBridge.m_fSpeed > 0f)
 			{
-				m_xGameSkyBridge.m_fSpeed -= num;
+				m_xGameSkyBridge.m_fSpeed -= fSpeedDecay;
 				if (m_xGameSkyBridge.m_fSpeed < 0f)
 				{
 					m_xGameSkyBridge.m_fSpeed = 0f;
@@ -277,7 +275,7 @@ public class SkyBridge : MonoBehaviourInputFocus, ILink
 			}
 			if (m_xGameSkyBridge.m_fSpeed < 0f)
 			{
-				m_xGameSkyBridge.m_fSpeed += num;
+				m_xGameSkyBridge.m_fSpeed += fSpeedDecay;
 				if (m_xGameSkyBridge.m_fSpeed > 0f)
 				{
 					m_xGameSkyBridge.m_fSpeed = 0f;
@@ -298,13 +296,13 @@ public class SkyBridge : MonoBehaviourInputFocus, ILink
 		{
 			Rotate.SetValue(m_xGameSkyBridge.m_fOrientation);
 		}
-		float magnitude = m_xInitialPos.magnitude;
+		float fInitialLength = m_xInitialPos.magnitude;
 		float fExtendedLength = m_xGameSkyBridge.m_fExtendedLength;
 		// Each of the two extension segments takes half of the extra length over the starting
 		// distance. Example: initial distance 10, extended length 14, each segment gets 2.
-		float value = (fExtendedLength - magnitude) / 2f;
-		Extension1.SetValue(value);
-		Extension2.SetValue(value);
+		float fSegmentExtension = (fExtendedLength - fInitialLength) / 2f;
+		Extension1.SetValue(fSegmentExtension);
+		Extension2.SetValue(fSegmentExtension);
 		Plane.SetValue(m_xGameSkyBridge.m_fControlOrientation);
 	}
 
@@ -324,9 +322,9 @@ public class SkyBridge : MonoBehaviourInputFocus, ILink
 		m_sSourceGuid = skyBridgeData.sourceGuid;
 		m_xLinkId.m_sType = "JetBridge";
 		m_xLinkId.m_sId = skyBridgeData.guid;
-		((Component)this).gameObject.SetActive(skyBridgeData.active);
-		((Component)this).transform.localPosition = new Vector3(skyBridgeData.posX, skyBridgeData.posY, skyBridgeData.posZ);
-		((Component)this).transform.localRotation = new Quaternion(skyBridgeData.qtX, skyBridgeData.qtY, skyBridgeData.qtZ, skyBridgeData.qtW);
+		gameObject.SetActive(skyBridgeData.active);
+		transform.localPosition = new Vector3(skyBridgeData.posX, skyBridgeData.posY, skyBridgeData.posZ);
+		transform.localRotation = new Quaternion(skyBridgeData.qtX, skyBridgeData.qtY, skyBridgeData.qtZ, skyBridgeData.qtW);
 		TopSpeed = skyBridgeData.topSpeed;
 		Acceleration = skyBridgeData.acceleration;
 		SteeringSpeed = skyBridgeData.steeringSpeed;
@@ -335,28 +333,28 @@ public class SkyBridge : MonoBehaviourInputFocus, ILink
 		m_xGameSkyBridge.LoadData(skyBridgeData.gameSkyBridge);
 		m_sAirportGateGuid = skyBridgeData.gateGuid;
 		immobilized = skyBridgeData.immobilized;
-		SkeletonDynamics[] componentsInChildren = ((Component)this).GetComponentsInChildren<SkeletonDynamics>();
-		if (componentsInChildren != null)
+		SkeletonDynamics[] axDynamics = GetComponentsInChildren<SkeletonDynamics>();
+		if (axDynamics != null)
 		{
-			for (int i = 0; i < componentsInChildren.Length; i++)
+			for (int i = 0; i < axDynamics.Length; i++)
 			{
-				componentsInChildren[i].m_bEnable = !immobilized;
+				axDynamics[i].m_bEnable = !immobilized;
 			}
 		}
 		// Joint1, bridge and drive poses are restored only when those children are found; missing
 		// children keep their current pose.
-		Transform val = ((Component)this).transform.FindDeepChild<Transform>("Joint1");
-		if (val != null)
+		Transform xJoint1 = transform.FindDeepChild<Transform>("Joint1");
+		if (xJoint1 != null)
 		{
-			val.localPosition = new Vector3(skyBridgeData.joint1PosX, skyBridgeData.joint1PosY, skyBridgeData.joint1PosZ);
-			val.localRotation = new Quaternion(skyBridgeData.joint1QtX, skyBridgeData.joint1QtY, skyBridgeData.joint1QtZ, skyBridgeData.joint1QtW);
+			xJoint1.localPosition = new Vector3(skyBridgeData.joint1PosX, skyBridgeData.joint1PosY, skyBridgeData.joint1PosZ);
+			xJoint1.localRotation = new Quaternion(skyBridgeData.joint1QtX, skyBridgeData.joint1QtY, skyBridgeData.joint1QtZ, skyBridgeData.joint1QtW);
 		}
 		// LoadData can run before Start, so the lift joint and drive body are looked up here if
 		// still unset.
 		if (m_xLiftJoint == null)
 		{
 			m_xLiftJoint = base.transform.FindDeepChild<ConfigurableJoint>("Bridge");
-			bridgeTransform = ((Component)m_xLiftJoint).transform;
+			bridgeTransform = m_xLiftJoint.transform;
 		}
 		if (bridgeTransform != null)
 		{
@@ -369,8 +367,8 @@ public class SkyBridge : MonoBehaviourInputFocus, ILink
 		}
 		if (m_xBodyDrive != null)
 		{
-			((Component)m_xBodyDrive).transform.localPosition = new Vector3(skyBridgeData.drivePosX, skyBridgeData.drivePosY, skyBridgeData.drivePosZ);
-			((Component)m_xBodyDrive).transform.localRotation = new Quaternion(skyBridgeData.driveQtX, skyBridgeData.driveQtY, skyBridgeData.driveQtZ, skyBridgeData.driveQtW);
+			m_xBodyDrive.transform.localPosition = new Vector3(skyBridgeData.drivePosX, skyBridgeData.drivePosY, skyBridgeData.drivePosZ);
+			m_xBodyDrive.transform.localRotation = new Quaternion(skyBridgeData.driveQtX, skyBridgeData.driveQtY, skyBridgeData.driveQtZ, skyBridgeData.driveQtW);
 		}
 		// Marks the bridge as restored so Start does not override the saved immobilized state.
 		loaded = true;
@@ -394,12 +392,12 @@ public class SkyBridge : MonoBehaviourInputFocus, ILink
 		skyBridgeData.version = 0;
 		skyBridgeData.sourceGuid = m_sSourceGuid;
 		skyBridgeData.guid = m_xLinkId.m_sId;
-		skyBridgeData.active = ((Component)this).gameObject.activeSelf;
-		Vector3 localPosition = ((Component)this).transform.localPosition;
+		skyBridgeData.active = gameObject.activeSelf;
+		Vector3 localPosition = transform.localPosition;
 		skyBridgeData.posX = localPosition.x;
 		skyBridgeData.posY = localPosition.y;
 		skyBridgeData.posZ = localPosition.z;
-		Quaternion localRotation = ((Component)this).transform.localRotation;
+		Quaternion localRotation = transform.localRotation;
 		skyBridgeData.qtX = localRotation.x;
 		skyBridgeData.qtY = localRotation.y;
 		skyBridgeData.qtZ = localRotation.z;
@@ -412,42 +410,42 @@ public class SkyBridge : MonoBehaviourInputFocus, ILink
 		skyBridgeData.gameSkyBridge = m_xGameSkyBridge.GetSaveData();
 		skyBridgeData.gateGuid = m_sAirportGateGuid;
 		skyBridgeData.immobilized = immobilized;
-		Transform val = ((Component)this).transform.FindDeepChild<Transform>("Joint1");
-		if (val != null)
+		Transform xJoint1 = transform.FindDeepChild<Transform>("Joint1");
+		if (xJoint1 != null)
 		{
-			Vector3 localPosition2 = val.localPosition;
-			Quaternion localRotation2 = val.localRotation;
-			skyBridgeData.joint1PosX = localPosition2.x;
-			skyBridgeData.joint1PosY = localPosition2.y;
-			skyBridgeData.joint1PosZ = localPosition2.z;
-			skyBridgeData.joint1QtX = localRotation2.x;
-			skyBridgeData.joint1QtY = localRotation2.y;
-			skyBridgeData.joint1QtZ = localRotation2.z;
-			skyBridgeData.joint1QtW = localRotation2.w;
+			Vector3 vJoint1Pos = xJoint1.localPosition;
+			Quaternion qJoint1Rot = xJoint1.localRotation;
+			skyBridgeData.joint1PosX = vJoint1Pos.x;
+			skyBridgeData.joint1PosY = vJoint1Pos.y;
+			skyBridgeData.joint1PosZ = vJoint1Pos.z;
+			skyBridgeData.joint1QtX = qJoint1Rot.x;
+			skyBridgeData.joint1QtY = qJoint1Rot.y;
+			skyBridgeData.joint1QtZ = qJoint1Rot.z;
+			skyBridgeData.joint1QtW = qJoint1Rot.w;
 		}
 		if (bridgeTransform != null)
 		{
-			Vector3 localPosition3 = bridgeTransform.localPosition;
-			Quaternion localRotation3 = bridgeTransform.localRotation;
-			skyBridgeData.bridgePosX = localPosition3.x;
-			skyBridgeData.bridgePosY = localPosition3.y;
-			skyBridgeData.bridgePosZ = localPosition3.z;
-			skyBridgeData.bridgeQtX = localRotation3.x;
-			skyBridgeData.bridgeQtY = localRotation3.y;
-			skyBridgeData.bridgeQtZ = localRotation3.z;
-			skyBridgeData.bridgeQtW = localRotation3.w;
+			Vector3 vBridgePos = bridgeTransform.localPosition;
+			Quaternion qBridgeRot = bridgeTransform.localRotation;
+			skyBridgeData.bridgePosX = vBridgePos.x;
+			skyBridgeData.bridgePosY = vBridgePos.y;
+			skyBridgeData.bridgePosZ = vBridgePos.z;
+			skyBridgeData.bridgeQtX = qBridgeRot.x;
+			skyBridgeData.bridgeQtY = qBridgeRot.y;
+			skyBridgeData.bridgeQtZ = qBridgeRot.z;
+			skyBridgeData.bridgeQtW = qBridgeRot.w;
 		}
 		if (m_xBodyDrive != null)
 		{
-			Vector3 localPosition4 = ((Component)m_xBodyDrive).transform.localPosition;
-			Quaternion localRotation4 = ((Component)m_xBodyDrive).transform.localRotation;
-			skyBridgeData.drivePosX = localPosition4.x;
-			skyBridgeData.drivePosY = localPosition4.y;
-			skyBridgeData.drivePosZ = localPosition4.z;
-			skyBridgeData.driveQtX = localRotation4.x;
-			skyBridgeData.driveQtY = localRotation4.y;
-			skyBridgeData.driveQtZ = localRotation4.z;
-			skyBridgeData.driveQtW = localRotation4.w;
+			Vector3 vDrivePos = m_xBodyDrive.transform.localPosition;
+			Quaternion qDriveRot = m_xBodyDrive.transform.localRotation;
+			skyBridgeData.drivePosX = vDrivePos.x;
+			skyBridgeData.drivePosY = vDrivePos.y;
+			skyBridgeData.drivePosZ = vDrivePos.z;
+			skyBridgeData.driveQtX = qDriveRot.x;
+			skyBridgeData.driveQtY = qDriveRot.y;
+			skyBridgeData.driveQtZ = qDriveRot.z;
+			skyBridgeData.driveQtW = qDriveRot.w;
 		}
 		return skyBridgeData;
 	}
