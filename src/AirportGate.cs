@@ -104,7 +104,7 @@ public class AirportGate : GameBuilding
 					continue;
 				}
 			}
-			AirportGateSetup newGateSetup = (AirportGateSetup)Instantiate(newGateSetup2);
+			AirportGateSetup newGateSetup = Instantiate(newGateSetup2);
 			if (TSaveLoadManager.HasLoadedGameState())
 			{
 				// The source guid is the template setup's id; saved data is keyed by the source
@@ -377,7 +377,7 @@ public class AirportGate : GameBuilding
 		{
 			return TemplateGate.GetPlanePosition();
 		}
-		AirportGateSetup[] componentsInChildren = base.transform.GetComponentsInChildren<AirportGateSetup>();
+		AirportGateSetup[] componentsInChildren = transform.GetComponentsInChildren<AirportGateSetup>();
 		if (componentsInChildren.Length == 0)
 		{
 			return Vector3.zero;
@@ -390,7 +390,7 @@ public class AirportGate : GameBuilding
 	private void OnDrawGizmos()
 	{
 		Vector3 planePosition = GetPlanePosition();
-		Vector3 vector = base.transform.position + planePosition;
+		Vector3 vector = transform.position + planePosition;
 		Gizmos.color = Color.red;
 		Gizmos.DrawSphere(vector, 0.4f);
 		Gizmos.DrawSphere(vector, 0.5f);
