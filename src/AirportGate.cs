@@ -66,25 +66,25 @@ public class AirportGate : GameBuilding
 		// rewired to.
 		for (int i = 0; i < this.transform.childCount; i++)
 		{
-			Transform transform = this.transform.GetChild(i);
-			TaskArea component = transform.GetComponent<TaskArea>();
-			if (component != null)
+			Transform xChild = this.transform.GetChild(i);
+			TaskArea xTaskArea = xChild.GetComponent<TaskArea>();
+			if (xTaskArea != null)
 			{
-				ActionArea[] componentsInChildren = component.GetComponentsInChildren<ActionArea>();
-				if (componentsInChildren != null && componentsInChildren.Length > 0 && componentsInChildren[0].Task == ETaskType.SkyBridge && componentsInChildren[0].WorkType == EAreaWorkType.RemoveFromGate)
+				ActionArea[] axActionArea = xTaskArea.GetComponentsInChildren<ActionArea>();
+				if (axActionArea != null && axActionArea.Length > 0 && axActionArea[0].Task == ETaskType.SkyBridge && axActionArea[0].WorkType == EAreaWorkType.RemoveFromGate)
 				{
-					removeFromGateTarget = component;
+					removeFromGateTarget = xTaskArea;
 					break;
 				}
 			}
 		}
 		// The template must build its own m_axGateSetup first, because the clone loop reads it.
 		TemplateGate.Initialize();
-		List<AirportGateSetup> m_axNewGateSetup = new List<AirportGateSetup>();
-		AirportGateSetup[] m_axGateSetup = this.TemplateGate.m_axGateSetup;
-		for (int m_axGateSetupIdx = 0; m_axGateSetupIdx < m_axGateSetup.Length; m_axGateSetupIdx++)
+		List<AirportGateSetup> axNewGateSetup = new List<AirportGateSetup>();
+		AirportGateSetup[] axTemplateGateSetups = this.TemplateGate.m_axGateSetup;
+		for (int iTemplateSetup = 0; iTemplateSetup < axTemplateGateSetups.Length; iTemplateSetup++)
 		{
-			AirportGateSetup newGateSetup2 = m_axGateSetup[m_axGateSetupIdx];
+			AirportGateSetup xTemplateSetup = axTemplateGateSetups[iTemplateSetup];
 			// With TemplateAllGates off, a template setup is cloned only when this gate already
 			// has a child setup with the same Plane and FlightType, so the children act as a
 			// filter.
@@ -93,7 +93,7 @@ public class AirportGate : GameBuilding
 				bool isFound = false;
 				foreach (AirportGateSetup airportGateSetup in axGateSetups)
 				{
-					if (airportGateSetup.Plane == newGateSetup2.Plane && airportGateSetup.FlightType == newGateSetup2.FlightType)
+					if (airportGateSetup.Plane == xTemplateSetup.Plane && airportGateSetup.FlightType == xTemplateSetup.FlightType)
 					{
 						isFound = true;
 						break;
@@ -104,14 +104,14 @@ public class AirportGate : GameBuilding
 					continue;
 				}
 			}
-			AirportGateSetup newGateSetup = Instantiate(newGateSetup2);
+			AirportGateSetup newGateSetup = Instantiate(xTemplateSetup);
 			if (TSaveLoadManager.HasLoadedGameState())
 			{
 				// The source guid is the template setup's id; saved data is keyed by the source
 				// guid plus this gate's id, so the same template yields distinct records per gate.
-				if (string.IsNullOrEmpty(newGateSetup2.m_sSourceGuid))
+				if (string.IsNullOrEmpty(xTemplateSetup.m_sSourceGuid))
 				{
-					newGateSetup.m_sSourceGuid = newGateSetup2.m_xLinkId.m_sId;
+					newGateSetup.m_sSourceGuid = xTemplateSetup.m_xLinkId.m_sId;
 				}
 
 				if (TSaveLoadManager.LoadedGameState.TryGetLoadedAirportGateSetupData(newGateSetup.m_sSourceGuid, m_xLinkId.m_sId, out AirportGateSetupData airportGateSetupData))
@@ -123,7 +123,7 @@ public class AirportGate : GameBuilding
 					Debug.LogWarning("Could not find AirportGateSetup for AirportGate [" + m_xLinkId.m_sId + "] and source AirportGateSetup [" + newGateSetup.m_sSourceGuid + "]", newGateSetup);
 					// With no saved record the clone gets a fresh random id so it cannot collide
 					// with the template's registered id.
-					newGateSetup.m_xLinkId = TLinkId.CreateRandomTLinkId(newGateSetup2.m_xLinkId.m_sType);
+					newGateSetup.m_xLinkId = TLinkId.CreateRandomTLinkId(xTemplateSetup.m_xLinkId.m_sType);
 				}
 				newGateSetup.m_sAirportGateGuid = m_xLinkId.m_sId;
 				TSaveLoadManager.Register(newGateSetup);
@@ -171,11 +171,11 @@ public class AirportGate : GameBuilding
 			{
 				if (string.IsNullOrEmpty(newGateSetup.m_sSourceGuid))
 				{
-					newGateSetup.m_sSourceGuid = newGateSetup2.m_xLinkId.m_sId;
+					newGateSetup.m_sSourceGuid = xTemplateSetup.m_xLinkId.m_sId;
 				}
 				// On a new game every clone gets a fresh id, while the source guid keeps the
 				// template link for later saves.
-				newGateSetup.m_xLinkId = TLinkId.CreateRandomTLinkId(newGateSetup2.m_xLinkId.m_sType);
+				newGateSetup.m_xLinkId = TLinkId.CreateRandomTLinkId(xTemplateSetup.m_xLinkId.m_sType);
 				newGateSetup.m_sAirportGateGuid = m_xLinkId.m_sId;
 				TSaveLoadManager.Register(newGateSetup);
 				ActionArea[] newActionAreaArray = newGateSetup.GetComponentsInChildren<ActionArea>(true);
@@ -211,7 +211,7 @@ public class AirportGate : GameBuilding
 			newGateSetup.transform.SetParent(this.transform);
 			newGateSetup.transform.localPosition = localPosition;
 			newGateSetup.transform.localEulerAngles = localEulerAngles;
-			m_axNewGateSetup.Add(newGateSetup);
+			axNewGateSetup.Add(newGateSetup);
 		}
 		if (TSaveLoadManager.HasLoadedGameState())
 		{
@@ -243,7 +243,7 @@ public class AirportGate : GameBuilding
 				// registered but unused by them.
 				if (skyBridge.gameObject.activeSelf)
 				{
-					foreach (AirportGateSetup newGateSetup in m_axNewGateSetup)
+					foreach (AirportGateSetup newGateSetup in axNewGateSetup)
 					{
 						newGateSetup.m_xSkyBridge = skyBridge;
 					}
@@ -273,54 +273,54 @@ public class AirportGate : GameBuilding
 
 		// The gate's own original setups are unregistered and destroyed after cloning, along with
 		// their action areas, callbacks and sky bridge, so that only the clones are saved.
-		this.m_axGateSetup = m_axNewGateSetup.ToArray();
-		foreach (AirportGateSetup m_axGateSetup2 in axGateSetups)
+		this.m_axGateSetup = axNewGateSetup.ToArray();
+		foreach (AirportGateSetup xOldGateSetup in axGateSetups)
 		{
-			ActionArea[] componentsInChildren = m_axGateSetup2.GetComponentsInChildren<ActionArea>(true);
-			SkyBridge componentInChildren = m_axGateSetup2.GetComponentInChildren<SkyBridge>(true);
-			if (componentsInChildren != null)
+			ActionArea[] axOldActionArea = xOldGateSetup.GetComponentsInChildren<ActionArea>(true);
+			SkyBridge xOldSkyBridge = xOldGateSetup.GetComponentInChildren<SkyBridge>(true);
+			if (axOldActionArea != null)
 			{
-				for (int l = 0; l < componentsInChildren.Length; l++)
+				for (int i = 0; i < axOldActionArea.Length; i++)
 				{
-					TSaveLoadManager.Unregister(componentsInChildren[l]);
-					TaskWorkCallback component = componentsInChildren[l].GetComponent<TaskWorkCallback>();
-					if (component != null)
+					TSaveLoadManager.Unregister(axOldActionArea[i]);
+					TaskWorkCallback xCallback = axOldActionArea[i].GetComponent<TaskWorkCallback>();
+					if (xCallback != null)
 					{
-						TSaveLoadManager.Unregister(component);
+						TSaveLoadManager.Unregister(xCallback);
 					}
 				}
 			}
-			if (componentInChildren != null)
+			if (xOldSkyBridge != null)
 			{
-				TSaveLoadManager.Unregister(componentInChildren);
-				Vehicle component2 = componentInChildren.GetComponent<Vehicle>();
-				if (component2 != null)
+				TSaveLoadManager.Unregister(xOldSkyBridge);
+				Vehicle xOldVehicle = xOldSkyBridge.GetComponent<Vehicle>();
+				if (xOldVehicle != null)
 				{
-					TSaveLoadManager.Unregister(component2);
+					TSaveLoadManager.Unregister(xOldVehicle);
 				}
 			}
-			TSaveLoadManager.Unregister(m_axGateSetup2);
-			UnityEngine.Object.Destroy(m_axGateSetup2.gameObject);
+			TSaveLoadManager.Unregister(xOldGateSetup);
+			UnityEngine.Object.Destroy(xOldGateSetup.gameObject);
 		}
 	}
 
     public AirportGateSetup FindGateSetup(Plane xPlane)
 	{
-		List<AirportGateSetup> list = new List<AirportGateSetup>();
+		List<AirportGateSetup> axMatchingSetups = new List<AirportGateSetup>();
 		foreach (AirportGateSetup airportGateSetup in m_axGateSetup)
 		{
 			if (airportGateSetup.Plane.Name == xPlane.Name)
 			{
-				list.Add(airportGateSetup);
+				axMatchingSetups.Add(airportGateSetup);
 			}
 		}
-		if (list.Count == 0)
+		if (axMatchingSetups.Count == 0)
 		{
 			return null;
 		}
 		// When several setups match the plane name, one is picked at random per call; FlightType
 		// is not considered here.
-		return list[UnityEngine.Random.Range(0, list.Count)];
+		return axMatchingSetups[UnityEngine.Random.Range(0, axMatchingSetups.Count)];
 	}
 
 	public override void OnReleasePersonnel(TPersonnel xPersonnel)
@@ -361,12 +361,12 @@ public class AirportGate : GameBuilding
 		{
 			return 1f;
 		}
-		GasStation componentInParent = xSpace.transform.GetComponentInParent<GasStation>();
-		if (componentInParent == null)
+		GasStation xGasStation = xSpace.transform.GetComponentInParent<GasStation>();
+		if (xGasStation == null)
 		{
 			return 1f;
 		}
-		return componentInParent.PumpUpdate.GetActiveValue();
+		return xGasStation.PumpUpdate.GetActiveValue();
 	}
 
 	public Vector3 GetPlanePosition()
@@ -377,24 +377,24 @@ public class AirportGate : GameBuilding
 		{
 			return TemplateGate.GetPlanePosition();
 		}
-		AirportGateSetup[] componentsInChildren = transform.GetComponentsInChildren<AirportGateSetup>();
-		if (componentsInChildren.Length == 0)
+		AirportGateSetup[] axGateSetups = transform.GetComponentsInChildren<AirportGateSetup>();
+		if (axGateSetups.Length == 0)
 		{
 			return Vector3.zero;
 		}
 		// Offset of the first setup's plane marker from that setup's origin, not from the gate's
 		// origin.
-		return componentsInChildren[0].PlanePosition.position - componentsInChildren[0].transform.position;
+		return axGateSetups[0].PlanePosition.position - axGateSetups[0].transform.position;
 	}
 
 	private void OnDrawGizmos()
 	{
 		Vector3 planePosition = GetPlanePosition();
-		Vector3 vector = transform.position + planePosition;
+		Vector3 vPlanePos = transform.position + planePosition;
 		Gizmos.color = Color.red;
-		Gizmos.DrawSphere(vector, 0.4f);
-		Gizmos.DrawSphere(vector, 0.5f);
-		Gizmos.DrawSphere(vector, 0.6f);
+		Gizmos.DrawSphere(vPlanePos, 0.4f);
+		Gizmos.DrawSphere(vPlanePos, 0.5f);
+		Gizmos.DrawSphere(vPlanePos, 0.6f);
 	}
 
 	public void LoadData(AirportGateData airportGateData)
