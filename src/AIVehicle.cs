@@ -101,8 +101,8 @@ public class AIVehicle : MonoBehaviourLink
 	public bool NavigateTo(Vector3 vPos, TRoadNavigationSettings xSettings)
 	{
 		// A navigation given in the settings overrides this vehicle's own Navigation.
-		RoadNavigation roadNavigation = ((!(xSettings.m_xRoadNavigation != null)) ? Navigation : xSettings.m_xRoadNavigation);
-		bool result = m_xGameAIVehicle.NavigateTo(this, roadNavigation, base.transform.position, vPos, xSettings);
+		RoadNavigation roadNavigation = ((xSettings.m_xRoadNavigation != null) ? xSettings.m_xRoadNavigation : Navigation);
+		bool result = m_xGameAIVehicle.NavigateTo(this, roadNavigation, transform.position, vPos, xSettings);
 		if (result)
 		{
 			NavigationStart();
@@ -112,7 +112,7 @@ public class AIVehicle : MonoBehaviourLink
 
 	public bool NavigateToAdd(Vector3 vPos, TRoadNavigationSettings xSettings)
 	{
-		RoadNavigation xRoadNavigation = ((!(xSettings.m_xRoadNavigation != null)) ? Navigation : xSettings.m_xRoadNavigation);
+		RoadNavigation xRoadNavigation = ((xSettings.m_xRoadNavigation != null) ? xSettings.m_xRoadNavigation : Navigation);
 		// Unlike NavigateTo, no start position or vehicle is passed.
 		bool result = m_xGameAIVehicle.NavigateToAdd(xRoadNavigation, vPos, xSettings);
 		if (result)
@@ -143,7 +143,7 @@ public class AIVehicle : MonoBehaviourLink
 		}
 		if (Trailers != null)
 		{
-			Quaternion quaternion = Quaternion.Inverse(base.transform.rotation);
+			Quaternion quaternion = Quaternion.Inverse(transform.rotation);
 			for (int i = 0; i < Trailers.Length; i++)
 			{
 				Trailers[i].gameObject = Trailers[i].rigidbody.gameObject;
@@ -171,7 +171,7 @@ public class AIVehicle : MonoBehaviourLink
 		{
 			// Axle distance along local Z, e.g. front 2 and rear -1.5 give 3.5. A loaded length is
 			// kept.
-			m_fVehicleLength = (0f - AxisRear.transform.localPosition.z + AxisFront.transform.localPosition.z);
+			m_fVehicleLength = (-AxisRear.transform.localPosition.z + AxisFront.transform.localPosition.z);
 		}
 		InitializeTrailers();
 		if (m_xVehicle != null)
@@ -209,7 +209,7 @@ public class AIVehicle : MonoBehaviourLink
 			// A zero radius leaves the wheel unspun.
 			if (aIWheel.Radius != 0f)
 			{
-				aIWheel.m_fRotation += ((!m_xGameAIVehicle.m_bReverse) ? num : (0f - num));
+				aIWheel.m_fRotation += (m_xGameAIVehicle.m_bReverse ? -num : num);
 			}
 			if (float.IsNaN(aIWheel.m_fRotation))
 			{
@@ -218,9 +218,9 @@ public class AIVehicle : MonoBehaviourLink
 				return;
 			}
 			// Yaw is negated steering scaled per wheel; a factor of 0 keeps the wheel straight.
-			aIWheel.transform.localEulerAngles = new Vector3(aIWheel.m_fRotation, (0f - m_xGameAIVehicle.m_fSteering) * aIWheel.SteeringFactor, 0f);
+			aIWheel.transform.localEulerAngles = new Vector3(aIWheel.m_fRotation, -m_xGameAIVehicle.m_fSteering * aIWheel.SteeringFactor, 0f);
 		}
-		if (!(m_xVehicle != null))
+		if (m_xVehicle == null)
 		{
 			return;
 		}
@@ -228,11 +228,11 @@ public class AIVehicle : MonoBehaviourLink
 		foreach (Wheel wheel in axWheel2)
 		{
 			// Only the first child is turned, so wheels without a child or collider are skipped.
-			if (wheel.transform.childCount != 0 && !(wheel.m_xWheelCollider == null))
+			if (wheel.transform.childCount != 0 && wheel.m_xWheelCollider != null)
 			{
 				Transform child = wheel.transform.GetChild(0);
 				wheel.m_fRotation += m_xGameAIVehicle.m_fSpeed * eMath.fKmh2ms * getDeltaTime * 57.29578f / wheel.m_xWheelCollider.radius;
-				child.transform.localEulerAngles = new Vector3(wheel.m_fRotation, (0f - m_xGameAIVehicle.m_fSteering) * wheel.SteeringFactor, 0f);
+				child.transform.localEulerAngles = new Vector3(wheel.m_fRotation, -m_xGameAIVehicle.m_fSteering * wheel.SteeringFactor, 0f);
 			}
 		}
 	}
