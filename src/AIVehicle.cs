@@ -143,20 +143,20 @@ public class AIVehicle : MonoBehaviourLink
 		}
 		if (Trailers != null)
 		{
-			Quaternion quaternion = Quaternion.Inverse(transform.rotation);
+			Quaternion qToLocal = Quaternion.Inverse(transform.rotation);
 			for (int i = 0; i < Trailers.Length; i++)
 			{
 				Trailers[i].gameObject = Trailers[i].rigidbody.gameObject;
 				Trailers[i].transform = Trailers[i].rigidbody.transform;
 				Trailers[i].anchorOffset = Trailers[i].rigidbody.transform.position - Trailers[i].anchorTransform.position;
-				Trailers[i].anchorOffset = quaternion * Trailers[i].anchorOffset;
+				Trailers[i].anchorOffset = qToLocal * Trailers[i].anchorOffset;
 				if (Trailers[i].attachedTransforms != null)
 				{
 					Trailers[i].attachedOffsets = new Vector3[Trailers[i].attachedTransforms.Length];
 					for (int j = 0; j < Trailers[i].attachedTransforms.Length; j++)
 					{
 						Trailers[i].attachedOffsets[j] = Trailers[i].rigidbody.transform.position - Trailers[i].attachedTransforms[j].position;
-						Trailers[i].attachedOffsets[j] = quaternion * Trailers[i].attachedOffsets[j];
+						Trailers[i].attachedOffsets[j] = qToLocal * Trailers[i].attachedOffsets[j];
 					}
 				}
 			}
@@ -198,41 +198,39 @@ public class AIVehicle : MonoBehaviourLink
 		{
 			return;
 		}
-		float getDeltaTime = MainGame.me.Game.GetDeltaTime;
-		m_xGameAIVehicle.Update(getDeltaTime);
-		AIWheel[] axWheel = m_axWheel;
-		foreach (AIWheel aIWheel in axWheel)
+		float fDeltaTime = MainGame.me.Game.GetDeltaTime;
+		m_xGameAIVehicle.Update(fDeltaTime);
+		foreach (AIWheel xAIWheel in m_axWheel)
 		{
 			// Degrees turned this frame: km/h to m/s, times dt gives distance, and over the radius
 			// gives radians. E.g. 36 km/h, dt 0.02, radius 0.5 gives 0.4 rad, about 22.9°.
-			float num = m_xGameAIVehicle.m_fSpeed * eMath.fKmh2ms * getDeltaTime * 57.29578f / aIWheel.Radius;
+			float fSpin = m_xGameAIVehicle.m_fSpeed * eMath.fKmh2ms * fDeltaTime * 57.29578f / xAIWheel.Radius;
 			// A zero radius leaves the wheel unspun.
-			if (aIWheel.Radius != 0f)
+			if (xAIWheel.Radius != 0f)
 			{
-				aIWheel.m_fRotation += (m_xGameAIVehicle.m_bReverse ? -num : num);
+				xAIWheel.m_fRotation += (m_xGameAIVehicle.m_bReverse ? -fSpin : fSpin);
 			}
-			if (float.IsNaN(aIWheel.m_fRotation))
+			if (float.IsNaN(xAIWheel.m_fRotation))
 			{
 				// A NaN angle ends the whole update, so later wheels and Vehicle wheels are not
 				// posed this frame.
 				return;
 			}
 			// Yaw is negated steering scaled per wheel; a factor of 0 keeps the wheel straight.
-			aIWheel.transform.localEulerAngles = new Vector3(aIWheel.m_fRotation, -m_xGameAIVehicle.m_fSteering * aIWheel.SteeringFactor, 0f);
+			xAIWheel.transform.localEulerAngles = new Vector3(xAIWheel.m_fRotation, -m_xGameAIVehicle.m_fSteering * xAIWheel.SteeringFactor, 0f);
 		}
 		if (m_xVehicle == null)
 		{
 			return;
 		}
-		Wheel[] axWheel2 = m_xVehicle.m_axWheel;
-		foreach (Wheel wheel in axWheel2)
+		foreach (Wheel xWheel in m_xVehicle.m_axWheel)
 		{
 			// Only the first child is turned, so wheels without a child or collider are skipped.
-			if (wheel.transform.childCount != 0 && wheel.m_xWheelCollider != null)
+			if (xWheel.transform.childCount != 0 && xWheel.m_xWheelCollider != null)
 			{
-				Transform child = wheel.transform.GetChild(0);
-				wheel.m_fRotation += m_xGameAIVehicle.m_fSpeed * eMath.fKmh2ms * getDeltaTime * 57.29578f / wheel.m_xWheelCollider.radius;
-				child.transform.localEulerAngles = new Vector3(wheel.m_fRotation, -m_xGameAIVehicle.m_fSteering * wheel.SteeringFactor, 0f);
+				Transform child = xWheel.transform.GetChild(0);
+				xWheel.m_fRotation += m_xGameAIVehicle.m_fSpeed * eMath.fKmh2ms * fDeltaTime * 57.29578f / xWheel.m_xWheelCollider.radius;
+				child.transform.localEulerAngles = new Vector3(xWheel.m_fRotation, -m_xGameAIVehicle.m_fSteering * xWheel.SteeringFactor, 0f);
 			}
 		}
 	}
@@ -275,10 +273,10 @@ public class AIVehicle : MonoBehaviourLink
 		{
 			for (int i = 0; i < aiVehicleData.aiVehicleBlockedByGuids.Count; i++)
 			{
-				AIVehicle itemForGuid = gameState.GetItemForGuid<AIVehicle>(aiVehicleData.aiVehicleBlockedByGuids[i]);
-				if (itemForGuid != null)
+				AIVehicle xBlocker = gameState.GetItemForGuid<AIVehicle>(aiVehicleData.aiVehicleBlockedByGuids[i]);
+				if (xBlocker != null)
 				{
-					m_axAIVehicleBlockedBy.Add(itemForGuid);
+					m_axAIVehicleBlockedBy.Add(xBlocker);
 				}
 			}
 		}
@@ -287,33 +285,33 @@ public class AIVehicle : MonoBehaviourLink
 
 	public AIVehicleData GetSaveData()
 	{
-		AIVehicleData aIVehicleData = new AIVehicleData();
-		aIVehicleData.version = 0;
-		aIVehicleData.exists = true;
-		aIVehicleData.topSpeed = TopSpeed;
-		aIVehicleData.minDriveSpeed = MinDriveSpeed;
-		aIVehicleData.maxLookAheadDistance = MaxLookAheadDistance;
-		aIVehicleData.pathEndStoppingDistance = PathEndStoppingDistance;
-		aIVehicleData.topSpeedAccelerationTime = TopSpeedAccelerationTime;
-		aIVehicleData.brakeTime = BrakeTime;
-		aIVehicleData.minTurningRadius = MinTurningRadius;
-		aIVehicleData.vehicleLength = m_fVehicleLength;
-		aIVehicleData.gameAIVehicle = m_xGameAIVehicle.GetSaveData();
+		AIVehicleData aiVehicleData = new AIVehicleData();
+		aiVehicleData.version = 0;
+		aiVehicleData.exists = true;
+		aiVehicleData.topSpeed = TopSpeed;
+		aiVehicleData.minDriveSpeed = MinDriveSpeed;
+		aiVehicleData.maxLookAheadDistance = MaxLookAheadDistance;
+		aiVehicleData.pathEndStoppingDistance = PathEndStoppingDistance;
+		aiVehicleData.topSpeedAccelerationTime = TopSpeedAccelerationTime;
+		aiVehicleData.brakeTime = BrakeTime;
+		aiVehicleData.minTurningRadius = MinTurningRadius;
+		aiVehicleData.vehicleLength = m_fVehicleLength;
+		aiVehicleData.gameAIVehicle = m_xGameAIVehicle.GetSaveData();
 		// Always written, even when empty; blockers are saved by link id.
-		aIVehicleData.aiVehicleBlockedByGuids = new List<string>();
+		aiVehicleData.aiVehicleBlockedByGuids = new List<string>();
 		if (m_axAIVehicleBlockedBy != null)
 		{
 			for (int i = 0; i < m_axAIVehicleBlockedBy.Count; i++)
 			{
-				aIVehicleData.aiVehicleBlockedByGuids.Add(m_axAIVehicleBlockedBy[i].m_xLinkId.m_sId);
+				aiVehicleData.aiVehicleBlockedByGuids.Add(m_axAIVehicleBlockedBy[i].m_xLinkId.m_sId);
 			}
 		}
-		aIVehicleData.blocked = m_bBlocked;
-		aIVehicleData.timeBlockedStart = m_xTimeBlockedStart;
+		aiVehicleData.blocked = m_bBlocked;
+		aiVehicleData.timeBlockedStart = m_xTimeBlockedStart;
 		if (m_xActionArea != null)
 		{
-			aIVehicleData.actionAreaGuid = m_xActionArea.m_xLinkId.m_sId;
+			aiVehicleData.actionAreaGuid = m_xActionArea.m_xLinkId.m_sId;
 		}
-		return aIVehicleData;
+		return aiVehicleData;
 	}
 }
