@@ -228,7 +228,7 @@ public class AICompany : Initialize
     }
     public void LoadData(AICompanyData aiCompanyData)
     {
-        m_xLinkId.m_sType    = ((object)GetType()).ToString();
+        m_xLinkId.m_sType    = GetType().ToString();
         m_xLinkId.m_sId      = aiCompanyData.guid;
     }
 
