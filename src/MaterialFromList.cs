@@ -35,8 +35,8 @@ public class MaterialFromList : MonoBehaviour
 	public void SetMaterial(int randomNumber)
 	{
 		this.setMaterialNumber = randomNumber;
-		int num = randomNumber % this.matList.Length;
-		this.smr.material = this.matList[num];
+		int materialIndex = randomNumber % this.matList.Length;
+		this.smr.material = this.matList[materialIndex];
 		if (this.randomlyHide)
 		{
 			bool enabled = randomNumber % 3 != 0;
