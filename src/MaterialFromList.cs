@@ -39,8 +39,7 @@ public class MaterialFromList : MonoBehaviour
 		this.smr.material = this.matList[materialIndex];
 		if (this.randomlyHide)
 		{
-			bool enabled = randomNumber % 3 != 0;
-			this.smr.enabled = enabled;
+			this.smr.enabled = randomNumber % 3 != 0;
 		}
 	}
 
