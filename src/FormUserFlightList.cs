@@ -33,19 +33,19 @@ public class FormUserFlightList : TList
 		if (!m_bInitialized)
 		{
 			m_bInitialized = true;
-			m_xTextTitle = base.transform.FindDeepChild<TextMeshProUGUI>("textTitle");
-			m_xTextFooterCount = base.transform.FindDeepChild<TextMeshProUGUI>("textFooterCount");
-			m_xScroll = base.transform.FindDeepChild<ScrollRect>("ScrollView");
-			m_xBtnSort = base.transform.FindDeepChild<Button>("btnSort");
-			m_xTextSortName = base.transform.FindDeepChild<TextMeshProUGUI>("textSortName");
-			m_xImageSortAsc = base.transform.FindDeepChild<Image>("imgSortAsc");
-			m_xImageSortDes = base.transform.FindDeepChild<Image>("imgSortDes");
+			m_xTextTitle = transform.FindDeepChild<TextMeshProUGUI>("textTitle");
+			m_xTextFooterCount = transform.FindDeepChild<TextMeshProUGUI>("textFooterCount");
+			m_xScroll = transform.FindDeepChild<ScrollRect>("ScrollView");
+			m_xBtnSort = transform.FindDeepChild<Button>("btnSort");
+			m_xTextSortName = transform.FindDeepChild<TextMeshProUGUI>("textSortName");
+			m_xImageSortAsc = transform.FindDeepChild<Image>("imgSortAsc");
+			m_xImageSortDes = transform.FindDeepChild<Image>("imgSortDes");
 		}
 	}
 
 	public void Refresh()
 	{
-		if (!(m_xAdapter == null))
+		if (m_xAdapter != null)
 		{
 			SetContent(m_xAdapter);
 		}
@@ -188,14 +188,14 @@ public class FormUserFlightList : TList
 		m_xAdapter = xAdapter;
 		if (!m_bInitialized)
 		{
-			base.gameObject.SetActive(true);
+			gameObject.SetActive(true);
 			m_bShown = true;
 			return;
 		}
-		if (!m_bShown || !base.gameObject.activeSelf || UITransitionManager.me.isInTransition(base.gameObject))
+		if (!m_bShown || !gameObject.activeSelf || UITransitionManager.me.isInTransition(gameObject))
 		{
 			m_bShown = true;
-			UITransitionManager.AddTransition(base.gameObject, EUITransitionType.SlideIn, 0f, 0f, 0.25f);
+			UITransitionManager.AddTransition(gameObject, EUITransitionType.SlideIn, 0f, 0f, 0.25f);
 		}
 		SetContent(m_xAdapter);
 		TInput.SetFocus(this);
@@ -205,7 +205,7 @@ public class FormUserFlightList : TList
 	{
 		if (m_bShown)
 		{
-			UITransitionManager.AddTransition(base.gameObject, EUITransitionType.SlideOut, 0f, 0f, 0.25f);
+			UITransitionManager.AddTransition(gameObject, EUITransitionType.SlideOut, 0f, 0f, 0.25f);
 			FormManager.me.formAdministration.OnShowSortList(false);
 		}
 		m_bShown = false;
@@ -269,7 +269,7 @@ public class FormUserFlightList : TList
 		}
 		else
 		{
-			base.gameObject.SetActive(false);
+			gameObject.SetActive(false);
 		}
 	}
 }
