@@ -97,8 +97,8 @@ public class FormUserFlightList : TList
 			{
 				return;
 			}
-			GameObject gameObject = m_axItem[flightIndex];
-			int num = 0;
+			GameObject xRow = m_axItem[flightIndex];
+			int iBadge = 0;
 			// Each nonzero count takes the next free badge in order, and its colour comes from the
 			// status at index plus one; with counts 0,3,0,1 badges 0 and 1 show 3 and 1, and
 			// badges 2 and 3 are hidden.
@@ -106,20 +106,20 @@ public class FormUserFlightList : TList
 			{
 				if (flightAlerts[i] != 0)
 				{
-					Image image = gameObject.transform.FindDeepChild<Image>("imgTaskInfo" + num);
-					image.gameObject.SetActive(true);
-					image.color = TFlightTask.GetColor((EFlightTaskTimeStatus)(1 + i), true);
-					TextMeshProUGUI componentInChildren = image.GetComponentInChildren<TextMeshProUGUI>();
+					Image xBadge = xRow.transform.FindDeepChild<Image>("imgTaskInfo" + iBadge);
+					xBadge.gameObject.SetActive(true);
+					xBadge.color = TFlightTask.GetColor((EFlightTaskTimeStatus)(1 + i), true);
+					TextMeshProUGUI componentInChildren = xBadge.GetComponentInChildren<TextMeshProUGUI>();
 					componentInChildren.text = flightAlerts[i].ToString();
-					num++;
+					iBadge++;
 				}
 			}
 			// Badges after the last one used are hidden; four badges per row are assumed, so more
 			// than four nonzero counts need more children.
-			for (; num < 4; num++)
+			for (; iBadge < 4; iBadge++)
 			{
-				Image image2 = gameObject.transform.FindDeepChild<Image>("imgTaskInfo" + num);
-				image2.gameObject.SetActive(false);
+				Image xBadge = xRow.transform.FindDeepChild<Image>("imgTaskInfo" + iBadge);
+				xBadge.gameObject.SetActive(false);
 			}
 		}
 	}
@@ -234,10 +234,10 @@ public class FormUserFlightList : TList
 	{
 		// A hyphen anywhere in the sort name selects the descending icon and is stripped before
 		// lookup.
-		bool active = sName.IndexOf('-') == -1;
+		bool bAscending = sName.IndexOf('-') == -1;
 		m_xTextSortName.text = LocalizationManager.R(sName.Replace("-", string.Empty));
-		m_xImageSortAsc.gameObject.SetActive(active);
-		m_xImageSortDes.gameObject.SetActive(!active);
+		m_xImageSortAsc.gameObject.SetActive(bAscending);
+		m_xImageSortDes.gameObject.SetActive(!bAscending);
 	}
 
 	public void Sort(ref int iType, bool bChangeSort)
