@@ -109,8 +109,7 @@ public class FormUserFlightList : TList
 					Image xBadge = xRow.transform.FindDeepChild<Image>("imgTaskInfo" + iBadge);
 					xBadge.gameObject.SetActive(true);
 					xBadge.color = TFlightTask.GetColor((EFlightTaskTimeStatus)(1 + i), true);
-					TextMeshProUGUI componentInChildren = xBadge.GetComponentInChildren<TextMeshProUGUI>();
-					componentInChildren.text = flightAlerts[i].ToString();
+					xBadge.GetComponentInChildren<TextMeshProUGUI>().text = flightAlerts[i].ToString();
 					iBadge++;
 				}
 			}
@@ -118,8 +117,7 @@ public class FormUserFlightList : TList
 			// than four nonzero counts need more children.
 			for (; iBadge < 4; iBadge++)
 			{
-				Image xBadge = xRow.transform.FindDeepChild<Image>("imgTaskInfo" + iBadge);
-				xBadge.gameObject.SetActive(false);
+				xRow.transform.FindDeepChild<Image>("imgTaskInfo" + iBadge).gameObject.SetActive(false);
 			}
 		}
 	}
