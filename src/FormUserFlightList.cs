@@ -33,19 +33,19 @@ public class FormUserFlightList : TList
 		if (!m_bInitialized)
 		{
 			m_bInitialized = true;
-			m_xTextTitle = base.transform.FindDeepChild<TextMeshProUGUI>("textTitle");
-			m_xTextFooterCount = base.transform.FindDeepChild<TextMeshProUGUI>("textFooterCount");
-			m_xScroll = base.transform.FindDeepChild<ScrollRect>("ScrollView");
-			m_xBtnSort = base.transform.FindDeepChild<Button>("btnSort");
-			m_xTextSortName = base.transform.FindDeepChild<TextMeshProUGUI>("textSortName");
-			m_xImageSortAsc = base.transform.FindDeepChild<Image>("imgSortAsc");
-			m_xImageSortDes = base.transform.FindDeepChild<Image>("imgSortDes");
+			m_xTextTitle = transform.FindDeepChild<TextMeshProUGUI>("textTitle");
+			m_xTextFooterCount = transform.FindDeepChild<TextMeshProUGUI>("textFooterCount");
+			m_xScroll = transform.FindDeepChild<ScrollRect>("ScrollView");
+			m_xBtnSort = transform.FindDeepChild<Button>("btnSort");
+			m_xTextSortName = transform.FindDeepChild<TextMeshProUGUI>("textSortName");
+			m_xImageSortAsc = transform.FindDeepChild<Image>("imgSortAsc");
+			m_xImageSortDes = transform.FindDeepChild<Image>("imgSortDes");
 		}
 	}
 
 	public void Refresh()
 	{
-		if (!(m_xAdapter == null))
+		if (m_xAdapter != null)
 		{
 			SetContent(m_xAdapter);
 		}
@@ -97,8 +97,8 @@ public class FormUserFlightList : TList
 			{
 				return;
 			}
-			GameObject gameObject = m_axItem[flightIndex];
-			int num = 0;
+			GameObject xRow = m_axItem[flightIndex];
+			int iBadge = 0;
 			// Each nonzero count takes the next free badge in order, and its colour comes from the
 			// status at index plus one; with counts 0,3,0,1 badges 0 and 1 show 3 and 1, and
 			// badges 2 and 3 are hidden.
@@ -106,20 +106,18 @@ public class FormUserFlightList : TList
 			{
 				if (flightAlerts[i] != 0)
 				{
-					Image image = gameObject.transform.FindDeepChild<Image>("imgTaskInfo" + num);
-					image.gameObject.SetActive(true);
-					image.color = TFlightTask.GetColor((EFlightTaskTimeStatus)(1 + i), true);
-					TextMeshProUGUI componentInChildren = image.GetComponentInChildren<TextMeshProUGUI>();
-					componentInChildren.text = flightAlerts[i].ToString();
-					num++;
+					Image xBadge = xRow.transform.FindDeepChild<Image>("imgTaskInfo" + iBadge);
+					xBadge.gameObject.SetActive(true);
+					xBadge.color = TFlightTask.GetColor((EFlightTaskTimeStatus)(1 + i), true);
+					xBadge.GetComponentInChildren<TextMeshProUGUI>().text = flightAlerts[i].ToString();
+					iBadge++;
 				}
 			}
 			// Badges after the last one used are hidden; four badges per row are assumed, so more
 			// than four nonzero counts need more children.
-			for (; num < 4; num++)
+			for (; iBadge < 4; iBadge++)
 			{
-				Image image2 = gameObject.transform.FindDeepChild<Image>("imgTaskInfo" + num);
-				image2.gameObject.SetActive(false);
+				xRow.transform.FindDeepChild<Image>("imgTaskInfo" + iBadge).gameObject.SetActive(false);
 			}
 		}
 	}
@@ -188,14 +186,14 @@ public class FormUserFlightList : TList
 		m_xAdapter = xAdapter;
 		if (!m_bInitialized)
 		{
-			base.gameObject.SetActive(true);
+			gameObject.SetActive(true);
 			m_bShown = true;
 			return;
 		}
-		if (!m_bShown || !base.gameObject.activeSelf || UITransitionManager.me.isInTransition(base.gameObject))
+		if (!m_bShown || !gameObject.activeSelf || UITransitionManager.me.isInTransition(gameObject))
 		{
 			m_bShown = true;
-			UITransitionManager.AddTransition(base.gameObject, EUITransitionType.SlideIn, 0f, 0f, 0.25f);
+			UITransitionManager.AddTransition(gameObject, EUITransitionType.SlideIn, 0f, 0f, 0.25f);
 		}
 		SetContent(m_xAdapter);
 		TInput.SetFocus(this);
@@ -205,7 +203,7 @@ public class FormUserFlightList : TList
 	{
 		if (m_bShown)
 		{
-			UITransitionManager.AddTransition(base.gameObject, EUITransitionType.SlideOut, 0f, 0f, 0.25f);
+			UITransitionManager.AddTransition(gameObject, EUITransitionType.SlideOut, 0f, 0f, 0.25f);
 			FormManager.me.formAdministration.OnShowSortList(false);
 		}
 		m_bShown = false;
@@ -234,10 +232,10 @@ public class FormUserFlightList : TList
 	{
 		// A hyphen anywhere in the sort name selects the descending icon and is stripped before
 		// lookup.
-		bool active = sName.IndexOf('-') == -1;
+		bool bAscending = sName.IndexOf('-') == -1;
 		m_xTextSortName.text = LocalizationManager.R(sName.Replace("-", string.Empty));
-		m_xImageSortAsc.gameObject.SetActive(active);
-		m_xImageSortDes.gameObject.SetActive(!active);
+		m_xImageSortAsc.gameObject.SetActive(bAscending);
+		m_xImageSortDes.gameObject.SetActive(!bAscending);
 	}
 
 	public void Sort(ref int iType, bool bChangeSort)
@@ -269,7 +267,7 @@ public class FormUserFlightList : TList
 		}
 		else
 		{
-			base.gameObject.SetActive(false);
+			gameObject.SetActive(false);
 		}
 	}
 }

@@ -35,12 +35,11 @@ public class MaterialFromList : MonoBehaviour
 	public void SetMaterial(int randomNumber)
 	{
 		this.setMaterialNumber = randomNumber;
-		int num = randomNumber % this.matList.Length;
-		this.smr.material = this.matList[num];
+		int materialIndex = randomNumber % this.matList.Length;
+		this.smr.material = this.matList[materialIndex];
 		if (this.randomlyHide)
 		{
-			bool enabled = randomNumber % 3 != 0;
-			this.smr.enabled = enabled;
+			this.smr.enabled = randomNumber % 3 != 0;
 		}
 	}
 
