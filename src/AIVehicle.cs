@@ -204,7 +204,7 @@ public class AIVehicle : MonoBehaviourLink
 		{
 			// Degrees turned this frame: km/h to m/s, times dt gives distance, and over the radius
 			// gives radians. E.g. 36 km/h, dt 0.02, radius 0.5 gives 0.4 rad, about 22.9°.
-			float fSpin = m_xGameAIVehicle.m_fSpeed * eMath.fKmh2ms * fDeltaTime * 57.29578f / xAIWheel.Radius;
+			float fSpin = m_xGameAIVehicle.m_fSpeed * eMath.fKmh2ms * fDeltaTime * Mathf.Rad2Deg / xAIWheel.Radius;
 			// A zero radius leaves the wheel unspun.
 			if (xAIWheel.Radius != 0f)
 			{
@@ -229,7 +229,7 @@ public class AIVehicle : MonoBehaviourLink
 			if (xWheel.transform.childCount != 0 && xWheel.m_xWheelCollider != null)
 			{
 				Transform child = xWheel.transform.GetChild(0);
-				xWheel.m_fRotation += m_xGameAIVehicle.m_fSpeed * eMath.fKmh2ms * fDeltaTime * 57.29578f / xWheel.m_xWheelCollider.radius;
+				xWheel.m_fRotation += m_xGameAIVehicle.m_fSpeed * eMath.fKmh2ms * fDeltaTime * Mathf.Rad2Deg / xWheel.m_xWheelCollider.radius;
 				child.transform.localEulerAngles = new Vector3(xWheel.m_fRotation, -m_xGameAIVehicle.m_fSteering * xWheel.SteeringFactor, 0f);
 			}
 		}

@@ -614,7 +614,7 @@ public class TAIVehicle
                 d5r.Normalize();
                 // Steering angle in degrees between the path direction 1 m ahead and the body
                 // heading. The sign comes from the cross product's vertical component.
-                m_fSteering = Mathf.Acos(Vector3.Dot(d5r, vNTangent)) * 57.29578f * Mathf.Sign(Vector3.Cross(d5r, vNTangent).y);
+                m_fSteering = Mathf.Acos(Vector3.Dot(d5r, vNTangent)) * Mathf.Rad2Deg * Mathf.Sign(Vector3.Cross(d5r, vNTangent).y);
                 if (float.IsNaN(m_fSteering))
                     m_fSteering = 0.0f;
             }

@@ -90,11 +90,10 @@ public class TSkyBridge
         vAimPoint -= m_xFlightTask.m_xFlight.m_xPlane.transform.right * 3f;
         vAimPoint -= m_xFlightTask.m_xFlight.m_xPlane.transform.forward * 3f;
         Vector3 vBridgeToAim = vAimPoint - m_xSkyBridge.transform.position;
-        // 57.29578 converts radians to degrees. The result is the yaw still needed relative to the
-        // bridge's current heading.
-        float fYawToAim = Mathf.Atan2(vBridgeToAim.x, vBridgeToAim.z) * 57.29578f - m_xSkyBridge.transform.eulerAngles.y;
+        // The result is the yaw still needed relative to the bridge's current heading.
+        float fYawToAim = Mathf.Atan2(vBridgeToAim.x, vBridgeToAim.z) * Mathf.Rad2Deg - m_xSkyBridge.transform.eulerAngles.y;
         Vector3 vDriveToAim = vAimPoint - m_xSkyBridge.m_xBodyDrive.transform.position;
-        float fDriveToAimAngle = Mathf.Atan2(vDriveToAim.z, vDriveToAim.x) * 57.29578f;
+        float fDriveToAimAngle = Mathf.Atan2(vDriveToAim.z, vDriveToAim.x) * Mathf.Rad2Deg;
         Debug.DrawLine(m_xSkyBridge.m_xBodyDrive.transform.position, vAimPoint, Color.red);
         Debug.DrawLine(m_xSkyBridge.transform.position, vAimPoint, Color.blue);
         Debug.DrawLine(vAimPoint, vAimPoint + Vector3.up * 5f, Color.green);
@@ -166,7 +165,7 @@ public class TSkyBridge
                 m_xSkyBridge.m_xLiftJoint.targetPosition = new Vector3(0f, m_fLift, 0f);
                 Vector3 vBridgeToDrive = m_xSkyBridge.m_xBodyDrive.transform.position - m_xSkyBridge.transform.position;
                 m_fExtendedLength = (m_xSkyBridge.Drive.transform.position - m_xSkyBridge.transform.position).magnitude;
-                m_fOrientation = 90f - Mathf.Atan2(vBridgeToDrive.z, vBridgeToDrive.x) * 57.29578f;
+                m_fOrientation = 90f - Mathf.Atan2(vBridgeToDrive.z, vBridgeToDrive.x) * Mathf.Rad2Deg;
             }
         }
     }
