@@ -256,8 +256,11 @@ public class FlightManager : MonoBehaviour
 
                 Agency xAgency = xGate.Agency[UnityEngine.Random.Range(0, xGate.Agency.Length)];
                   
+                // A plane size with no airstrip for landing or take-off gets no flight here.
                 if (xPlane == null ||
-                    xAgency == null)
+                    xAgency == null ||
+                    FindAirstrip(xPlane.PlaneSize, EFlightDirection.Arrival) == null ||
+                    FindAirstrip(xPlane.PlaneSize, EFlightDirection.Departure) == null)
                 {
                     // Skipping a slot must advance the time, otherwise the loop would retry the
                     // same minute.

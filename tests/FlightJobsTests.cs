@@ -146,11 +146,13 @@ public class FlightJobsTests
 	public void J23_TheDayScheduleGivesTheGatePairedFlightsFrom6To20()
 	{
 		// A follow-me area listed first (under the stand's plane position), and a taxi point at each airstrip.
+		// Gate B1's big plane has no airstrip: that gate gets no flights.
 		Start(xGate =>
 		{
 			World.Area(xGate, ETaskType.FollowMe, new Vector3(30, 0, 10), true, false).transform.SetParent(xGate.GetComponentInChildren<AirportGateSetup>().PlanePosition);
 			foreach (AirstripPart xPart in UnityEngine.Object.FindObjectsOfType<AirstripPart>())
 				new GameObject("Taxi").transform.SetParent(xPart.transform);
+			World.Gate("B1", new Vector3(0, 0, -300), new Vector3(0, 0, -1), World.PlaneTemplate("Freighter", EPlaneSize.Big), xGate.Agency);
 		});
 		TFlight xPrevious = null;
 		foreach (TFlight xArrival in Flights.m_axFlight.Where(x => x.m_eDirection == EFlightDirection.Arrival))
@@ -213,7 +215,7 @@ public class FlightJobsTests
 		AcceptSetup();
 		Assert.True(m_xHost.Click("btnTasks"));
 		m_xHost.Frames(2);
-		Assert.Equal(2, Forms.formTaskFlightList.GetComponentsInChildren<ListAdapterFlightReferences>().Length);
+		Assert.Equal(new[] { "EFlightStatus.InAir", "EFlightStatus.InAir" }, Forms.formTaskFlightList.GetComponentsInChildren<ListAdapterFlightReferences>().Select(x => x.textStatus.text));
 		ListAdapterFlightShortReferences[] axRow = Forms.formFlightList.GetComponentsInChildren<ListAdapterFlightShortReferences>();
 		Assert.Equal(Flights.m_axFlight.Count, axRow.Length);
 		axRow[3].GetComponent<Button>().onClick.Invoke();
