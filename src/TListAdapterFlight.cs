@@ -61,7 +61,7 @@ public class TListAdapterFlight : TListAdapter
 
 		references.imageLogo.sprite = xFlight.m_xAgency.Logo;
 		references.textTime.text = xFlight.m_xTime.ToString("HH:mm");
-		references.textStatus.text = LocalizationManager.L("on-time");
+		references.textStatus.text = LocalizationManager.L(xFlight.m_eFlightStatus);
 
 		string sTemplate;
 		if (xFlight.m_eDirection == EFlightDirection.Departure)
