@@ -181,6 +181,11 @@ public class FormTutorial : MonoBehaviourInputFocus
 			arrowLeft.SetActive(tutorial.GetArrowPosition() == ETutorialArrowPosition.Left);
 			arrowRight.SetActive(tutorial.GetArrowPosition() == ETutorialArrowPosition.Right);
 			m_xActiveButton = null;
+			// Focus taken by a button layout shown before is given back: no button is left to take input.
+			if (TInput.m_xFocusManager.m_axStack.Contains(this))
+			{
+				TInput.ReleaseFocus(this);
+			}
 			break;
 		}
 		tutorialTopic.text = tutorial.GetFormTitle();

@@ -18,6 +18,7 @@ public static class Boot
 		// A new process: the game's static state starts empty too.
 		TSaveLoadManager.CurrentGameState.Clear();
 		LocalizationManager.m_xActiveLanguage = null;
+		TInput.m_xFocusManager = new FocusManager();
 		Ralleno.Framework20.UserData.DataFolder = sDataFolder ?? Path.Combine(Path.GetTempPath(), "airport-tests-" + Guid.NewGuid().ToString("N"));
 		Output = new StringWriter();
 		ConsoleHost xHost = new ConsoleHost(Output);

@@ -166,6 +166,10 @@ public class PresentationJobsTests
 		Assert.True(MainOptionsManager.me.m_xOptions.m_bTutorials);
 		Assert.True(TutorialManager.TutorialComplete<WelcomeTutorial>());
 		Assert.True(Showing<GameGoalsTutorial>());
+		// A tutorial without buttons shown in its place, then hidden: the form keeps no focus.
+		FormManager.me.formTutorial.Show(TutorialManager.GetTutorial<ControlsTutorial>());
+		FormManager.me.formTutorial.Hide();
+		Assert.NotSame(FormManager.me.formTutorial, TInput.m_xFocusManager.m_xActiveInputFocus);
 	}
 
 	[Fact]
