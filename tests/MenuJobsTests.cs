@@ -518,6 +518,19 @@ public class MenuJobsTests
 		Assert.Equal(50003, MainGame.me.Game.Money);
 	}
 
+	public class SerializedFields { public long m_lCount; public Vector2 m_vSize; public Quaternion m_qTurn; public Color m_xColor; public DateTime m_xDate; }
+
+	[Fact]
+	public void TextSerializerReadsBackTheFieldTypesItWrites()
+	{
+		SerializedFields xSaved = new SerializedFields { m_lCount = 1L << 40, m_vSize = new Vector2(0.123456f, -2), m_qTurn = new Quaternion(0.1f, 0.2f, 0.3f, 0.9f),
+			m_xColor = new Color(0.12345f, 0.5f, 1, 0.25f), m_xDate = new DateTime(2026, 12, 17, 6, 15, 30, 125) };
+		MemoryStream xStream = new MemoryStream();
+		new torralor.TFile().Save(new torralor.TTextWriter(xStream), xSaved);
+		SerializedFields xLoaded = new torralor.TTextReader(new MemoryStream(xStream.ToArray())).m_xRoot.m_axObject[0].Deserialize<SerializedFields>();
+		Assert.Equal((xSaved.m_lCount, xSaved.m_vSize, xSaved.m_qTurn, xSaved.m_xColor, xSaved.m_xDate), (xLoaded.m_lCount, xLoaded.m_vSize, xLoaded.m_qTurn, xLoaded.m_xColor, xLoaded.m_xDate));
+	}
+
 	[Fact]
 	public void ProfileSignOutInARunningGameUnloadsIt()
 	{

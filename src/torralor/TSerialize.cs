@@ -112,6 +112,39 @@ namespace torralor
 					return new Vector3( float.Parse( asPos[ 0 ], CultureInfo.InvariantCulture ), float.Parse( asPos[ 1 ], CultureInfo.InvariantCulture ), float.Parse( asPos[ 2 ], CultureInfo.InvariantCulture ) );
 				}
 
+				if( sType == "Vector2" || sType == "Quaternion" || sType == "Color" )
+				{
+					// Written like Vector3: "(x, y)", "(x, y, z, w)" and "(r, g, b, a)".
+					string[] asPart = sValue.Trim( new char[] { '(' } ).Trim( new char[] { ')' } ).Trim().Split( new char[] { ',' } );
+					float[] afPart = asPart.Select( x => float.Parse( x, CultureInfo.InvariantCulture ) ).ToArray();
+					if( afPart.Length != ( sType == "Vector2" ? 2 : 4 ) )
+					{
+						xObject.m_xReader.Error( "Invalid " + sType + " value '" + sValue + "'" );
+						return null;
+					}
+					if( sType == "Vector2" )
+					{
+						return new Vector2( afPart[ 0 ], afPart[ 1 ] );
+					}
+					if( sType == "Quaternion" )
+					{
+						return new Quaternion( afPart[ 0 ], afPart[ 1 ], afPart[ 2 ], afPart[ 3 ] );
+					}
+					return new Color( afPart[ 0 ], afPart[ 1 ], afPart[ 2 ], afPart[ 3 ] );
+				}
+
+				if( sType == "DateTime" )
+				{
+					return DateTime.Parse( sValue, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind );
+				}
+
+				// The other primitives (Int64, Byte, Char, ...) as their ToString wrote them.
+				Type xPrimitive = Type.GetType( "System." + sType );
+				if( xPrimitive != null && xPrimitive.IsPrimitive )
+				{
+					return Convert.ChangeType( sValue, xPrimitive );
+				}
+
 				xObject.m_xReader.Error( "Unable to deserialize field " + sType + " value '" + sValue + "'" );
 			}
 			catch
@@ -634,8 +667,8 @@ namespace torralor
 		{
 			Type						xType = xObject.GetType();
 
-			// Structs are written with ToString, Vector3 in full precision, but the reader only parses
-			// the types it lists.
+			// Structs are written with ToString, the Unity vectors, quaternions and colours in full
+			// precision and DateTime in round-trip form; the reader only parses the types it lists.
 			if( xObject.GetType().IsValueType ||
 				xObject.GetType().IsPrimitive ||
 				sType == "String" ||
@@ -652,6 +685,25 @@ namespace torralor
 				{
 					Vector3				xVec = (Vector3) xObject;
 					sValue = "(" + xVec.x.ToString( "R", CultureInfo.InvariantCulture ) + ", " + xVec.y.ToString( "R", CultureInfo.InvariantCulture ) + ", " + xVec.z.ToString( "R", CultureInfo.InvariantCulture ) + ")";
+				}
+				else if( xObject is Vector2 )
+				{
+					Vector2				xVec = (Vector2) xObject;
+					sValue = "(" + xVec.x.ToString( "R", CultureInfo.InvariantCulture ) + ", " + xVec.y.ToString( "R", CultureInfo.InvariantCulture ) + ")";
+				}
+				else if( xObject is Quaternion )
+				{
+					Quaternion			xRot = (Quaternion) xObject;
+					sValue = "(" + xRot.x.ToString( "R", CultureInfo.InvariantCulture ) + ", " + xRot.y.ToString( "R", CultureInfo.InvariantCulture ) + ", " + xRot.z.ToString( "R", CultureInfo.InvariantCulture ) + ", " + xRot.w.ToString( "R", CultureInfo.InvariantCulture ) + ")";
+				}
+				else if( xObject is Color )
+				{
+					Color				xColor = (Color) xObject;
+					sValue = "(" + xColor.r.ToString( "R", CultureInfo.InvariantCulture ) + ", " + xColor.g.ToString( "R", CultureInfo.InvariantCulture ) + ", " + xColor.b.ToString( "R", CultureInfo.InvariantCulture ) + ", " + xColor.a.ToString( "R", CultureInfo.InvariantCulture ) + ")";
+				}
+				else if( xObject is DateTime )
+				{
+					sValue = ( (DateTime) xObject ).ToString( "o", CultureInfo.InvariantCulture );
 				}
 				else if( xObject is float )
 				{
